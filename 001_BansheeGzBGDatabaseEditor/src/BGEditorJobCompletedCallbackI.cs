@@ -1,0 +1,10 @@
+namespace BansheeGz.BGDatabase.Editor
+{
+    /// <summary>
+    /// Called once an editor job has completed.
+    /// </summary>
+    public interface BGEditorJobCompletedCallbackI
+    {
+        void OnCompleted(BGEditorJobCompletedContext context);
+    }
+}

@@ -1,0 +1,10 @@
+namespace BansheeGz.BGDatabase.Editor
+{
+    /// <summary>
+    /// Called right before the settings are saved.
+    /// </summary>
+    public interface BGEditorSettingsI
+    {
+        void BeforeSave();
+    }
+}

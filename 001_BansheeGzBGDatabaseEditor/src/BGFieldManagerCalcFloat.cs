@@ -1,0 +1,15 @@
+using UnityEditor;
+
+namespace BansheeGz.BGDatabase.Editor
+{
+    public class BGFieldManagerCalcFloat : BGFieldManagerCalcA<float>
+    {
+        protected override void ShowValue(float value)
+        {
+            // Display only; the edited float is discarded.
+            EditorGUILayout.FloatField(value, BGStyle.Editor_textField);
+        }
+
+
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using BansheeGz.BGDatabase.Editor.Tool;
+using Object = UnityEngine.Object;
+
+namespace BansheeGz.BGDatabase.Editor
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class BGToolDiagnostics
+    {
+    }
+    
+}
