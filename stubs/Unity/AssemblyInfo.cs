@@ -1,0 +1,1 @@
+// Stand-in marker: the engine assembly stand-in; see README.
