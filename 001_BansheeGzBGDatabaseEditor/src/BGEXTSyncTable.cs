@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BansheeGz.BGDatabase.BGSyncDataStructure;
+using static BansheeGz.BGDatabase.BGSyncDataStructure;
 using UnityEditor;
 using UnityEngine;
 

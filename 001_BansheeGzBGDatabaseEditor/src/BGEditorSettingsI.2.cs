@@ -3,7 +3,7 @@ namespace BansheeGz.BGDatabase.Editor
     /// <summary>
     /// Called right before the settings are saved.
     /// </summary>
-    public interface BGEditorSettingsI
+    public partial interface BGEditorSettingsI
     {
         void BeforeSave();
     }

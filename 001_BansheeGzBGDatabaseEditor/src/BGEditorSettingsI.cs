@@ -6,7 +6,7 @@ namespace BansheeGz.BGDatabase.Editor
     /// <summary>
     /// Window size settings for the two resizable editor windows, plus the active meta list view.
     /// </summary>
-    public interface BGEditorSettingsI
+    public partial interface BGEditorSettingsI
     {
 
         float SRWidthProp { get; set; }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BansheeGz.BGDatabase.Internal;
 using UnityEngine;
 
 namespace BansheeGz.BGDatabase.Editor

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using BansheeGz.BGDatabase.Editor.UI.EntityView;
-using BansheeGz.BGDatabase.Editor.UI.View;
 using UnityEditor;
 using UnityEngine;
 

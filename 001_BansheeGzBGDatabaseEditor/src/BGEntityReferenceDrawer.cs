@@ -1,6 +1,4 @@
 using System.Reflection;
-using BansheeGz.BGDatabase.Editor.UI.EntityView;
-using BansheeGz.BGDatabase.Editor.UI.View;
 using UnityEditor;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System;
-using BansheeGz.BGDatabase.Editor.GlobalEditors;
 using UnityEditor;
 using UnityEngine;
 

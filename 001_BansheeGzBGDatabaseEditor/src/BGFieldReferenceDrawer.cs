@@ -1,4 +1,3 @@
-using BansheeGz.BGDatabase.Editor.UI;
 using UnityEditor;
 using UnityEngine;
 

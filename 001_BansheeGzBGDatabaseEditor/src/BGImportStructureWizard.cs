@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using BansheeGz.BGDatabase.BGSyncNameMapConfig;
+using static BansheeGz.BGDatabase.BGSyncNameMapConfig;
 using UnityEditor;
 using UnityEngine;
 // ReSharper disable RedundantDelegateCreation

@@ -1,4 +1,3 @@
-using BansheeGz.BGFilter;
 using UnityEngine;
 
 namespace BansheeGz.BGDatabase.Editor

@@ -1,4 +1,3 @@
-using BansheeGz.BGFilter;
 using UnityEditor;
 
 namespace BansheeGz.BGDatabase.Editor

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using BansheeGz.BGDatabase.BGLiveUpdateLoaderWebClient;
+using static BansheeGz.BGDatabase.BGLiveUpdateLoaderWebClient;
 using BansheeGz.BGDatabase.Editor;
 using UnityEditor;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BansheeGz.BGDatabase.BGEditorNonUi;
 using UnityEditor;
 using UnityEngine;
 

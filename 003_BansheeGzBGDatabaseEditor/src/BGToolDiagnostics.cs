@@ -1,5 +1,4 @@
 using System;
-using BansheeGz.BGDatabase.Editor.Tool;
 using Object = UnityEngine.Object;
 
 namespace BansheeGz.BGDatabase.Editor
