@@ -76,7 +76,7 @@ namespace BansheeGz.BGDatabase.Editor
 
                     // The label is a delegate so it is rebuilt each frame and follows a skin
                     // switch.
-                    ColorField(() => "Current row highlight color (" + (guiSkin.Current == BGGuiSkins.Dark ? "Dark" : "Light") + " skin)",
+                    ColorField(() => "Current row highlight color (" + (guiSkin.Current == BGGuiSkin.Dark ? "Dark" : "Light") + " skin)",
                         "The color to use for highlighting current row in the table under 'Database' tab",
                         highlightColor,
                         color =>
@@ -86,10 +86,10 @@ namespace BansheeGz.BGDatabase.Editor
                             highlightColor = color;
                             switch (guiSkin.Current)
                             {
-                                case BGGuiSkins.Light:
+                                case BGGuiSkin.Light:
                                     BGEditorPrefs.CurrentRowColor = color;
                                     break;
-                                case BGGuiSkins.Dark:
+                                case BGGuiSkin.Dark:
                                     BGEditorPrefs.CurrentRowColorDS = color;
                                     break;
                                 default:
@@ -104,10 +104,10 @@ namespace BansheeGz.BGDatabase.Editor
                             // skin's stored color is untouched.
                             switch (guiSkin.Current)
                             {
-                                case BGGuiSkins.Light:
+                                case BGGuiSkin.Light:
                                     highlightColor = BGEditorPrefs.ResetHighlightColor();
                                     break;
-                                case BGGuiSkins.Dark:
+                                case BGGuiSkin.Dark:
                                     highlightColor = BGEditorPrefs.ResetHighlightColorDS();
                                     break;
                                 default:
@@ -115,7 +115,7 @@ namespace BansheeGz.BGDatabase.Editor
                             }
                         });
 
-                    ColorField(() => "Selected row highlight color (" + (guiSkin.Current == BGGuiSkins.Dark ? "Dark" : "Light") + " skin)",
+                    ColorField(() => "Selected row highlight color (" + (guiSkin.Current == BGGuiSkin.Dark ? "Dark" : "Light") + " skin)",
                         "The color to use for highlighting selected rows in the table under 'Database' tab",
                         selectedColor,
                         color =>
@@ -123,10 +123,10 @@ namespace BansheeGz.BGDatabase.Editor
                             selectedColor = color;
                             switch (guiSkin.Current)
                             {
-                                case BGGuiSkins.Light:
+                                case BGGuiSkin.Light:
                                     BGEditorPrefs.SelectedRowColor = color;
                                     break;
-                                case BGGuiSkins.Dark:
+                                case BGGuiSkin.Dark:
                                     BGEditorPrefs.SelectedRowColorDS = color;
                                     break;
                                 default:
@@ -137,10 +137,10 @@ namespace BansheeGz.BGDatabase.Editor
                         {
                             switch (guiSkin.Current)
                             {
-                                case BGGuiSkins.Light:
+                                case BGGuiSkin.Light:
                                     selectedColor = BGEditorPrefs.ResetSelectedColor();
                                     break;
-                                case BGGuiSkins.Dark:
+                                case BGGuiSkin.Dark:
                                     selectedColor = BGEditorPrefs.ResetSelectedColorDS();
                                     break;
                                 default:
@@ -148,7 +148,7 @@ namespace BansheeGz.BGDatabase.Editor
                             }
                         });
 
-                    ColorField(() => "Asset background color (" + (guiSkin.Current == BGGuiSkins.Dark ? "Dark" : "Light") + " skin)",
+                    ColorField(() => "Asset background color (" + (guiSkin.Current == BGGuiSkin.Dark ? "Dark" : "Light") + " skin)",
                         "The color to use as a background color for Unity assets preview (works well for transparent sprites mostly)",
                         assetBackColor,
                         color =>
@@ -156,10 +156,10 @@ namespace BansheeGz.BGDatabase.Editor
                             assetBackColor = color;
                             switch (guiSkin.Current)
                             {
-                                case BGGuiSkins.Light:
+                                case BGGuiSkin.Light:
                                     BGEditorPrefs.AssetBackColor = color;
                                     break;
-                                case BGGuiSkins.Dark:
+                                case BGGuiSkin.Dark:
                                     BGEditorPrefs.AssetBackColorDS = color;
                                     break;
                                 default:
@@ -174,10 +174,10 @@ namespace BansheeGz.BGDatabase.Editor
                         {
                             switch (guiSkin.Current)
                             {
-                                case BGGuiSkins.Light:
+                                case BGGuiSkin.Light:
                                     assetBackColor = BGEditorPrefs.ResetAssetBackColor();
                                     break;
-                                case BGGuiSkins.Dark:
+                                case BGGuiSkin.Dark:
                                     assetBackColor = BGEditorPrefs.ResetAssetBackColorDS();
                                     break;
                                 default:
@@ -449,9 +449,9 @@ namespace BansheeGz.BGDatabase.Editor
             guiSkin.Current = BGEditorPrefs.GuiSkin;
 
             //row color
-            highlightColor = guiSkin.Current == BGGuiSkins.Dark ? BGEditorPrefs.CurrentRowColorDS : BGEditorPrefs.CurrentRowColor;
-            selectedColor = guiSkin.Current == BGGuiSkins.Dark ? BGEditorPrefs.SelectedRowColorDS : BGEditorPrefs.SelectedRowColor;
-            assetBackColor = guiSkin.Current == BGGuiSkins.Dark ? BGEditorPrefs.AssetBackColorDS : BGEditorPrefs.AssetBackColor;
+            highlightColor = guiSkin.Current == BGGuiSkin.Dark ? BGEditorPrefs.CurrentRowColorDS : BGEditorPrefs.CurrentRowColor;
+            selectedColor = guiSkin.Current == BGGuiSkin.Dark ? BGEditorPrefs.SelectedRowColorDS : BGEditorPrefs.SelectedRowColor;
+            assetBackColor = guiSkin.Current == BGGuiSkin.Dark ? BGEditorPrefs.AssetBackColorDS : BGEditorPrefs.AssetBackColor;
 
             //popup editor
             showPopupEditorColumn = BGEditorPrefs.ShowPopupEditorColumn;

@@ -3,12 +3,12 @@ namespace BansheeGz.BGDatabase.Editor
     /// <summary>
     /// FlowCanvas support
     /// </summary>
-    public class BGLocalizationFlowCanvas : BGFlowCanvasV1.FlowCanvasCustomProcessorI
+    public class BGLocalizationFlowCanvas : BGFlowCanvasMetaAV1.FlowCanvasCustomMetaProcessorI
     {
         public const string LocaleField = "Locale";
         public const string LocaleMethod = "GetLocale";
 
-        public void Definition(BGFlowCanvasV1 flowCanvas, BGCodeGenBuilder.BuilderI builderI)
+        public void Definition(BGFlowCanvasMetaAV1 flowCanvas, BGCodeGenBuilder.BuilderI builderI)
         {
             // Throws InvalidCastException if the meta is not a single-value localization table.
             var type = BGDBLocaleFieldValueProvider.GetValueTypeByField((BGMetaLocalizationSingleValue) flowCanvas.Context.Meta);
@@ -23,7 +23,7 @@ namespace BansheeGz.BGDatabase.Editor
             }
         }
 
-        public void Build(BGFlowCanvasV1 flowCanvas)
+        public void Build(BGFlowCanvasMetaAV1 flowCanvas)
         {
             var type = BGDBLocaleFieldValueProvider.GetValueTypeByField((BGMetaLocalizationSingleValue) flowCanvas.Context.Meta);
             if (type == null) return;
