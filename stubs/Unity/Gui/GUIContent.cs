@@ -1,0 +1,56 @@
+// Stands in for UnityEngine.GUIContent: the text, image and tooltip of a control.
+namespace UnityEngine
+{
+    public class GUIContent
+    {
+        public static readonly GUIContent none = new GUIContent("");
+
+        public string text { get; set; }
+        public Texture image { get; set; }
+        public string tooltip { get; set; }
+
+        public GUIContent() : this("", null, "")
+        {
+        }
+
+        public GUIContent(string text) : this(text, null, "")
+        {
+        }
+
+        public GUIContent(Texture image) : this("", image, "")
+        {
+        }
+
+        public GUIContent(string text, Texture image) : this(text, image, "")
+        {
+        }
+
+        public GUIContent(string text, string tooltip) : this(text, null, tooltip)
+        {
+        }
+
+        public GUIContent(Texture image, string tooltip) : this("", image, tooltip)
+        {
+        }
+
+        public GUIContent(string text, Texture image, string tooltip)
+        {
+            this.text = text ?? "";
+            this.image = image;
+            this.tooltip = tooltip ?? "";
+        }
+
+        public GUIContent(GUIContent src) : this(src?.text, src?.image, src?.tooltip)
+        {
+        }
+
+        /// <summary>the label a step names this control by: its text, or its tooltip when it has no text</summary>
+        internal string Label => string.IsNullOrEmpty(text) ? (tooltip ?? "") : text;
+
+        internal static GUIContent Of(string text) => new GUIContent(text);
+
+        internal static GUIContent Of(Texture image) => new GUIContent(image);
+
+        public override string ToString() => text;
+    }
+}

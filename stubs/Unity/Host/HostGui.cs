@@ -1,0 +1,251 @@
+// Stands in for the editor application's main loop: runs menu items and start-up classes, draws the open windows and inspectors one frame a step.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using UnityEditor;
+using UnityEditor.Callbacks;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace UnityStub
+{
+    public static class HostGui
+    {
+        /// <summary>an inspector shown by `inspect`: a component on a game object of the open scene and its editor</summary>
+        private class Inspector
+        {
+            public Component Component;
+            public Editor Editor;
+            public string Title;
+        }
+
+        private static readonly List<Inspector> inspectors = new List<Inspector>();
+
+        /// <summary>the window or inspector the steps go to (null: all)</summary>
+        private static object target;
+
+        /// <summary>lines of the last frame, a "== title ==" header before each window's lines</summary>
+        public static readonly List<string> LastFrame = new List<string>();
+
+        /// <summary>names of the open windows (type names) and inspectors</summary>
+        public static IEnumerable<string> Surfaces => EditorWindow.OpenWindows.Select(w => w.GetType().Name).Concat(inspectors.Select(i => i.Title));
+
+        //================================= start-up
+        /// <summary>runs the static constructors of [InitializeOnLoad] classes, then [InitializeOnLoadMethod] and [DidReloadScripts] methods</summary>
+        public static void StartUp()
+        {
+            var types = HostTypes.All().Where(t => !IsSystem(t.Assembly)).ToList();
+            foreach (var type in types.Where(t => t.IsDefined(typeof(InitializeOnLoadAttribute), false)))
+            {
+                Guard("[InitializeOnLoad] " + type.FullName, () => RuntimeHelpers.RunClassConstructor(type.TypeHandle));
+            }
+
+            foreach (var attribute in new[] {typeof(InitializeOnLoadMethodAttribute), typeof(DidReloadScripts)})
+            {
+                foreach (var method in types.SelectMany(StaticMethods).Where(m => m.IsDefined(attribute, false)))
+                {
+                    Guard(method.DeclaringType?.FullName + "." + method.Name, () => method.Invoke(null, null));
+                }
+            }
+        }
+
+        private static bool IsSystem(Assembly assembly)
+        {
+            var name = assembly.GetName().Name ?? "";
+            return name.StartsWith("System", StringComparison.Ordinal) || name.StartsWith("Microsoft", StringComparison.Ordinal) || name == "mscorlib" || name == "netstandard"
+                   || name.StartsWith("xunit", StringComparison.Ordinal);
+        }
+
+        private static IEnumerable<MethodInfo> StaticMethods(Type type)
+        {
+            try
+            {
+                return type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            }
+            catch (Exception)
+            {
+                return new MethodInfo[0];
+            }
+        }
+
+        //================================= steps
+        /// <summary>runs the static method with [MenuItem(path)]; returns why it could not, or null</summary>
+        public static string ExecuteMenu(string path)
+        {
+            var methods = HostTypes.All().Where(t => !IsSystem(t.Assembly)).SelectMany(StaticMethods)
+                .SelectMany(m => m.GetCustomAttributes(typeof(MenuItem), false).Cast<MenuItem>().Select(a => (method: m, attribute: a)))
+                .Where(p => string.Equals(p.attribute.menuItem, path, StringComparison.Ordinal))
+                .ToList();
+            var item = methods.FirstOrDefault(p => !p.attribute.validate);
+            if (item.method == null)
+            {
+                var all = HostTypes.All().Where(t => !IsSystem(t.Assembly)).SelectMany(StaticMethods)
+                    .SelectMany(m => m.GetCustomAttributes(typeof(MenuItem), false).Cast<MenuItem>()).Where(a => !a.validate).Select(a => a.menuItem);
+                return "no menu item '" + path + "' (menu items: " + string.Join(", ", all) + ")";
+            }
+
+            var validate = methods.FirstOrDefault(p => p.attribute.validate);
+            if (validate.method != null && validate.method.Invoke(null, null) is bool ok && !ok) return "menu item '" + path + "' is disabled";
+            Guard("menu " + path, () => item.method.Invoke(null, item.method.GetParameters().Length == 0 ? null : new object[] {null}));
+            return null;
+        }
+
+        /// <summary>the following steps go to the open window of that type (its class name or full name); returns why not, or null</summary>
+        public static string SelectWindow(string typeName)
+        {
+            object found = EditorWindow.OpenWindows.FirstOrDefault(w => w.GetType().Name == typeName || w.GetType().FullName == typeName);
+            found ??= inspectors.FirstOrDefault(i => i.Title == typeName || i.Component.GetType().Name == typeName || i.Editor.GetType().Name == typeName);
+            if (found == null) return "no open window '" + typeName + "' (open: " + string.Join(", ", Surfaces) + ")";
+            target = found;
+            return null;
+        }
+
+        /// <summary>adds the component to a game object of the open scene and shows its inspector; returns why not, or null</summary>
+        public static string Inspect(string componentType, string gameObjectName)
+        {
+            var type = HostTypes.All().Where(t => !IsSystem(t.Assembly))
+                .FirstOrDefault(t => typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && (t.FullName == componentType || t.Name == componentType));
+            if (type == null) return "no component type '" + componentType + "'";
+            gameObjectName ??= type.Name;
+            var go = GameObject.Find(gameObjectName) ?? new GameObject(gameObjectName);
+            var component = go.AddComponent(type);
+            if (component == null) return "could not add " + type.Name + " to " + gameObjectName;
+            var editor = Editor.CreateEditor(component);
+            var inspector = new Inspector {Component = component, Editor = editor, Title = type.Name + " on " + gameObjectName};
+            inspectors.Add(inspector);
+            target = inspector;
+            return null;
+        }
+
+        /// <summary>a `choose` step: picks the item of the menu shown last, or waits for the next menu; returns why not, or null</summary>
+        public static string Choose(string itemPath)
+        {
+            var menu = HostState.PendingMenu;
+            if (menu == null)
+            {
+                HostState.Chooses.Enqueue(itemPath);
+                return null;
+            }
+
+            HostState.PendingMenu = null;
+            Guard("menu item " + itemPath, () => menu(itemPath));
+            return HostState.Failure;
+        }
+
+        //================================= frames
+        /// <summary>one frame: every open window and inspector is drawn (Layout pass, mouse passes for a click on a plain label, Repaint pass), then the deferred menu callbacks and EditorApplication.delayCall/update</summary>
+        public static void Frame()
+        {
+            Imgui.DisabledHits.Clear();
+            LastFrame.Clear();
+            if (target is EditorWindow closed && !closed.IsOpen) target = null;
+            var printed = new HashSet<string>();
+
+            foreach (var window in EditorWindow.OpenWindows.ToList())
+            {
+                if (!window.IsOpen) continue;
+                LastFrame.Add("== " + window.GetType().Name + " (" + window.titleContent.text + ") ==");
+                Draw(window, window.position, () => window.SendMessageInternal("OnGUI"), printed);
+                if (window.IsOpen && window.HasUIElements)
+                {
+                    HostState.Accepting = target == null || target == window;
+                    HostState.BeginFrame();
+                    Guard(window.GetType().Name, () => UIHost.Draw(window.RootInternal), printed);
+                    LastFrame.AddRange(HostState.Frame);
+                    HostState.Accepting = true;
+                }
+
+                if (window.IsOpen) Guard(window.GetType().Name + ".Update", () => window.SendMessageInternal("Update"), printed);
+                RunLater(printed);
+            }
+
+            foreach (var inspector in inspectors.ToList())
+            {
+                if (inspector.Editor == null || !inspector.Component) continue;
+                LastFrame.Add("== Inspector: " + inspector.Title + " ==");
+                Draw(inspector, new Rect(0, 0, 400, 700), () => inspector.Editor.OnInspectorGUI(), printed);
+                RunLater(printed);
+            }
+
+            HostState.Accepting = true;
+            Guard("EditorApplication", EditorApplication.RunFrameCallbacks, printed);
+            RunLater(printed);
+        }
+
+        private static void RunLater(HashSet<string> printed)
+        {
+            while (HostState.Later.Count > 0)
+            {
+                var actions = HostState.Later.ToList();
+                HostState.Later.Clear();
+                foreach (var action in actions) Guard("menu", action, printed);
+            }
+        }
+
+        private static void Draw(object surface, Rect rect, Action onGui, HashSet<string> printed)
+        {
+            HostState.Accepting = target == null || target == surface;
+            Pass(EventType.Layout, Event.Nowhere, rect, onGui, printed);
+
+            // a click no button took, on a plain label or row: the mouse goes down and up on it
+            if (HostState.Accepting && HostState.PendingClick != null && Imgui.LabelRects.TryGetValue(HostState.PendingClick, out var labelRect))
+            {
+                HostState.PendingClick = null;
+                var point = labelRect.center;
+                Pass(EventType.MouseDown, point, rect, onGui, printed);
+                Pass(EventType.MouseUp, point, rect, onGui, printed);
+            }
+
+            Pass(EventType.Repaint, Event.Nowhere, rect, onGui, printed);
+            LastFrame.AddRange(HostState.Frame);
+            HostState.Accepting = true;
+        }
+
+        private static void Pass(EventType type, Vector2 mouse, Rect rect, Action onGui, HashSet<string> printed)
+        {
+            HostState.BeginFrame();
+            Imgui.BeginPass(rect);
+            Event.current = new Event(type) {mousePosition = mouse, button = 0, clickCount = type == EventType.MouseDown ? 1 : 0};
+            Guard(null, onGui, printed);
+        }
+
+        /// <summary>runs an action: ExitGUIException is normal; any other exception prints "[Exception]" with its stack (once a frame)</summary>
+        private static void Guard(string where, Action action, HashSet<string> printed = null)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                var inner = e is TargetInvocationException && e.InnerException != null ? e.InnerException : e;
+                if (inner is ExitGUIException) return;
+                var text = "[Exception] " + (where == null ? "" : where + ": ") + inner;
+                if (printed != null && !printed.Add(text)) return;
+                Console.WriteLine(text);
+            }
+        }
+
+        /// <summary>why a `click`/`set` step was not taken (disabled control, or no such label); null if it was</summary>
+        public static string Unconsumed()
+        {
+            string label = null, kind = null;
+            if (HostState.PendingClick != null)
+            {
+                label = HostState.PendingClick;
+                kind = "click";
+            }
+            else if (HostState.PendingSetLabel != null)
+            {
+                label = HostState.PendingSetLabel;
+                kind = "set";
+            }
+
+            if (label == null) return null;
+            if (Imgui.DisabledHits.Contains(label)) return kind + " '" + label + "': the control is disabled";
+            return kind + " '" + label + "': no control with that label in the frame (windows: " + string.Join(", ", Surfaces) + ")";
+        }
+    }
+}

@@ -1,0 +1,140 @@
+// Stand-in for the editor application's state: the recorded frame and the queued steps of stubs/EditorHost.
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityStub
+{
+    public static class HostState
+    {
+        /// <summary>absolute path of the engine project on disk (holds Assets/)</summary>
+        public static string ProjectFolder;
+
+        //================================= recording the current frame
+        /// <summary>lines of the frame being drawn</summary>
+        public static readonly List<string> Frame = new List<string>();
+
+        private static int depth;
+
+        /// <summary>one line a control: "[Kind] label: value", indented by group</summary>
+        public static void Record(string kind, string label, string value)
+        {
+            var line = new StringBuilder();
+            line.Append(' ', depth * 2).Append('[').Append(kind).Append("] ").Append(label ?? "").Append(": ").Append(value ?? "");
+            Frame.Add(line.ToString().Replace("\r", "").Replace("\n", "\\n"));
+        }
+
+        public static void BeginGroup()
+        {
+            depth++;
+        }
+
+        public static void EndGroup()
+        {
+            if (depth > 0) depth--;
+        }
+
+        /// <summary>clears the frame lines and the group depth (the host calls it before drawing)</summary>
+        public static void BeginFrame()
+        {
+            Frame.Clear();
+            depth = 0;
+        }
+
+        /// <summary>resets the group depth only (a new window or pass inside the same frame)</summary>
+        public static void ResetDepth()
+        {
+            depth = 0;
+        }
+
+        //================================= queued steps
+        /// <summary>false while the host draws a window that is not the target of the steps: Take* answer no</summary>
+        public static bool Accepting = true;
+
+        /// <summary>pending `click` label (null if none)</summary>
+        public static string PendingClick;
+
+        /// <summary>pending `set` label and value (label null if none)</summary>
+        public static string PendingSetLabel;
+
+        public static string PendingSetValue;
+
+        public static readonly Queue<string> Chooses = new Queue<string>();
+        public static readonly Queue<string> Answers = new Queue<string>();
+        public static readonly Queue<string> Files = new Queue<string>();
+        public static readonly Queue<string> Searches = new Queue<string>();
+        public static readonly Queue<KeyValuePair<string, string>> Connects = new Queue<KeyValuePair<string, string>>();
+
+        /// <summary>a shown menu waiting for a `choose` step: returns false if it has no such item</summary>
+        public static Func<string, bool> PendingMenu;
+
+        /// <summary>actions to run after the current window is drawn (menu callbacks, as the engine runs them later)</summary>
+        public static readonly List<Action> Later = new List<Action>();
+
+        /// <summary>why the current step failed (a control named by a step could not take its value, a menu had no such item); the host prints it and exits 2</summary>
+        public static string Failure;
+
+        public static void Fail(string message)
+        {
+            if (Failure == null) Failure = message;
+        }
+
+        /// <summary>buttons, toggles, foldouts, tabs, rows, UIElements buttons</summary>
+        public static bool TakeClick(string label)
+        {
+            if (!Accepting || PendingClick == null || label == null || !string.Equals(PendingClick, label.Trim(), StringComparison.Ordinal)) return false;
+            PendingClick = null;
+            return true;
+        }
+
+        /// <summary>the next field with that label returns value</summary>
+        public static bool TakeSet(string label, out string value)
+        {
+            value = null;
+            if (!Accepting || PendingSetLabel == null || label == null || !string.Equals(PendingSetLabel, label.Trim(), StringComparison.Ordinal)) return false;
+            value = PendingSetValue;
+            PendingSetLabel = null;
+            PendingSetValue = null;
+            return true;
+        }
+
+        /// <summary>the next context/popup menu picks that item</summary>
+        public static bool TakeChoose(out string itemPath)
+        {
+            return Chooses.TryDequeue(out itemPath);
+        }
+
+        /// <summary>the next dialog returns that button</summary>
+        public static bool TakeAnswer(out string buttonText)
+        {
+            return Answers.TryDequeue(out buttonText);
+        }
+
+        /// <summary>the next open/save file/folder panel</summary>
+        public static bool TakeFile(out string path)
+        {
+            return Files.TryDequeue(out path);
+        }
+
+        /// <summary>graph node search picks an entry</summary>
+        public static bool TakeSearch(out string entry)
+        {
+            return Searches.TryDequeue(out entry);
+        }
+
+        /// <summary>"node.port" pairs</summary>
+        public static bool TakeConnect(out string fromPort, out string toPort)
+        {
+            if (Connects.TryDequeue(out var pair))
+            {
+                fromPort = pair.Key;
+                toPort = pair.Value;
+                return true;
+            }
+
+            fromPort = null;
+            toPort = null;
+            return false;
+        }
+    }
+}
