@@ -61,10 +61,10 @@ namespace BansheeGz.BGDatabase.Editor
 
 			var hasValue = !BGUtil.IsEmpty(relatedEntities);
 			string message;
-			if (!GetTextFromTextProvider(ButtonTextProvider, field, entity, out message))
+			if (!BGFieldManagerWithButtonA.GetTextFromTextProvider(ButtonTextProvider, field, entity, out message))
 				message = BGEditorUtility.GetButtonText(relatedEntities, BGEditorUtility.GetEntityName);
 
-			var changed = GUILayout.Button(new GUIContent(message, message), GetButtonStyle(fieldContext.Last, hasValue), fieldContext.Options);
+			var changed = GUILayout.Button(new GUIContent(message, message), BGFieldManagerWithButtonA.GetButtonStyle(fieldContext.Last, hasValue), fieldContext.Options);
 			if (!changed) return;
 
 			//remember

@@ -60,7 +60,7 @@ namespace BansheeGz.BGDatabase.Editor
 				}
 
 
-				if (!GetTextFromTextProvider(ButtonTextProvider, field, entity, out message))
+				if (!BGFieldManagerWithButtonA.GetTextFromTextProvider(ButtonTextProvider, field, entity, out message))
 					message = meta.Name + "." + (nameField == null ? "[Name field not found]" : nameField[related.Index]);
 
 				sprite = BGSpriteEditor.GetSprite(spriteField, related, loaderManager);
@@ -74,11 +74,11 @@ namespace BansheeGz.BGDatabase.Editor
 				BGEditorUtility.ButtonWithPreview(
 					fieldContext,
 					out var rect,
-					() => { buttonPressed = GUILayout.Button(message, GetButtonStyle(fieldContext.Last, related != null), fieldContext.Options); },
+					() => { buttonPressed = GUILayout.Button(message, BGFieldManagerWithButtonA.GetButtonStyle(fieldContext.Last, related != null), fieldContext.Options); },
 					newRect => BGSpriteEditor.ShowValueWithAspectRatio(newRect, sprite.sprite, height: (int) fieldContext.Height, filterModel: sprite.editor.GetFilterMode(sprite.sprite, sprite.parentObject))
 				);
 			}
-			else buttonPressed = GUILayout.Button(message, GetButtonStyle(fieldContext.Last, related != null), fieldContext.Options);
+			else buttonPressed = GUILayout.Button(message, BGFieldManagerWithButtonA.GetButtonStyle(fieldContext.Last, related != null), fieldContext.Options);
 
 			if (!buttonPressed) return;
 

@@ -22,10 +22,10 @@ namespace BansheeGz.BGDatabase.Editor
 			var nameField = BGFieldManagerRelationA.GetNameField(mainSettings.NestedMeta);
 
 			string message;
-			if (!GetTextFromTextProvider(ButtonTextProvider, field, entity, out message))
+			if (!BGFieldManagerWithButtonA.GetTextFromTextProvider(ButtonTextProvider, field, entity, out message))
 				message = BGEditorUtility.GetButtonText(entities, e => nameField[e.Index]);
 
-			var changed = GUILayout.Button(new GUIContent(message, message), GetButtonStyle(fieldContext.Last, entities.Count != 0), fieldContext.Options);
+			var changed = GUILayout.Button(new GUIContent(message, message), BGFieldManagerWithButtonA.GetButtonStyle(fieldContext.Last, entities.Count != 0), fieldContext.Options);
 			if (!changed) return;
 
 			//remember

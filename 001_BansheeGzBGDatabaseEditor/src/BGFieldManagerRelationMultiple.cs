@@ -32,8 +32,8 @@ namespace BansheeGz.BGDatabase.Editor
 
             var nameField = GetNameField(relation.To);
 // ReSharper disable once PossibleNullReferenceException
-            var text = !GetTextFromTextProvider(ButtonTextProvider, field, entity, out var message) ? BGEditorUtility.GetButtonText(related, e => nameField[e.Index]) : message;
-            if (!GUILayout.Button(new GUIContent(text, text), GetButtonStyle(fieldContext.Last, hasRelation), fieldContext.Options)) return;
+            var text = !BGFieldManagerWithButtonA.GetTextFromTextProvider(ButtonTextProvider, field, entity, out var message) ? BGEditorUtility.GetButtonText(related, e => nameField[e.Index]) : message;
+            if (!GUILayout.Button(new GUIContent(text, text), BGFieldManagerWithButtonA.GetButtonStyle(fieldContext.Last, hasRelation), fieldContext.Options)) return;
 
             context.SetLastEditRequestEntityId(entity.Id, @field.Id);
 

@@ -46,7 +46,7 @@ namespace BansheeGz.BGDatabase.Editor
 
             var entityRelated = relation[entity.Index];
 
-            if (!GetTextFromTextProvider(ButtonTextProvider, field, entity, out var message))
+            if (!BGFieldManagerWithButtonA.GetTextFromTextProvider(ButtonTextProvider, field, entity, out var message))
             {
                 // "None" is shown when no entity is linked.
                 message = "None";
@@ -59,11 +59,11 @@ namespace BansheeGz.BGDatabase.Editor
             // A preview is drawn only when both the sprite result and its sprite are present.
             if (sprite != null && sprite.sprite != null)
                 BGEditorUtility.ButtonWithPreview(fieldContext, out _,
-                    () => { buttonPressed = GUILayout.Button(message, GetButtonStyle(fieldContext.Last, entityRelated != null), fieldContext.Options); },
+                    () => { buttonPressed = GUILayout.Button(message, BGFieldManagerWithButtonA.GetButtonStyle(fieldContext.Last, entityRelated != null), fieldContext.Options); },
                     newRect => BGSpriteEditor.ShowValueWithAspectRatio(newRect, sprite.sprite, true, (int) fieldContext.Height, true, false,
                         sprite.editor.GetFilterMode(sprite.sprite, sprite.parentObject)));
             else
-                buttonPressed = GUILayout.Button(message, GetButtonStyle(fieldContext.Last, entityRelated != null), fieldContext.Options);
+                buttonPressed = GUILayout.Button(message, BGFieldManagerWithButtonA.GetButtonStyle(fieldContext.Last, entityRelated != null), fieldContext.Options);
 
             if (!buttonPressed) return;
 

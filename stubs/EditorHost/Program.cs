@@ -1,11 +1,52 @@
 // Stand-in for the engine's editor application: loads the editor parts and runs a script of steps.
+//
+// Usage: EditorHost <project folder> [<script file>]     (no script file: the steps come from standard input)
+//
+// One step a line; blank lines and lines starting with '#' are skipped. Every step draws one frame
+// (each open window and inspector: a Layout pass, then a Repaint pass; then EditorApplication.delayCall/update).
+//   menu <path>                    runs the static method with [MenuItem(path)]
+//   click <label>                  the next button/toggle/foldout/tab with that text (or tooltip) is clicked;
+//                                  if only a plain label/row has that text, the mouse goes down and up on it
+//   set <label> <value>            the next field with that label returns the value (see the rule below)
+//   choose <item path>             picks that item of the context/popup menu shown last (or of the next one)
+//   answer <button text>           the next dialog returns that button
+//   file <path>                    the next open/save file or folder panel returns that path (relative: to the project folder)
+//   search <entry>                 graph windows: the node search picks that entry
+//   connect <node>.<port> <node>.<port>   graph windows: the two ports get an edge
+//   inspect <component type> [on <game object>]   adds the component to a game object of the open scene and shows its inspector
+//   window <type name>             the following click/set steps go to that open window (or inspector) only
+//   dump                           prints the frame: one line a control, "[Kind] label: value", indented by layout group
+//
+// Arguments: text in double quotes is one argument ("a b"; \" and \\ inside quotes are a quote and a backslash).
+// `set` rule: if the label is quoted, the label is the quoted text and the value is the rest of the line
+//   (set "Table name" My table); otherwise the value is the last argument and the label is everything
+//   before it (set Table name MyTable, or set Table name "My table"). An empty value is "".
+// Other steps take the rest of the line as their one argument (quotes around it are removed).
+//
+// A click/set that no control took in its frame, a menu/choose/answer/window/inspect target that does not
+// exist, or an unknown step prints why and exits 2. An exception out of a window prints "[Exception]"
+// with its stack and the run goes on. Exit 0 at the end.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Text;
+using UnityStub;
 
 namespace EditorHost
 {
     public static class Program
     {
+        /// <summary>the assemblies the editor finds its classes in by reflection</summary>
+        private static readonly string[] PartAssemblies =
+        {
+            "UnityStub",
+            "BansheeGz.BGDatabase",
+            "001_BansheeGzBGDatabaseEditor",
+            "002_BansheeGzBGDatabaseEditor",
+            "003_BansheeGzBGDatabaseEditor"
+        };
+
         public static int Main(string[] args)
         {
             if (args.Length < 1 || !Directory.Exists(args[0]))
@@ -13,7 +54,204 @@ namespace EditorHost
                 Console.Error.WriteLine("usage: EditorHost <project folder> [<script file>]");
                 return 2;
             }
+
+            if (args.Length > 1 && !File.Exists(args[1]))
+            {
+                Console.Error.WriteLine("no script file " + args[1]);
+                return 2;
+            }
+
+            var script = args.Length > 1 ? File.ReadAllText(args[1]) : Console.In.ReadToEnd();
+            return Run(args[0], script);
+        }
+
+        /// <summary>runs the steps of a script on a project folder; returns the exit code</summary>
+        public static int Run(string projectFolder, string script)
+        {
+            HostState.ProjectFolder = Path.GetFullPath(projectFolder).TrimEnd('/', '\\').Replace('\\', '/');
+            foreach (var name in PartAssemblies)
+            {
+                try
+                {
+                    Assembly.Load(name);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("[Host] assembly " + name + " not loaded: " + e.Message);
+                }
+            }
+
+            HostGui.StartUp();
+
+            var lines = (script ?? "").Replace("\r\n", "\n").Split('\n');
+            for (var i = 0; i < lines.Length; i++)
+            {
+                var line = lines[i].Trim();
+                if (line.Length == 0 || line.StartsWith("#", StringComparison.Ordinal)) continue;
+                var error = Step(line);
+                if (error == null) continue;
+                Console.WriteLine("[Step failed] line " + (i + 1) + " `" + line + "`: " + error);
+                Console.Out.Flush();
+                return 2;
+            }
+
+            Console.Out.Flush();
             return 0;
+        }
+
+        /// <summary>runs one step and draws its frame; returns why it failed, or null</summary>
+        private static string Step(string line)
+        {
+            var space = line.IndexOf(' ');
+            var verb = space < 0 ? line : line.Substring(0, space);
+            var rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+            HostState.Failure = null;
+            string error = null;
+            switch (verb)
+            {
+                case "menu":
+                    error = HostGui.ExecuteMenu(Unquote(rest));
+                    if (error == null) HostGui.Frame();
+                    break;
+                case "click":
+                    HostState.PendingClick = Unquote(rest);
+                    HostGui.Frame();
+                    error = HostGui.Unconsumed();
+                    HostState.PendingClick = null;
+                    break;
+                case "set":
+                    var set = SplitSet(rest);
+                    if (set == null) return "set needs a label and a value";
+                    HostState.PendingSetLabel = set.Value.Key;
+                    HostState.PendingSetValue = set.Value.Value;
+                    HostGui.Frame();
+                    error = HostGui.Unconsumed();
+                    HostState.PendingSetLabel = null;
+                    HostState.PendingSetValue = null;
+                    break;
+                case "choose":
+                    error = HostGui.Choose(Unquote(rest));
+                    if (error == null) HostGui.Frame();
+                    break;
+                case "answer":
+                    HostState.Answers.Enqueue(Unquote(rest));
+                    HostGui.Frame();
+                    break;
+                case "file":
+                    HostState.Files.Enqueue(Unquote(rest));
+                    HostGui.Frame();
+                    break;
+                case "search":
+                    HostState.Searches.Enqueue(Unquote(rest));
+                    HostGui.Frame();
+                    break;
+                case "connect":
+                    var ports = Tokens(rest);
+                    if (ports.Count != 2) return "connect needs two ports: <node>.<port> <node>.<port>";
+                    HostState.Connects.Enqueue(new KeyValuePair<string, string>(ports[0].Text, ports[1].Text));
+                    HostGui.Frame();
+                    break;
+                case "inspect":
+                    var words = Tokens(rest);
+                    if (words.Count == 0) return "inspect needs a component type";
+                    string gameObject = null;
+                    if (words.Count > 2 && words[1].Text == "on") gameObject = string.Join(" ", words.GetRange(2, words.Count - 2).ConvertAll(w => w.Text));
+                    else if (words.Count > 1) return "inspect <component type> [on <game object>]";
+                    error = HostGui.Inspect(words[0].Text, gameObject);
+                    if (error == null) HostGui.Frame();
+                    break;
+                case "window":
+                    error = HostGui.SelectWindow(Unquote(rest));
+                    if (error == null) HostGui.Frame();
+                    break;
+                case "dump":
+                    HostGui.Frame();
+                    foreach (var frameLine in HostGui.LastFrame) Console.WriteLine(frameLine);
+                    break;
+                default:
+                    return "unknown step '" + verb + "' (steps: menu, click, set, choose, answer, file, search, connect, inspect, window, dump)";
+            }
+
+            return error ?? HostState.Failure;
+        }
+
+        private struct Token
+        {
+            public string Text;
+            public bool Quoted;
+        }
+
+        /// <summary>whitespace-separated arguments; "..." is one argument</summary>
+        private static List<Token> Tokens(string text)
+        {
+            var result = new List<Token>();
+            var i = 0;
+            while (i < text.Length)
+            {
+                if (char.IsWhiteSpace(text[i]))
+                {
+                    i++;
+                    continue;
+                }
+
+                var token = new StringBuilder();
+                if (text[i] == '"')
+                {
+                    i++;
+                    while (i < text.Length && text[i] != '"')
+                    {
+                        if (text[i] == '\\' && i + 1 < text.Length && (text[i + 1] == '"' || text[i + 1] == '\\')) i++;
+                        token.Append(text[i++]);
+                    }
+
+                    i++;
+                    result.Add(new Token {Text = token.ToString(), Quoted = true});
+                }
+                else
+                {
+                    while (i < text.Length && !char.IsWhiteSpace(text[i])) token.Append(text[i++]);
+                    result.Add(new Token {Text = token.ToString()});
+                }
+            }
+
+            return result;
+        }
+
+        /// <summary>the rest of the line as one argument: quotes around all of it are removed</summary>
+        private static string Unquote(string text)
+        {
+            var tokens = Tokens(text);
+            return tokens.Count == 1 && tokens[0].Quoted ? tokens[0].Text : text;
+        }
+
+        /// <summary>label and value of a `set` step (rule at the top of the file)</summary>
+        private static KeyValuePair<string, string>? SplitSet(string text)
+        {
+            var tokens = Tokens(text);
+            if (tokens.Count < 2) return null;
+            if (tokens[0].Quoted)
+            {
+                var restTokens = tokens.GetRange(1, tokens.Count - 1);
+                var value = restTokens.Count == 1 ? restTokens[0].Text : RestAfterFirst(text);
+                return new KeyValuePair<string, string>(tokens[0].Text, value);
+            }
+
+            var label = string.Join(" ", tokens.GetRange(0, tokens.Count - 1).ConvertAll(t => t.Text));
+            return new KeyValuePair<string, string>(label, tokens[tokens.Count - 1].Text);
+        }
+
+        /// <summary>the raw text after the first (quoted) argument</summary>
+        private static string RestAfterFirst(string text)
+        {
+            var start = text.IndexOf('"');
+            var i = start + 1;
+            while (i < text.Length && text[i] != '"')
+            {
+                if (text[i] == '\\' && i + 1 < text.Length) i++;
+                i++;
+            }
+
+            return text.Substring(Math.Min(i + 1, text.Length)).Trim();
         }
     }
 }

@@ -21,7 +21,6 @@ namespace UnityEditor
         public static DragAndDropVisualMode visualMode { get; set; }
         public static Object[] objectReferences { get; set; } = new Object[0];
         public static string[] paths { get; set; } = new string[0];
-        public static int activeControlID { get; set; }
 
         public static void PrepareStartDrag()
         {

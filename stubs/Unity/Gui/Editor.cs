@@ -38,10 +38,6 @@ namespace UnityEditor
             DrawDefaultInspector();
         }
 
-        public virtual bool RequiresConstantRepaint() => false;
-
-        public virtual bool UseDefaultMargins() => true;
-
         public void Repaint()
         {
         }
@@ -121,8 +117,6 @@ namespace UnityEditor
 
         public PropertyAttribute attribute => drawnField?.GetCustomAttributes(typeof(PropertyAttribute), true).Cast<PropertyAttribute>().FirstOrDefault();
 
-        public string preferredLabel => drawnField?.Name;
-
         internal void SetField(FieldInfo fieldInfo)
         {
             drawnField = fieldInfo;
@@ -135,6 +129,5 @@ namespace UnityEditor
 
         public virtual float GetPropertyHeight(SerializedProperty property, GUIContent label) => EditorGUIUtility.singleLineHeight;
 
-        public virtual bool CanCacheInspectorGUI(SerializedProperty property) => true;
     }
 }

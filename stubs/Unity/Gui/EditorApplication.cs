@@ -19,8 +19,6 @@ namespace UnityEditor
 
         public delegate void HierarchyWindowItemCallback(int instanceID, Rect selectionRect);
 
-        public delegate void ProjectWindowItemCallback(string guid, Rect selectionRect);
-
         private static readonly Stopwatch clock = Stopwatch.StartNew();
 
         /// <summary>run once, after the windows are drawn</summary>
@@ -31,43 +29,19 @@ namespace UnityEditor
 
         public static HierarchyWindowItemCallback hierarchyWindowItemOnGUI;
 
-        public static ProjectWindowItemCallback projectWindowItemOnGUI;
-
-        public static CallbackFunction hierarchyChanged;
-
-        public static CallbackFunction projectChanged;
-
         public static event Action<PlayModeStateChange> playModeStateChanged;
 
         public static bool isPlaying { get; set; }
-
-        public static bool isPaused { get; set; }
 
         public static bool isPlayingOrWillChangePlaymode => isPlaying;
 
         public static bool isCompiling => false;
 
-        public static bool isUpdating => false;
-
         public static double timeSinceStartup => clock.Elapsed.TotalSeconds;
-
-        public static string applicationPath => Environment.ProcessPath ?? "";
-
-        public static string applicationContentsPath => AppContext.BaseDirectory;
 
         public static void RepaintHierarchyWindow()
         {
         }
-
-        public static void RepaintProjectWindow()
-        {
-        }
-
-        public static void QueuePlayerLoopUpdate()
-        {
-        }
-
-        public static bool ExecuteMenuItem(string menuItemPath) => UnityStub.HostGui.ExecuteMenu(menuItemPath) == null;
 
         /// <summary>for the host: the callbacks of one frame (delayCall once, then update)</summary>
         internal static void RunFrameCallbacks()
@@ -76,13 +50,6 @@ namespace UnityEditor
             delayCall = null;
             delayed?.Invoke();
             update?.Invoke();
-        }
-
-        /// <summary>for the host: raises playModeStateChanged</summary>
-        internal static void RaisePlayModeStateChanged(PlayModeStateChange state)
-        {
-            isPlaying = state == PlayModeStateChange.EnteredPlayMode || state == PlayModeStateChange.ExitingPlayMode;
-            playModeStateChanged?.Invoke(state);
         }
     }
 }

@@ -31,18 +31,11 @@ namespace UnityEditor
     {
     }
 
-    [AttributeUsage(AttributeTargets.Method)]
-    public class InitializeOnLoadMethodAttribute : Attribute
-    {
-    }
-
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class CustomEditor : Attribute
     {
         internal readonly Type InspectedType;
         internal readonly bool EditorForChildClasses;
-
-        public bool isFallback { get; set; }
 
         public CustomEditor(Type inspectedType) : this(inspectedType, false)
         {
@@ -53,11 +46,6 @@ namespace UnityEditor
             InspectedType = inspectedType;
             EditorForChildClasses = editorForChildClasses;
         }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public class CanEditMultipleObjects : Attribute
-    {
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -89,18 +77,6 @@ namespace UnityEditor.Callbacks
         }
 
         public DidReloadScripts(int callbackOrder)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Method)]
-    public sealed class OnOpenAssetAttribute : Attribute
-    {
-        public OnOpenAssetAttribute()
-        {
-        }
-
-        public OnOpenAssetAttribute(int callbackOrder)
         {
         }
     }

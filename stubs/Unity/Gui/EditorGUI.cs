@@ -8,9 +8,6 @@ namespace UnityEditor
 {
     public class EditorGUI
     {
-        public static int indentLevel { get; set; }
-        public static bool showMixedValue { get; set; }
-
         //================================= change checks and disabled groups
         public static void BeginChangeCheck()
         {
@@ -24,65 +21,6 @@ namespace UnityEditor
             var outer = EditorGUIHelper.ChangeChecks.Count > 0 && EditorGUIHelper.ChangeChecks.Pop();
             GUI.changed = outer || changed;
             return changed;
-        }
-
-        public static void BeginDisabledGroup(bool disabled)
-        {
-            EditorGUIHelper.DisabledGroups.Push(GUI.enabled);
-            GUI.enabled = GUI.enabled && !disabled;
-        }
-
-        public static void EndDisabledGroup()
-        {
-            GUI.enabled = EditorGUIHelper.DisabledGroups.Count == 0 || EditorGUIHelper.DisabledGroups.Pop();
-        }
-
-        public struct DisabledScope : IDisposable
-        {
-            public DisabledScope(bool disabled)
-            {
-                BeginDisabledGroup(disabled);
-            }
-
-            public void Dispose()
-            {
-                EndDisabledGroup();
-            }
-        }
-
-        public class ChangeCheckScope : IDisposable
-        {
-            public bool changed { get; private set; }
-
-            public ChangeCheckScope()
-            {
-                BeginChangeCheck();
-            }
-
-            public void Dispose()
-            {
-                changed = EndChangeCheck();
-            }
-        }
-
-        public class IndentLevelScope : IDisposable
-        {
-            private readonly int increment;
-
-            public IndentLevelScope() : this(1)
-            {
-            }
-
-            public IndentLevelScope(int increment)
-            {
-                this.increment = increment;
-                indentLevel += increment;
-            }
-
-            public void Dispose()
-            {
-                indentLevel -= increment;
-            }
         }
 
         //================================= properties
@@ -155,10 +93,6 @@ namespace UnityEditor
             EditorGUIHelper.HelpBox(message, type, position);
         }
 
-        public static void DrawRect(Rect rect, Color color)
-        {
-        }
-
         public static void FocusTextInControl(string name)
         {
             GUI.FocusControl(name);
@@ -180,10 +114,6 @@ namespace UnityEditor
             Imgui.LastRect = position;
             return Imgui.Toggle(Imgui.FieldLabel(label?.Label), value, "Toggle", position);
         }
-
-        public static bool ToggleLeft(Rect position, string label, bool value) => Toggle(position, GUIContent.Of(label), value, EditorStyles.toggle);
-
-        public static bool ToggleLeft(Rect position, GUIContent label, bool value) => Toggle(position, label, value, EditorStyles.toggle);
 
         public static bool Foldout(Rect position, bool foldout, string content) => Foldout(position, foldout, GUIContent.Of(content), false, EditorStyles.foldout);
 

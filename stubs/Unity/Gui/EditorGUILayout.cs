@@ -97,14 +97,6 @@ namespace UnityEditor
 
         public static void Separator() => Imgui.Space(6);
 
-        public static Rect GetControlRect(params GUILayoutOption[] options) => Line(null, options);
-
-        public static Rect GetControlRect(bool hasLabel, params GUILayoutOption[] options) => Line(null, options);
-
-        public static Rect GetControlRect(bool hasLabel, float height, params GUILayoutOption[] options) => Imgui.Next(200, height, null, options);
-
-        public static Rect GetControlRect(bool hasLabel, float height, GUIStyle style, params GUILayoutOption[] options) => Imgui.Next(200, height, style, options);
-
         //================================= labels
         public static void PrefixLabel(string label) => PrefixLabel(GUIContent.Of(label), EditorStyles.label);
 
@@ -179,12 +171,6 @@ namespace UnityEditor
             return Imgui.Toggle(Name(label), value, "Toggle", rect);
         }
 
-        public static bool ToggleLeft(string label, bool value, params GUILayoutOption[] options) => Toggle(GUIContent.Of(label), value, EditorStyles.toggle, options);
-
-        public static bool ToggleLeft(GUIContent label, bool value, params GUILayoutOption[] options) => Toggle(label, value, EditorStyles.toggle, options);
-
-        public static bool ToggleLeft(string label, bool value, GUIStyle labelStyle, params GUILayoutOption[] options) => Toggle(GUIContent.Of(label), value, EditorStyles.toggle, options);
-
         public static bool Foldout(bool foldout, string content) => Foldout(foldout, GUIContent.Of(content), false, EditorStyles.foldout);
 
         public static bool Foldout(bool foldout, string content, bool toggleOnLabelClick) => Foldout(foldout, GUIContent.Of(content), toggleOnLabelClick, EditorStyles.foldout);
@@ -233,10 +219,6 @@ namespace UnityEditor
         public static string DelayedTextField(GUIContent label, string text, params GUILayoutOption[] options) => TextField(label, text, EditorStyles.textField, options);
 
         public static string DelayedTextField(GUIContent label, string text, GUIStyle style, params GUILayoutOption[] options) => TextField(label, text, style, options);
-
-        public static string PasswordField(string password, params GUILayoutOption[] options) => TextField(GUIContent.none, password, EditorStyles.textField, options);
-
-        public static string PasswordField(string label, string password, params GUILayoutOption[] options) => TextField(GUIContent.Of(label), password, EditorStyles.textField, options);
 
         public static string TextArea(string text, params GUILayoutOption[] options) => TextArea(text, EditorStyles.textArea, options);
 
@@ -319,16 +301,6 @@ namespace UnityEditor
         {
             var rect = Line(null, options);
             return Math.Clamp(Imgui.Float(Name(label), value, "Slider", rect), Math.Min(leftValue, rightValue), Math.Max(leftValue, rightValue));
-        }
-
-        public static int IntSlider(int value, int leftValue, int rightValue, params GUILayoutOption[] options) => IntSlider(GUIContent.none, value, leftValue, rightValue, options);
-
-        public static int IntSlider(string label, int value, int leftValue, int rightValue, params GUILayoutOption[] options) => IntSlider(GUIContent.Of(label), value, leftValue, rightValue, options);
-
-        public static int IntSlider(GUIContent label, int value, int leftValue, int rightValue, params GUILayoutOption[] options)
-        {
-            var rect = Line(null, options);
-            return Math.Clamp(Imgui.Int(Name(label), value, "Slider", rect), Math.Min(leftValue, rightValue), Math.Max(leftValue, rightValue));
         }
 
         //================================= popups

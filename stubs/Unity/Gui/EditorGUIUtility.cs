@@ -126,14 +126,6 @@ namespace UnityEditor
 
         public static GUIStyle label => Get("ControlLabel", "label");
         public static GUIStyle boldLabel => Get("BoldLabel", "label", s => s.fontStyle = FontStyle.Bold);
-        public static GUIStyle miniLabel => Get("MiniLabel", "label", s => s.fontSize = 9);
-        public static GUIStyle largeLabel => Get("LargeLabel", "label", s => s.fontSize = 14);
-        public static GUIStyle wordWrappedLabel => Get("WordWrappedLabel", "label", s => s.wordWrap = true);
-        public static GUIStyle centeredGreyMiniLabel => Get("CenteredGreyMiniLabel", "label", s =>
-        {
-            s.fontSize = 9;
-            s.alignment = TextAnchor.MiddleCenter;
-        });
         public static GUIStyle textField => Get("TextField", "textfield");
         public static GUIStyle textArea => Get("TextArea", "textarea", s => s.wordWrap = true);
         public static GUIStyle numberField => Get("NumberField", "textfield");
@@ -150,7 +142,6 @@ namespace UnityEditor
             s.padding = new RectOffset(4, 4, 4, 4);
         });
         public static GUIStyle toolbar => Get("Toolbar", "box");
-        public static GUIStyle toolbarButton => Get("ToolbarButton", "button");
         public static GUIStyle objectField => Get("ObjectField", "textfield");
     }
 }

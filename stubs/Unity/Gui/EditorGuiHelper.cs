@@ -13,13 +13,10 @@ namespace UnityStub
     internal static class EditorGUIHelper
     {
         internal static readonly Stack<bool> ChangeChecks = new Stack<bool>();
-        internal static readonly Stack<bool> DisabledGroups = new Stack<bool>();
 
         internal static void ResetPass()
         {
             ChangeChecks.Clear();
-            DisabledGroups.Clear();
-            EditorGUI.indentLevel = 0;
         }
 
         //================================= formats

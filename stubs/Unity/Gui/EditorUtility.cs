@@ -63,8 +63,6 @@ namespace UnityEditor
 
         public static string OpenFilePanel(string title, string directory, string extension) => Panel("OpenFilePanel", title, directory, false);
 
-        public static string OpenFilePanelWithFilters(string title, string directory, string[] filters) => Panel("OpenFilePanel", title, directory, false);
-
         public static string SaveFilePanel(string title, string directory, string defaultName, string extension) => Panel("SaveFilePanel", title, directory, false);
 
         /// <summary>a path relative to the project ("Assets/...")</summary>
@@ -81,8 +79,6 @@ namespace UnityEditor
         {
         }
 
-        public static bool DisplayCancelableProgressBar(string title, string info, float progress) => false;
-
         public static void ClearProgressBar()
         {
         }
@@ -96,12 +92,6 @@ namespace UnityEditor
         public static bool IsDirty(Object target) => target != null && dirty.Contains(target);
 
         public static bool IsDirty(int instanceID) => dirty.Any(o => o != null && o.GetInstanceID() == instanceID);
-
-        /// <summary>called when an asset is saved</summary>
-        public static void ClearDirty(Object target)
-        {
-            if (target != null) dirty.Remove(target);
-        }
 
         /// <summary>looks the id up among the objects of the open scene and the open windows</summary>
         public static Object InstanceIDToObject(int instanceID)

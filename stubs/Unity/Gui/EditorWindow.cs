@@ -29,8 +29,6 @@ namespace UnityEditor
 
         public static EditorWindow focusedWindow { get; private set; }
 
-        public static EditorWindow mouseOverWindow => focusedWindow;
-
         public Rect position
         {
             get => windowPosition;
@@ -47,9 +45,7 @@ namespace UnityEditor
         public Vector2 maxSize { get; set; } = new Vector2(4000, 4000);
         public bool wantsMouseMove { get; set; }
         public bool wantsMouseEnterLeaveWindow { get; set; }
-        public bool autoRepaintOnSceneChange { get; set; }
         public bool hasFocus => focusedWindow == this;
-        public bool docked => false;
 
         public VisualElement rootVisualElement => root ??= new VisualElement();
 
@@ -99,8 +95,6 @@ namespace UnityEditor
 
         public static bool HasOpenInstances<T>() where T : EditorWindow => openWindows.Any(w => w && w is T);
 
-        public static void FocusWindowIfItsOpen<T>() where T : EditorWindow => openWindows.FirstOrDefault(w => w && w is T)?.Focus();
-
         //================================= showing and closing
         public void Show()
         {
@@ -112,10 +106,6 @@ namespace UnityEditor
         public void ShowUtility() => Show();
 
         public void ShowPopup() => Show();
-
-        public void ShowAuxWindow() => Show();
-
-        public void ShowTab() => Show();
 
         public void ShowAsDropDown(Rect buttonRect, Vector2 windowSize)
         {
@@ -149,19 +139,6 @@ namespace UnityEditor
         {
         }
 
-        public void ShowNotification(GUIContent notification)
-        {
-            Console.WriteLine("[Notification] " + notification?.text);
-        }
-
-        public void ShowNotification(GUIContent notification, double fadeoutWait) => ShowNotification(notification);
-
-        public void RemoveNotification()
-        {
-        }
-
-        public bool SendEvent(Event e) => false;
-
         //================================= messages
         /// <summary>calls a parameterless message (OnGUI, Update...) declared anywhere in the window's class hierarchy; an exception out of it is rethrown as is</summary>
         internal bool SendMessageInternal(string message)
@@ -180,16 +157,6 @@ namespace UnityEditor
                 }
 
                 return true;
-            }
-
-            return false;
-        }
-
-        internal bool HasMessage(string message)
-        {
-            for (var type = GetType(); type != null && type != typeof(EditorWindow); type = type.BaseType)
-            {
-                if (type.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null) return true;
             }
 
             return false;

@@ -125,12 +125,6 @@ namespace UnityEngine
             return new Vector2(guiPoint.x + window.x, guiPoint.y + window.y);
         }
 
-        public static Vector2 ScreenToGUIPoint(Vector2 screenPoint)
-        {
-            var window = UnityStub.Imgui.WindowRect;
-            return new Vector2(screenPoint.x - window.x, screenPoint.y - window.y);
-        }
-
         internal static void ResetControlIds()
         {
             nextControlId = 1;

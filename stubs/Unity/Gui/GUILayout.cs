@@ -78,10 +78,6 @@ namespace UnityEngine
             return clicked;
         }
 
-        public static bool RepeatButton(string text, params GUILayoutOption[] options) => Button(GUIContent.Of(text), GUI.skin.button, options);
-
-        public static bool RepeatButton(GUIContent content, GUIStyle style, params GUILayoutOption[] options) => Button(content, style, options);
-
         //================================= toggles
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options) => Toggle(value, GUIContent.Of(text), GUI.skin.toggle, options);
 
@@ -165,8 +161,6 @@ namespace UnityEngine
         }
 
         public static string TextField(string text, int maxLength, GUIStyle style, params GUILayoutOption[] options) => TextField(text, style, options);
-
-        public static string PasswordField(string password, char maskChar, params GUILayoutOption[] options) => TextField(password, GUI.skin.textField, options);
 
         public static string TextArea(string text, params GUILayoutOption[] options) => TextArea(text, GUI.skin.textArea, options);
 

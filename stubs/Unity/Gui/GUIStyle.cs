@@ -124,12 +124,6 @@ namespace UnityEngine
             return wrapped * lineHeight * Math.Max(1, (content?.text ?? "").Split('\n').Length) + padding.vertical;
         }
 
-        public void CalcMinMaxWidth(GUIContent content, out float minWidth, out float maxWidth)
-        {
-            maxWidth = CalcSize(content).x;
-            minWidth = wordWrap ? Math.Min(maxWidth, 32) : maxWidth;
-        }
-
         public override string ToString() => "GUIStyle '" + name + "'";
     }
 

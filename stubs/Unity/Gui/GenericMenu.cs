@@ -26,8 +26,6 @@ namespace UnityEditor
 
         private readonly List<Item> items = new List<Item>();
 
-        public bool allowDuplicateNames { get; set; }
-
         public void AddItem(GUIContent content, bool on, MenuFunction func)
         {
             items.Add(new Item {Path = content?.text ?? "", On = on, Enabled = true, Func = func});
@@ -58,8 +56,6 @@ namespace UnityEditor
         {
             items.Add(new Item {Path = path ?? "", Separator = true});
         }
-
-        public int GetItemCount() => items.Count;
 
         public void ShowAsContext()
         {

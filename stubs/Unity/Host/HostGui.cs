@@ -23,6 +23,9 @@ namespace UnityStub
 
         private static readonly List<Inspector> inspectors = new List<Inspector>();
 
+        /// <summary>exceptions printed already: the same exception again (e.g. every frame) is not printed twice</summary>
+        private static readonly HashSet<string> Printed = new HashSet<string>();
+
         /// <summary>the window or inspector the steps go to (null: all)</summary>
         private static object target;
 
@@ -33,21 +36,18 @@ namespace UnityStub
         public static IEnumerable<string> Surfaces => EditorWindow.OpenWindows.Select(w => w.GetType().Name).Concat(inspectors.Select(i => i.Title));
 
         //================================= start-up
-        /// <summary>runs the static constructors of [InitializeOnLoad] classes, then [InitializeOnLoadMethod] and [DidReloadScripts] methods</summary>
+        /// <summary>runs the static constructors of [InitializeOnLoad] classes, then the [DidReloadScripts] methods</summary>
         public static void StartUp()
         {
             var types = HostTypes.All().Where(t => !IsSystem(t.Assembly)).ToList();
             foreach (var type in types.Where(t => t.IsDefined(typeof(InitializeOnLoadAttribute), false)))
             {
-                Guard("[InitializeOnLoad] " + type.FullName, () => RuntimeHelpers.RunClassConstructor(type.TypeHandle));
+                Guard("[InitializeOnLoad] " + type.FullName, () => RuntimeHelpers.RunClassConstructor(type.TypeHandle), Printed);
             }
 
-            foreach (var attribute in new[] {typeof(InitializeOnLoadMethodAttribute), typeof(DidReloadScripts)})
+            foreach (var method in types.SelectMany(StaticMethods).Where(m => m.IsDefined(typeof(DidReloadScripts), false)))
             {
-                foreach (var method in types.SelectMany(StaticMethods).Where(m => m.IsDefined(attribute, false)))
-                {
-                    Guard(method.DeclaringType?.FullName + "." + method.Name, () => method.Invoke(null, null));
-                }
+                Guard(method.DeclaringType?.FullName + "." + method.Name, () => method.Invoke(null, null), Printed);
             }
         }
 
@@ -141,7 +141,7 @@ namespace UnityStub
             Imgui.DisabledHits.Clear();
             LastFrame.Clear();
             if (target is EditorWindow closed && !closed.IsOpen) target = null;
-            var printed = new HashSet<string>();
+            var printed = Printed;
 
             foreach (var window in EditorWindow.OpenWindows.ToList())
             {
@@ -211,7 +211,7 @@ namespace UnityStub
             Guard(null, onGui, printed);
         }
 
-        /// <summary>runs an action: ExitGUIException is normal; any other exception prints "[Exception]" with its stack (once a frame)</summary>
+        /// <summary>runs an action: ExitGUIException is normal; any other exception prints "[Exception]" with its stack (once a run)</summary>
         private static void Guard(string where, Action action, HashSet<string> printed = null)
         {
             try
@@ -222,10 +222,18 @@ namespace UnityStub
             {
                 var inner = e is TargetInvocationException && e.InnerException != null ? e.InnerException : e;
                 if (inner is ExitGUIException) return;
-                var text = "[Exception] " + (where == null ? "" : where + ": ") + inner;
+                var text = "[Exception] " + (where == null ? "" : where + ": ") + Trim(inner.ToString());
                 if (printed != null && !printed.Add(text)) return;
                 Console.WriteLine(text);
             }
+        }
+
+        /// <summary>the exception text without the host's own frames (from the reflection call into the window on)</summary>
+        private static string Trim(string text)
+        {
+            var lines = text.Replace("\r\n", "\n").Split('\n');
+            var kept = lines.TakeWhile(l => !l.TrimStart().StartsWith("at InvokeStub_", StringComparison.Ordinal) && !l.TrimStart().StartsWith("at UnityStub.HostGui.", StringComparison.Ordinal));
+            return string.Join(Environment.NewLine, kept);
         }
 
         /// <summary>why a `click`/`set` step was not taken (disabled control, or no such label); null if it was</summary>

@@ -41,7 +41,7 @@ namespace UnityEngine.UIElements
     //================================= text
     public class TextElement : VisualElement
     {
-        public virtual string text { get; set; } = "";
+        public string text { get; set; } = "";
     }
 
     public class Label : TextElement
@@ -114,7 +114,7 @@ namespace UnityEngine.UIElements
         public string label { get; set; }
 
         /// <summary>Setting a different value sends a ChangeEvent to the field (it bubbles to its parents).</summary>
-        public virtual TValueType value
+        public TValueType value
         {
             get => fieldValue;
             set
@@ -126,7 +126,7 @@ namespace UnityEngine.UIElements
             }
         }
 
-        public virtual void SetValueWithoutNotify(TValueType newValue)
+        public void SetValueWithoutNotify(TValueType newValue)
         {
             fieldValue = newValue;
         }
@@ -155,11 +155,7 @@ namespace UnityEngine.UIElements
 
     public class TextField : TextInputBaseField<string>
     {
-        public TextField() : this(null)
-        {
-        }
-
-        public TextField(string label) : base(label)
+        public TextField() : base(null)
         {
             SetValueWithoutNotify("");
         }
@@ -169,11 +165,7 @@ namespace UnityEngine.UIElements
 
     public class IntegerField : TextInputBaseField<int>
     {
-        public IntegerField() : this(null)
-        {
-        }
-
-        public IntegerField(string label) : base(label)
+        public IntegerField() : base(null)
         {
         }
 
@@ -184,11 +176,7 @@ namespace UnityEngine.UIElements
 
     public class FloatField : TextInputBaseField<float>
     {
-        public FloatField() : this(null)
-        {
-        }
-
-        public FloatField(string label) : base(label)
+        public FloatField() : base(null)
         {
         }
 
@@ -199,11 +187,7 @@ namespace UnityEngine.UIElements
 
     public class Toggle : BaseField<bool>
     {
-        public Toggle() : this(null)
-        {
-        }
-
-        public Toggle(string label) : base(label)
+        public Toggle() : base(null)
         {
         }
 
@@ -217,15 +201,6 @@ namespace UnityEngine.UIElements
     public class IMGUIContainer : VisualElement
     {
         public Action onGUIHandler { get; set; }
-
-        public IMGUIContainer() : this(null)
-        {
-        }
-
-        public IMGUIContainer(Action onGUIHandler)
-        {
-            this.onGUIHandler = onGUIHandler;
-        }
     }
 }
 
@@ -235,11 +210,7 @@ namespace UnityEditor.UIElements
 
     public class ColorField : BaseField<Color>
     {
-        public ColorField() : this(null)
-        {
-        }
-
-        public ColorField(string label) : base(label)
+        public ColorField() : base(null)
         {
         }
 

@@ -6,17 +6,10 @@ namespace UnityEngine.UIElements
     public abstract class EventBase
     {
         /// <summary>the element the event was sent to</summary>
-        public CallbackEventHandler target { get; set; }
+        public CallbackEventHandler target { get; internal set; }
 
         /// <summary>the element whose callbacks run now (the target, then each parent as the event bubbles)</summary>
         public CallbackEventHandler currentTarget { get; internal set; }
-
-        public bool isPropagationStopped { get; private set; }
-
-        public void StopPropagation()
-        {
-            isPropagationStopped = true;
-        }
     }
 
     public abstract class EventBase<T> : EventBase where T : EventBase<T>, new()
@@ -40,9 +33,6 @@ namespace UnityEngine.UIElements
 
     public abstract class MouseEventBase<T> : EventBase<T> where T : MouseEventBase<T>, new()
     {
-        /// <summary>0 left, 1 right, 2 middle</summary>
-        public int button { get; protected set; }
-
         /// <summary>position in the window</summary>
         public Vector2 mousePosition { get; protected set; }
 
@@ -55,11 +45,10 @@ namespace UnityEngine.UIElements
             }
         }
 
-        public static T GetPooled(Vector2 mousePosition, int button)
+        public static T GetPooled(Vector2 mousePosition)
         {
             var e = GetPooled();
             e.mousePosition = mousePosition;
-            e.button = button;
             return e;
         }
     }

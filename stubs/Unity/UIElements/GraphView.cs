@@ -61,7 +61,7 @@ namespace UnityEditor.Experimental.GraphView
         public VisualElement inputContainer { get; }
         public VisualElement outputContainer { get; }
 
-        public virtual string title { get; set; } = "";
+        public string title { get; set; } = "";
 
         public Node()
         {
@@ -150,18 +150,14 @@ namespace UnityEditor.Experimental.GraphView
 
         protected Port(Orientation portOrientation, Direction portDirection, Capacity portCapacity, Type type)
         {
-            orientation = portOrientation;
             direction = portDirection;
             capacity = portCapacity;
-            portType = type;
             capabilities = Capabilities.Selectable;
         }
 
         public EdgeConnector edgeConnector => m_EdgeConnector;
 
         public string portName { get; set; } = "";
-        public Type portType { get; set; }
-        public Orientation orientation { get; }
         public Direction direction { get; }
         public Capacity capacity { get; }
 
@@ -251,10 +247,9 @@ namespace UnityEditor.Experimental.GraphView
 
     public class ContentZoomer : Manipulator
     {
-        public const float DefaultMinScale = 0.1f;
         public const float DefaultMaxScale = 3f;
 
-        public float minScale { get; set; } = DefaultMinScale;
+        public float minScale { get; set; } = 0.1f;
         public float maxScale { get; set; } = DefaultMaxScale;
     }
 
@@ -282,9 +277,6 @@ namespace UnityEditor.Experimental.GraphView
 
         public float scale => viewTransform.scale.x;
 
-        public float minScale { get; private set; } = ContentZoomer.DefaultMinScale;
-        public float maxScale { get; private set; } = ContentZoomer.DefaultMaxScale;
-
         /// <summary>Called with deletions and created edges before they are applied; the change it returns is applied.</summary>
         public GraphViewChanged graphViewChanged { get; set; }
 
@@ -298,12 +290,8 @@ namespace UnityEditor.Experimental.GraphView
         public UQueryState<Edge> edges => contentViewContainer.Query<Edge>().Build();
         public UQueryState<Port> ports => contentViewContainer.Query<Port>().Build();
 
-        public List<GraphElement> selection => selectedElements;
-
         public void SetupZoom(float minScaleSetup, float maxScaleSetup)
         {
-            minScale = minScaleSetup;
-            maxScale = maxScaleSetup;
             if (zoomer == null)
             {
                 zoomer = new ContentZoomer();
@@ -351,14 +339,14 @@ namespace UnityEditor.Experimental.GraphView
             foreach (var element in toRemove) RemoveElement(element);
         }
 
-        public virtual void AddToSelection(GraphElement selectable)
+        public void AddToSelection(GraphElement selectable)
         {
             if (selectedElements.Contains(selectable)) return;
             selectable.selected = true;
             selectedElements.Add(selectable);
         }
 
-        public virtual void ClearSelection()
+        public void ClearSelection()
         {
             foreach (var element in selectedElements) element.selected = false;
             selectedElements.Clear();

@@ -7,14 +7,10 @@ namespace UnityEditor.Experimental.GraphView
     public struct SearchWindowContext
     {
         public Vector2 screenMousePosition { get; }
-        public float requestedWidth { get; }
-        public float requestedHeight { get; }
 
-        public SearchWindowContext(Vector2 screenMousePosition, float requestedWidth = 0, float requestedHeight = 0)
+        public SearchWindowContext(Vector2 screenMousePosition)
         {
             this.screenMousePosition = screenMousePosition;
-            this.requestedWidth = requestedWidth;
-            this.requestedHeight = requestedHeight;
         }
     }
 

@@ -4,21 +4,6 @@ using UnityEngine;
 
 namespace UnityEngine.UIElements
 {
-    public enum StyleKeyword
-    {
-        Undefined,
-        Null,
-        Auto,
-        None,
-        Initial
-    }
-
-    public enum LengthUnit
-    {
-        Pixel,
-        Percent
-    }
-
     public enum Position
     {
         Relative,
@@ -39,36 +24,22 @@ namespace UnityEngine.UIElements
         None
     }
 
-    public struct Length : IEquatable<Length>
+    public struct Length
     {
         public float value { get; set; }
-        public LengthUnit unit { get; set; }
 
-        public Length(float value) : this(value, LengthUnit.Pixel)
-        {
-        }
-
-        public Length(float value, LengthUnit unit)
+        public Length(float value)
         {
             this.value = value;
-            this.unit = unit;
         }
 
         public static implicit operator Length(float value) => new Length(value);
-
-        public bool Equals(Length other) => value.Equals(other.value) && unit == other.unit;
-        public override bool Equals(object obj) => obj is Length other && Equals(other);
-        public override int GetHashCode() => value.GetHashCode() ^ (int) unit;
-        public override string ToString() => unit == LengthUnit.Percent ? value + "%" : value + "px";
     }
 
-    /// <summary>A length set on the element (keyword Undefined) or not set (keyword Null, value 0).</summary>
+    /// <summary>A length set on an element (0 when not set).</summary>
     public struct StyleLength
     {
-        private readonly bool isSet;
-
         public Length value { get; }
-        public StyleKeyword keyword => isSet ? StyleKeyword.Undefined : StyleKeyword.Null;
 
         public StyleLength(float v) : this(new Length(v))
         {
@@ -77,42 +48,32 @@ namespace UnityEngine.UIElements
         public StyleLength(Length v)
         {
             value = v;
-            isSet = true;
         }
 
         public static implicit operator StyleLength(float v) => new StyleLength(v);
         public static implicit operator StyleLength(Length v) => new StyleLength(v);
-
-        public override string ToString() => isSet ? value.ToString() : "null";
     }
 
     public struct StyleColor
     {
-        private readonly bool isSet;
-
         public Color value { get; }
-        public StyleKeyword keyword => isSet ? StyleKeyword.Undefined : StyleKeyword.Null;
 
         public StyleColor(Color v)
         {
             value = v;
-            isSet = true;
         }
 
         public static implicit operator StyleColor(Color v) => new StyleColor(v);
     }
 
+    /// <summary>An enum style value (the enum's first value when not set).</summary>
     public struct StyleEnum<T> where T : struct, IConvertible
     {
-        private readonly bool isSet;
-
         public T value { get; }
-        public StyleKeyword keyword => isSet ? StyleKeyword.Undefined : StyleKeyword.Null;
 
         public StyleEnum(T v)
         {
             value = v;
-            isSet = true;
         }
 
         public static implicit operator StyleEnum<T>(T v) => new StyleEnum<T>(v);

@@ -95,7 +95,14 @@ namespace UnityStub
                     if (HostState.TakeSet(fieldLabel, out var value))
                     {
                         GUI.changed = true;
-                        field.SetFromText(value);
+                        try
+                        {
+                            field.SetFromText(value);
+                        }
+                        catch (Exception e) when (e is FormatException || e is OverflowException)
+                        {
+                            HostState.Fail("set '" + fieldLabel + "': '" + value + "' is not a valid " + Kind(element) + " value");
+                        }
                     }
 
                     Record(element, fieldLabel, field.ValueText);
@@ -206,8 +213,8 @@ namespace UnityStub
 
         /// <summary>
         /// A pending `search` picks an entry, by name or by "Group/Entry" path, from the open search window; if none is open,
-        /// the first graph asks for node creation first (a mouse down and a node creation request at the window's center).
-        /// The step stays pending while no entry matches.
+        /// the first graph that takes node creation requests asks for one first (a mouse down and a node creation request
+        /// at a third of the window). The step stays pending while this tree has no such graph.
         /// </summary>
         private static void Search(VisualElement root)
         {
@@ -220,7 +227,7 @@ namespace UnityStub
                 if (graph == null) return;
                 var offset = searchesOpened++ % 10 * 30;
                 var windowPoint = new Vector2(Imgui.WindowRect.width / 3 + offset, Imgui.WindowRect.height / 3 + offset);
-                graph.SendEvent(MouseDownEvent.GetPooled(root.LocalToWorld(windowPoint), 1));
+                graph.SendEvent(MouseDownEvent.GetPooled(root.LocalToWorld(windowPoint)));
                 graph.nodeCreationRequest(new NodeCreationContext
                 {
                     screenMousePosition = Imgui.WindowRect.position + windowPoint,
@@ -233,9 +240,13 @@ namespace UnityStub
             var provider = SearchWindow.OpenProvider;
             var context = SearchWindow.OpenContext;
             var entry = FindEntry(provider.CreateSearchTree(context), wanted);
-            if (entry == null) return;
-
             HostState.TakeSearch(out _);
+            if (entry == null)
+            {
+                HostState.Fail("search '" + wanted + "': the node search has no such entry");
+                return;
+            }
+
             GUI.changed = true;
             if (provider.OnSelectEntry(entry, context) && SearchWindow.OpenProvider == provider) SearchWindow.Close();
         }
@@ -269,7 +280,8 @@ namespace UnityStub
         /// A pending `connect a.b c.d` drags an edge from output port b of node a onto input port d of node c (either
         /// order of the two ports): the drop goes to the start port's edge connector listener, or, for a port without one,
         /// to the graph as the engine's default listener does (graphViewChanged with edgesToCreate). A port that
-        /// GetCompatiblePorts does not offer refuses the drop.
+        /// GetCompatiblePorts does not offer refuses the drop (the step fails). The step stays pending while this tree has
+        /// no graph with both ports.
         /// </summary>
         private static void Connect(VisualElement root)
         {
@@ -291,7 +303,7 @@ namespace UnityStub
                 GUI.changed = true;
                 if (!graph.GetCompatiblePorts(from, new NodeAdapter()).Contains(to))
                 {
-                    Debug.LogWarning("connect: " + PortLabel(from) + " can not be connected to " + PortLabel(to));
+                    HostState.Fail("connect: " + PortLabel(from) + " can not be connected to " + PortLabel(to));
                     return;
                 }
 

@@ -36,7 +36,7 @@ namespace UnityEngine.UIElements
         {
             if (e == null) return;
             if (e.target == null) e.target = this;
-            for (var handler = this; handler != null && !e.isPropagationStopped; handler = handler.ParentHandler)
+            for (var handler = this; handler != null; handler = handler.ParentHandler)
             {
                 e.currentTarget = handler;
                 handler.Invoke(e);
@@ -65,7 +65,7 @@ namespace UnityEngine.UIElements
 
         public virtual bool canGrabFocus => true;
 
-        public virtual void Focus()
+        public void Focus()
         {
             if (canGrabFocus) FocusedElement = this;
         }
@@ -103,8 +103,6 @@ namespace UnityEngine.UIElements
         public int childCount => contentContainer == this ? childList.Count : contentContainer.childCount;
 
         public VisualElement this[int index] => contentContainer == this ? childList[index] : contentContainer[index];
-
-        public IEnumerable<VisualElement> Children() => contentContainer == this ? childList.ToArray() : contentContainer.Children();
 
         /// <summary>the element's own children, whatever its contentContainer</summary>
         internal List<VisualElement> HierarchyChildren => childList;
@@ -185,12 +183,9 @@ namespace UnityEngine.UIElements
             parent.childList.Insert(0, this);
         }
 
-        /// <summary>Number of repaints asked for; nothing is drawn, the host walks the tree every frame.</summary>
-        internal int RepaintRequests;
-
+        /// <summary>Nothing is drawn: the host walks the whole tree every frame anyway.</summary>
         public void MarkDirtyRepaint()
         {
-            RepaintRequests++;
         }
 
         public T GetFirstAncestorOfType<T>() where T : class
