@@ -104,6 +104,29 @@ DROP TABLE loot
         }
 
         [Fact]
+        public void ExportedDdlRecreatesTheTables()
+        {
+            var repo = new BGRepo();
+            BGCommandLine.Run(repo, Script);
+            var path = Path.Combine(Path.GetTempPath(), "bg_ddl_" + Guid.NewGuid().ToString("N") + ".txt");
+            try
+            {
+                BGCommandLine.Run(repo, "EXPORT TO " + path);
+
+                var copy = new BGRepo();
+                BGCommandLine.Run(copy, File.ReadAllText(path));
+                string Structure(BGRepo r) => string.Join("|", r.FindMetas().ConvertAll(m =>
+                    m.Name + ":" + string.Join(",", m.FindFields().ConvertAll(f => f.Name + " " + f.GetType().Name))));
+                Assert.Equal(Structure(repo), Structure(copy));
+                Assert.Same(copy["weapon"], ((BGFieldRelationSingle) copy["monster"].GetField("weapon")).RelatedMeta);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void HarmlessMistakesAreRefusedWithTheCodesMessage()
         {
             var repo = new BGRepo();

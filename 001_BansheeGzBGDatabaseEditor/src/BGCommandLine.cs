@@ -19,7 +19,8 @@ namespace BansheeGz.BGDatabase.Editor
         {
             new BGDatabaseCommandCreateTable(),
             new BGDatabaseCommandDropTable(),
-            new BGDatabaseCommandAlterTable()
+            new BGDatabaseCommandAlterTable(),
+            new BGDatabaseCommandExportDdl()
         };
 
         /// <summary>

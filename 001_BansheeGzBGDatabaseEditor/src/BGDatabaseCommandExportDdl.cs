@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Text;
 
 namespace BansheeGz.BGDatabase.Editor
@@ -65,20 +66,27 @@ namespace BansheeGz.BGDatabase.Editor
                 //meta is independent of any user constraints   
                 ExportDdl(builder);
             }
+
+            File.WriteAllText(file, builder.ToString());
         }
 
-        private static void ExportDdl(StringBuilder b)
+        private void ExportDdl(StringBuilder b)
         {
             var fields = new List<BGField>();
             
             //all metas      
-            BGRepo.I.ForEachMeta(meta =>
+            repo.ForEachMeta(meta =>
             {
                 //create table, ex : CREATE TABLE weapon
                 Append(b, "CREATE TABLE $", meta.Name);
                 meta.ForEachField(field =>
                 {
-                });
+                    //field, ex : damage int
+                    var type = BGDatabaseCommandCreateTable.GetFieldType(field.GetType());
+                    if (field is BGRelationI relation) Append(b, "$ $ related=$", field.Name, type, relation.RelatedMeta.Name);
+                    else if (field is BGFieldEnumI enumField) Append(b, "$ $ enumType=$", field.Name, type, enumField.EnumType.FullName);
+                    else Append(b, "$ $", field.Name, type);
+                }, field => !field.System);
                 b.AppendLine();
             });
         }
