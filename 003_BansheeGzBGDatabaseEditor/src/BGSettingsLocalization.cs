@@ -42,6 +42,13 @@ namespace BansheeGz.BGDatabase.Editor
 
         }
 
+        // The window sizes and the active table list view are the editor's own: these forward to its model.
+        float BGEditorSettingsI.SRWidthProp { get => BGSettingsEditor.Model.SRWidthProp; set => BGSettingsEditor.Model.SRWidthProp = value; }
+        float BGEditorSettingsI.SRHeightProp { get => BGSettingsEditor.Model.SRHeightProp; set => BGSettingsEditor.Model.SRHeightProp = value; }
+        float BGEditorSettingsI.MRWidthProp { get => BGSettingsEditor.Model.MRWidthProp; set => BGSettingsEditor.Model.MRWidthProp = value; }
+        float BGEditorSettingsI.MRHeightProp { get => BGSettingsEditor.Model.MRHeightProp; set => BGSettingsEditor.Model.MRHeightProp = value; }
+        BGMetaListViewModel BGEditorSettingsI.MetaListViewModelActiveModel => BGSettingsEditor.Model.MetaListViewModelActiveModel;
+
         public void AddTranslationDestinationLocale(BGId id)
         {
             if (id.IsEmpty)
