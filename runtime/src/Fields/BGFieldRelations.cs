@@ -373,6 +373,16 @@ namespace BansheeGz.BGDatabase
             nestedMeta?.Delete();
         }
 
+        /// <summary>
+        /// The owner table was deleted: the nested table goes too
+        /// </summary>
+        protected internal override void OnMetaDeleted()
+        {
+            var nestedMeta = NestedMeta;
+            base.OnMetaDeleted();
+            nestedMeta?.Delete();
+        }
+
         public override string ConfigToString() => nestedMetaId.ToString();
 
         public override void ConfigFromString(string config)

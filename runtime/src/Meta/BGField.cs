@@ -217,7 +217,10 @@ namespace BansheeGz.BGDatabase
             Repo.Events.FireStructureChange(this);
         }
 
-        internal void OnMetaDeleted()
+        /// <summary>
+        /// The field's table was deleted
+        /// </summary>
+        protected internal virtual void OnMetaDeleted()
         {
             deleted = true;
         }

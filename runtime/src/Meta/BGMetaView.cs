@@ -108,6 +108,28 @@ namespace BansheeGz.BGDatabase
             repo.Events.FireStructureChange(this);
         }
 
+        /// <summary>
+        /// Throws if the view is broken: an included table is missing, or a view field has no mapped
+        /// field of the same value type in an included table
+        /// </summary>
+        public void CheckStatus()
+        {
+            foreach (var metaId in mappings.IncludedMetas)
+            {
+                var meta = repo.GetMeta(metaId);
+                if (meta == null) throw new BGException("View $: included table with id $ is not found", Name, metaId);
+                delegateMeta.ForEachField(viewField =>
+                {
+                    var fieldId = mappings.GetMetaFieldId(metaId, viewField.Id);
+                    var field = fieldId.IsEmpty ? meta.GetField(viewField.Name, false) : meta.GetField(fieldId, false);
+                    if (field == null) throw new BGException("View $: table $ has no field for view field $", Name, meta.Name, viewField.Name);
+                    if (field.ValueType != viewField.ValueType)
+                        throw new BGException("View $: field $ has value type $, but view field $ has $", Name, field.FullName, field.ValueType.Name, viewField.Name,
+                            viewField.ValueType.Name);
+                }, viewField => !(viewField is BGFieldEntityName));
+            }
+        }
+
         //================================================================================================
         //                                              Config
         //================================================================================================

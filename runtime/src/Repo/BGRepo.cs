@@ -282,6 +282,29 @@ namespace BansheeGz.BGDatabase
         }
 
         /// <summary>
+        /// Runs the action as one change: if it throws, the database is restored to its content
+        /// before the action (add-ons, tables, rows, views) and the exception goes on.
+        /// </summary>
+        public void Transaction(Action action)
+        {
+            var snapshot = Save();
+            try
+            {
+                events.Batch(action);
+            }
+            catch
+            {
+                events.WithEventsDisabled(() =>
+                {
+                    Clear();
+                    new BGRepoBinary().Read(this, snapshot);
+                });
+                events.FireAnyChange();
+                throw;
+            }
+        }
+
+        /// <summary>
         /// This database in the BGRepoBinary format
         /// </summary>
         public byte[] Save() => new BGRepoBinary().Write(this);
