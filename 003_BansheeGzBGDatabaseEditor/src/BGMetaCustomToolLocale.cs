@@ -56,7 +56,7 @@ namespace BansheeGz.BGDatabase.Editor
                     // untouched when the live field is rebuilt.
                     BGField clonedField = relationField.Meta.CloneTo(new BGRepo(), null,
                         field => field.Id == relationField.Id, true).GetField(relationField.Id);
-                    relationFields.Add(new Tuple<BGAbstractRelationI, BGAbstractRelationI>(relation, clonedField));
+                    relationFields.Add(new Tuple<BGAbstractRelationI, BGAbstractRelationI>(relation, (BGAbstractRelationI) clonedField));
                 }
             }
 

@@ -458,7 +458,7 @@ namespace BansheeGz.BGDatabase.Editor
 
             //source and destination locales
             BGEditorUtility.ExitIf(sourceLocale == null, "Source locale is not chosen");
-            BGEditorUtility.ExitIf(destinationLocales == null || destinationLocales.Count == 0, "Destination locale is not chosen");
+            BGEditorUtility.ExitIf(this.destinationLocales == null || this.destinationLocales.Count == 0, "Destination locale is not chosen");
 
 
             //get language names that are used by service
