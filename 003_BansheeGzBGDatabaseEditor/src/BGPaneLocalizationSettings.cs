@@ -61,6 +61,7 @@ namespace BansheeGz.BGDatabase.Editor
             private readonly Action repaintRequest;
             private readonly BGEntity localizationEntity;
             private readonly BGFieldRelationSingle currentField;
+            private readonly Action OnAdd;
 
             public BGTableLocales(BGMetaNested meta, BGEntityViewContext context, Action repaintRequest, BGEntity localizationEntity)
                 : base(meta, context)
@@ -98,7 +99,11 @@ namespace BansheeGz.BGDatabase.Editor
                 };
             }
 
-            protected override void OnHeaderDraw()
+            public override BGEntity NewEntity() => Meta.NewEntity();
+
+            public override void AddEntity() => OnAdd?.Invoke();
+
+            public override void OnHeaderDraw()
             {
                 GUILayout.Label("Manage your locales here", new GUIStyle(BGStyle.Attention) {fontSize = 11}, GUILayout.Height(18));
                 if (currentField == null) return;
@@ -129,25 +134,28 @@ namespace BansheeGz.BGDatabase.Editor
 
 
 
-            protected override void OnHeaderClick(int index)
+            public override void OnHeaderClick(int index)
             {
             }
 
 
-            protected override void AddColumns()
+            public override void AddColumns()
             {
-                Clear();
+                base.AddColumns();
+                renderer.Clear();
 
                 // Id
-                var column = new ColumnId("Id", o => o.Id) {GetWidth = () => BGSettingsEditor.Model.GetColumnWidthId(Meta.Id, 40), SetWidth = i => BGSettingsEditor.Model.SetColumnWidthId(Meta.Id, i)};
-                Add(column);
+                var column = new BGTableView<BGEntity>.ColumnId("Id", o => o.Id) {GetWidth = () => BGSettingsEditor.Model.GetColumnWidthId(Meta.Id, 40), SetWidth = i => BGSettingsEditor.Model.SetColumnWidthId(Meta.Id, i)};
+                renderer.Add(column);
 
                 //Columns
-                AddFieldsColumns(null);
+                var fieldColumns = new List<BGTableView<BGEntity>.Column>();
+                new BGColumnsProvider(this, ColumnProvider).AddFieldsColumns(fieldColumns);
+                fieldColumns.ForEach(c => renderer.Add(c));
 
                 // Deleting goes through the localization addon by locale name after a
                 // confirmation, because it removes all data for that locale and not just this row.
-                var removal = new ColumnWithButton("D", () => BGStyle.ButtonDelete, entity => "", entity =>
+                var removal = new BGTableView<BGEntity>.ColumnWithButton("D", () => BGStyle.ButtonDelete, entity => "", entity =>
                 {
                     BGEditorUtility.Confirm("Deleting locale [" + entity.Name + "] will delete ALL localization data for this locale! Are you sure?", () =>
                     {
@@ -157,12 +165,12 @@ namespace BansheeGz.BGDatabase.Editor
                         repaintRequest();
                     });
                 }) {IsServiceColumn = true, GetWidth = () => 22};
-                Add(removal);
+                renderer.Add(removal);
             }
 
 
             //some fields get custom renderers
-            protected override Column GetColumn(BGField field, BGFieldManagerA editor)
+            public override BGTableView<BGEntity>.Column ColumnProvider(BGField field, BGFieldManagerA editor)
             {
                 switch (field)
                 {
@@ -177,7 +185,7 @@ namespace BansheeGz.BGDatabase.Editor
                             var langFieldName = service.LanguageFieldName;
                             if (string.Equals(field.Name, langFieldName))
                             {
-                                var c = new ColumnWithButton(field.Name, () => BGStyle.CellButton, entity => entity.Get<string>(field), entity =>
+                                var c = new BGTableView<BGEntity>.ColumnWithButton(field.Name, () => BGStyle.CellButton, entity => entity.Get<string>(field), entity =>
                                 {
                                     var error = service.Error;
                                     // ExitIf stops the click here when the service is
@@ -237,7 +245,7 @@ namespace BansheeGz.BGDatabase.Editor
                                         });
                                     });
                                 });
-                                AssignColumnWidthHandlers(c, Meta, field.Id);
+                                BGColumnsProvider.AssignColumnWidthHandlers(c, Meta, field.Id);
                                 return c;
                             }
                         }
@@ -245,7 +253,7 @@ namespace BansheeGz.BGDatabase.Editor
                         break;
                 }
 
-                return base.GetColumn(field, editor);
+                return base.ColumnProvider(field, editor);
             }
 
             private static GUIContent GetLanguageMenuItem(BGTranslationServiceA.Language language)
@@ -270,7 +278,7 @@ namespace BansheeGz.BGDatabase.Editor
             /// Locale names are shown read-only in gray. Renaming goes through the add and delete
             /// actions, not through this cell.
             /// </summary>
-            private class DisabledNameColumn : FieldColumn
+            private class DisabledNameColumn : BGColumnField
             {
                 public DisabledNameColumn(BGEntityViewContext Context, BGField field, BGFieldManagerA editor, BGEntitySelection selection, BGDataProtectionUI protectionUi) 
                     : base(Context, field, editor, selection, protectionUi, null)

@@ -8,6 +8,7 @@ namespace BansheeGz.BGDatabase.Editor
     public class BGTableLocalization : BGTableEntities
     {
         private readonly BGTranslationUi translation;
+        private readonly Action OnAdd;
 
         public BGTableLocalization(BGMetaLocalizationA meta, BGEntityViewContext context) : base(meta, context)
         {
@@ -26,55 +27,56 @@ namespace BansheeGz.BGDatabase.Editor
 
             translation = new BGTranslationUi(meta);
 
-            UseScrollView = false;
             Reset();
         }
 
 
-        protected override BGEntity NewEntity()
+        public override BGEntity NewEntity()
         {
             return Meta.NewEntity();
         }
 
-        protected override void AddColumns()
+        public override void AddEntity() => OnAdd?.Invoke();
+
+        public override void AddColumns()
         {
             base.AddColumns();
             if (Meta.IsManagingItsOwnEntities)
             {
-                for (var n = 0; n < ColumnCount; n++)
+                for (var n = 0; n < renderer.ColumnCount; n++)
                 {
-                    var c = GetColumn(n);
+                    var c = renderer.GetColumn(n).column;
                     // For self-managed tables the delete service column is removed so rows can't
                     // be deleted from the table; the loop stops after the first match.
                     if (c.IsServiceColumn && string.Equals(c.Name, "D"))
                     {
-                        Delete(n);
+                        renderer.Delete(n);
                         break;
                     }
                 }
             }
         }
 
-        protected override void OnHeaderDraw()
+        public override void OnHeaderDraw()
         {
             translation.Gui();
         }
 
 
-        protected override BGColumnEntityIdWithMenu.MenuOption[] GetIdMenuOptions()
+        public override BGColumnEntityIdWithMenu.MenuOption[] GetIdMenuOptions()
         {
             return new[]
             {
                 new BGColumnEntityIdWithMenu.MenuOption(
                     new GUIContent("Add LocalizationGo and assign id"),
-                    id => WithSelectedGameObject(false,
-                        (go, entityGo) =>
+                    id => ForEachSelectedObject(
+                        go =>
                         {
                             // The component type is looked up by name at runtime; the action exits
                             // if it can't be loaded.
                             var types = BGUtil.GetType("BansheeGz.BGDatabase.BGLocalizationGo");
                             BGEditorUtility.ExitIf(types == null, "Can not load BansheeGz.BGDatabase.BGLocalizationGo type");
-                            entityGo = (BGLocalizationGoA) go.AddComponent(types);
+                            var entityGo = (BGLocalizationGoA) go.AddComponent(types);
                             entityGo.EntityId = id;
                             // Marks the object dirty so the added component and assigned id are
                             // saved.
@@ -85,14 +87,14 @@ namespace BansheeGz.BGDatabase.Editor
         }
 
 
-        protected override BGColumn GetColumn(BGField field, BGFieldManagerA editor)
+        public override BGTableView<BGEntity>.Column ColumnProvider(BGField field, BGFieldManagerA editor)
         {
             return field is BGFieldLocaleI
                 ? new ColumnWithTranslation(field, translation, editor, Context)
-                : base.GetColumn(field, editor);
+                : base.ColumnProvider(field, editor);
         }
 
-        private class ColumnWithTranslation : Column, BGFieldColumnI
+        private class ColumnWithTranslation : BGTableView<BGEntity>.Column, BGFieldColumnI
         {
             private readonly BGField field;
 
@@ -126,7 +128,7 @@ namespace BansheeGz.BGDatabase.Editor
                         {
                             // The editor is drawn 19 narrower to leave space for the 19x19
                             // translate button on the same row.
-                            var newContext = new BGFieldViewContext(context.Width - 19, context.Height);
+                            var newContext = new BGFieldViewContext(context.Width - 19, context.Height, context.ColumnIndex, context.ColumnsCount);
                             editor.Edit(Context, field, o, newContext);
                             drawn = true;
 
