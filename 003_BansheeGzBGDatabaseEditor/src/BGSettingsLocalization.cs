@@ -22,9 +22,11 @@ namespace BansheeGz.BGDatabase.Editor
         public string WatsonTranslatorUrl;
 
         public string YandexAPIKey;
+        public string YandexUrl = BGTranslationServiceYandex.BaseUrl;
 
         public string AmazonKey;
         public string AmazonSecret;
+        public string AmazonUrl = "https://translate.us-east-1.amazonaws.com/";
         
         /// <summary>
         /// Shared instance resolved through BGSettingsEditor; setters here edit that instance.

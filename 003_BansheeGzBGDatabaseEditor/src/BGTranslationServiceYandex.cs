@@ -32,6 +32,7 @@ namespace BansheeGz.BGDatabase.Editor
                 var baseError= base.Error;
                 if (baseError != null) return baseError;
                 if (string.IsNullOrEmpty(BGSettingsLocalization.Model.YandexAPIKey)) return "Yandex API key is not set";
+                if (string.IsNullOrEmpty(BGSettingsLocalization.Model.YandexUrl)) return "Yandex Url is not set";
                 return null;
             }
         }
@@ -58,6 +59,7 @@ namespace BansheeGz.BGDatabase.Editor
             {
                 BGSettingsLocalization.Model.YandexAPIKey = value;
             });
+            BGSettingsEditor.TextField(new GUIContent("Url", "Yandex service url"), BGSettingsLocalization.Model.YandexUrl, value => BGSettingsLocalization.Model.YandexUrl = value);
 
             base.SettingsViewGui();
         }

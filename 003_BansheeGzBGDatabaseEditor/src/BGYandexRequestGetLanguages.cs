@@ -10,7 +10,7 @@ namespace BansheeGz.BGDatabase.Editor
     public class BGYandexRequestGetLanguages : BGHttpRequest
     {
         private static readonly List<BGTranslationServiceA.Language> languages = new List<BGTranslationServiceA.Language>();
-        private const string LanguagesUrl = BGTranslationServiceYandex.BaseUrl + "languages";
+        private static string LanguagesUrl => BGSettingsLocalization.Model.YandexUrl + "languages";
         public List<BGTranslationServiceA.Language> Languages
         {
             get

@@ -42,7 +42,7 @@ namespace BansheeGz.BGDatabase.Editor
                 model.AddHeader("Authorization","Api-Key "+ BGSettingsLocalization.Model.YandexAPIKey);
             };
         }
-        private const string TranslateUrl = BGTranslationServiceYandex.BaseUrl + "translate";
+        private static string TranslateUrl => BGSettingsLocalization.Model.YandexUrl + "translate";
 
         public void Request(BGTranslationServiceA.TranslateRequest request, Action onComplete)
         {

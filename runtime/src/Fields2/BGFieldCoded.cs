@@ -139,7 +139,11 @@ namespace BansheeGz.BGDatabase
         {
             if (delegateType == null) return;
             if (!typeof(BGCodedFieldDelegateI<T>).IsAssignableFrom(delegateType))
+            {
+                Delete();
                 throw new BGException("Delegate type $ can not be casted to BGCodedFieldDelegateI with $ generic parameter", delegateType.FullName, typeof(T).FullName);
+            }
+
             delegateClass = delegateType.FullName;
         }
 

@@ -62,8 +62,6 @@ namespace BansheeGz.BGDatabase
                     foreach (var other in structure.metas)
                         if (other != this && !other.disabled && string.Equals(other.metaName, metaName))
                             return "Duplicate table name " + metaName;
-                    var existing = BGRepo.I.GetMeta(metaName);
-                    if (existing != null && existing is BGMetaView) return "A view with name " + metaName + " exists";
                     return null;
                 }
             }

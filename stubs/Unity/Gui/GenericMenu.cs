@@ -36,11 +36,6 @@ namespace UnityEditor
             items.Add(new Item {Path = content?.text ?? "", On = on, Enabled = true, Func2 = func, UserData = userData});
         }
 
-        /// <summary>the callers pass a one-argument callback without user data: it gets null</summary>
-        public void AddItem(GUIContent content, bool on, MenuFunction2 func)
-        {
-            AddItem(content, on, func, null);
-        }
 
         public void AddDisabledItem(GUIContent content)
         {
@@ -111,6 +106,16 @@ namespace UnityEditor
         {
             if (item.Func != null) item.Func();
             else item.Func2?.Invoke(item.UserData);
+        }
+    }
+
+    public static class GenericMenuExtensions
+    {
+        /// <summary>the callers pass a one-argument callback without user data: it gets null. An extension, so a
+        /// parameterless anonymous method still picks the engine's own MenuFunction overload.</summary>
+        public static void AddItem(this GenericMenu menu, GUIContent content, bool on, GenericMenu.MenuFunction2 func)
+        {
+            menu.AddItem(content, on, func, null);
         }
     }
 }
