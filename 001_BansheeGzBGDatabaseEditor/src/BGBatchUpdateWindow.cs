@@ -38,8 +38,8 @@ namespace BansheeGz.BGDatabase.Editor
             BGEditorUtility.HelpBox("This utility set field values for multiple (selected/visible/all) rows at once",
                 MessageType.Info);
 
-            string error;
-            var table = BGEntitySelection.RetrieveFromActiveTable(out error, SelectionChanged);
+            string error = null;
+            var table = BGEntitySelection.RetrieveFromActiveTable(ref error, SelectionChanged);
             if (error == null)
             {
                 Gui(table);
@@ -54,8 +54,8 @@ namespace BansheeGz.BGDatabase.Editor
         //if window is closed, remove selection changed listener
         private void OnDestroy()
         {
-            string error;
-            var table = BGEntitySelection.RetrieveFromActiveTable(out error, SelectionChanged);
+            string error = null;
+            var table = BGEntitySelection.RetrieveFromActiveTable(ref error, SelectionChanged);
             if (table?.EntitySelection == null) return;
 
             table.EntitySelection.SelectionChanged -= SelectionChanged;
@@ -255,12 +255,12 @@ namespace BansheeGz.BGDatabase.Editor
             //related tables are required by relation fields
             if (field is BGRelationI relation)
             {
-                relation.RelatedMeta.CloneTo(delegateRepo, (Predicate<BGId>) null, f => f is BGFieldEntityName, true);
+                relation.RelatedMeta.CloneTo(delegateRepo, (Predicate<BGEntity>) null, f => f is BGFieldEntityName, true);
             }
             else if (field is BGManyTablesRelationI manyTablesRelation)
             {
                 foreach (var relatedMeta in manyTablesRelation.RelatedMetas)
-                    relatedMeta.CloneTo(delegateRepo, (Predicate<BGId>) null, f => f is BGFieldEntityName, true);
+                    relatedMeta.CloneTo(delegateRepo, (Predicate<BGEntity>) null, f => f is BGFieldEntityName, true);
             }
 
             // Chosen by the delegate's type, which matches the field's type except for the name

@@ -20,6 +20,7 @@ namespace BansheeGz.BGDatabase.Editor
         private GUIStyle dropAreaStyle;
 
         protected readonly BGDataBinderBatchGo hpo;
+        protected BGDataBinderBatchGo Batch => hpo;
         private readonly string header;
         private readonly Func<List<T>> provider;
         private readonly float targetWidthRatio;

@@ -34,7 +34,7 @@ namespace BansheeGz.BGDatabase.Editor
             ForEachField(processor =>
             {
                 processor.AddSetterMethod(b);
-            }, ignoreCalculated:true);
+            }, forSet:true);
             b.Indent--;
             b.AppendLine("})).Index;");
         }

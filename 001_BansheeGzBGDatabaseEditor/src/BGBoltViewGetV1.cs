@@ -20,9 +20,8 @@ namespace BansheeGz.BGDatabase.Editor {
 				// The extra argument matches no placeholder in the line, so nothing is substituted
 				// and the text is written as is.
 				b.AppendLine("return entity.Get<T>(name);", entityFieldName);
-			}, new MethodArg("name", "string"),new MethodArg("entity", "BGEntity")) {
-				new GenericParameter("T")
-			};
+			}, new MethodArg("name", "string"),new MethodArg("entity", "BGEntity"));
+			getCustomType.Add(new GenericParameter("T"));
 			Add(getCustomType);
 
 			//output of meta

@@ -63,7 +63,7 @@ namespace BansheeGz.BGDatabase.Editor
       this.stateChanged = stateChanged;
     }
 
-    public BGButtonGroup(GUIContent label, int labelWidth, GUIContent[] options, int[] sizes, Action stateChanged) : this(options, sizes, stateChanged)
+    public BGButtonGroup(GUIContent label, int labelWidth, GUIContent[] options, int[] sizes, Action stateChanged = null) : this(options, sizes, stateChanged)
     {
       this.label = label;
       this.labelWidth = labelWidth;

@@ -134,7 +134,7 @@ namespace BansheeGz.BGDatabase.Editor
             else
             {
                 //looking for a specific field
-                var field = meta.GetField(relNameOverride);
+                var field = meta.GetField(relNameOverride, false);
                 // A named field of any other kind is ignored, leaving relationField null so the
                 // button shows the error text.
                 if (field != null && (field is BGFieldRelationSingle || field is BGFieldManyRelationsSingle))

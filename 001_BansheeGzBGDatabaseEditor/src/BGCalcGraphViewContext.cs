@@ -17,7 +17,7 @@ namespace BansheeGz.BGDatabase.Editor{
 	    /// </summary>
 	    public BGCalcGraph Graph => graph ?? graphProvider();
 
-	    public BGCalcGraphViewContext(BGCalcGraph graph, BGCalcTypeCode resultCode, BGCalcGraphTypeEnum contextType){
+	    public BGCalcGraphViewContext(BGCalcGraph graph, BGCalcTypeCode resultCode, BGCalcGraphTypeEnum contextType = default){
 	        this.graph = graph;
 	        ResultCode = resultCode;
 	        ContextType = contextType;

@@ -16,7 +16,7 @@ namespace BansheeGz.BGDatabase.Editor
         protected Action<BGCodeGenBuilder.BuilderI> PreBuild;
         protected Action<BGCodeGenBuilder.BuilderI> PostBuild;
 
-        public BGCodeGenClasses(string package, string[] imports)
+        public BGCodeGenClasses(string package, params string[] imports)
         {
             Package = package;
             if (imports != null)

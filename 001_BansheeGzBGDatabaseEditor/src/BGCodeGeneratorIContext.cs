@@ -16,7 +16,7 @@ namespace BansheeGz.BGDatabase.Editor
     {
         public readonly List<String> paths;
 
-        public BGCodeGeneratorIContext(List<string> paths)
+        public BGCodeGeneratorIContext(List<string> paths = null)
         {
             this.paths = paths;
         }

@@ -11,7 +11,7 @@ namespace BansheeGz.BGDatabase.Editor
         public Type enumType;
         public BGColoringModelCell model;
 
-        internal BGColoringEnumSplitPane(BGColoringModelCell model, Type enumType)
+        internal BGColoringEnumSplitPane(BGColoringModelCell model, Type enumType) : base(null, null)
         {
             this.model = model;
             this.enumType = enumType;

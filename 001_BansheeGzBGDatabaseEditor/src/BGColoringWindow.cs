@@ -30,7 +30,7 @@ namespace BansheeGz.BGDatabase.Editor
                     fontSize = 11,
                     normal =
                     {
-                        textColor = BGStyle.GuiSkin == GUISkinDark.Dark
+                        textColor = BGStyle.GuiSkin == BGGuiSkin.Dark
                             ? new Color(0.38f, 0.38f, 0.38f)
                             : new Color(0.68f, 0.68f, 0.68f)
                     }

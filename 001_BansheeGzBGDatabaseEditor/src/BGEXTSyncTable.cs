@@ -18,6 +18,108 @@ namespace BansheeGz.BGDatabase.Editor
 
         private readonly BGSyncMetaData meta;
 
+        private float headerWidth = 130, fieldNameWidth = 130, disabledWidth = 60, typeWidth = 160, existingWidth = 120, statusWidth = 260;
+
+        /// <summary>
+        /// One row per sheet column: the header read from the sheet, the field name and type it is
+        /// imported to, the ignore flag, the field already in the database (if any) and the status.
+        /// </summary>
+        public BGEXTSyncTable(int index, BGSyncMetaData meta) : base(null, () => meta.fields)
+        {
+            this.index = index;
+            this.meta = meta;
+
+            Add(new ColumnString("Header", field => field.headerName) {GetWidth = () => headerWidth, SetWidth = f => headerWidth = f});
+            Add(new Column("Field name")
+            {
+                Gui = (field, context) =>
+                {
+                    field.fieldName = EditorGUILayout.TextField(field.fieldName, BGStyle.CellLB, context.Options);
+                    // Marks a field name that differs from the sheet's header name.
+                    if (!field.disabled && !string.Equals(field.headerName, field.fieldName) && BGEditorUtility.EventIsRepaint)
+                        GUI.DrawTextureWithTexCoords(GUILayoutUtility.GetLastRect(), CustomNameHighlight, new Rect(0, 0, 1, 1));
+                },
+                GetWidth = () => fieldNameWidth, SetWidth = f => fieldNameWidth = f,
+                IsDisabled = field => field.disabled
+            });
+            Add(new ColumnWithButton("R", () => BGStyle.ButtonRevert, field => "", field =>
+            {
+                field.fieldName = field.headerName;
+                BGEditorUtility.ResetHotControl();
+            }) {GetWidth = () => BGEditorUtility.MinRowHeight, Tooltip = () => "Revert field name to default value (header name)", IsDisabled = field => field.fieldName == field.headerName});
+            Add(new ColumnBool("Ignored", field => field.disabled, SetDisabled) {GetWidth = () => disabledWidth, SetWidth = f => disabledWidth = f});
+            Add(new Column("Type")
+            {
+                Gui = (field, context) =>
+                {
+                    var content = field.fieldType == null ? "[not set]" : GetFieldPath(field.fieldType);
+                    if (!GUILayout.Button(new GUIContent(content, content), BGStyle.CellButtonLB, context.Options)) return;
+                    // The popup opens at the click point, taken now while the GUI matrix is valid.
+                    var position = GUIUtility.GUIToScreenPoint(Event.current.mousePosition);
+                    ShowAllFields(field, () => position);
+                },
+                GetWidth = () => typeWidth, SetWidth = f => typeWidth = f,
+                IsDisabled = field => field.disabled
+            });
+            Add(new Column("Existing field")
+            {
+                Gui = (field, context) =>
+                {
+                    var existing = GetField(meta.metaName, field.fieldName);
+                    if (existing == null)
+                    {
+                        GUILayout.Label("New", BGStyle.CellLB, context.Options);
+                        return;
+                    }
+
+                    // An existing field's type differing from the chosen one is an error: the button
+                    // takes over the existing field's type.
+                    var existingType = existing.GetType();
+                    var label = GetFieldName(existingType);
+                    if (existingType == field.fieldType) GUILayout.Label(label, BGStyle.CellLB, context.Options);
+                    else if (GUILayout.Button(new GUIContent(label, "Press to use the existing field's type"), BGStyle.CellButtonLB, context.Options)) Set(field, existingType);
+                },
+                GetWidth = () => existingWidth, SetWidth = f => existingWidth = f,
+                IsDisabled = field => field.disabled
+            });
+            Add(new Column("Status")
+            {
+                Gui = (field, context) =>
+                {
+                    if (field.disabled)
+                    {
+                        GUILayout.Label("Disabled", BGStyle.Cell, context.Options);
+                        return;
+                    }
+
+                    var error = field.Error;
+                    if (error == null) GUILayout.Label("Ok", new GUIStyle(BGStyle.Cell) {normal = {textColor = GreenHighlightColor}}, context.Options);
+                    else GUILayout.Label(new GUIContent("Error: " + error, error), GetCellErrorStyle(true), context.Options);
+                },
+                GetWidth = () => statusWidth, SetWidth = f => statusWidth = f
+            });
+        }
+
+        /// <summary>
+        /// Sets the flag and keeps the data source's disabled config (if any) in step, as the table's flag does.
+        /// </summary>
+        private static void SetDisabled(BGSyncFieldData field, bool value)
+        {
+            field.disabled = value;
+            var config = field.Meta.DisabledConfig;
+            if (config == null) return;
+            if (config.IgnoreFields == null) config.IgnoreFields = new List<BGSyncDisabledConfig.MetaMap>();
+            var map = config.IgnoreFields.Find(m => string.Equals(m.MetaName, field.Meta.metaName));
+            if (map == null) config.IgnoreFields.Add(map = new BGSyncDisabledConfig.MetaMap(field.Meta.metaName));
+            if (map.Fields == null) map.Fields = new List<string>();
+            if (value)
+            {
+                if (!map.Fields.Contains(field.fieldName)) map.Fields.Add(field.fieldName);
+            }
+            else map.Fields.Remove(field.fieldName);
+            BGSettingsEditor.FireChange();
+        }
+
 
         public static Color BlueHighlightColor => BGStyle.GuiSkin == BGGuiSkin.Dark ? new Color(0.74f, 0.73f, 1) : Color.blue;
         public static Color RedHighlightColor => BGStyle.GuiSkin == BGGuiSkin.Dark ? new Color(1, 0.84f, 0.87f) : Color.red;
@@ -146,7 +248,7 @@ namespace BansheeGz.BGDatabase.Editor
                         popup.Repaint();
                     });
                 }
-            }, positionProvider: positionProvider);
+            }, mousePositionProvider: positionProvider);
 
         }
 

@@ -54,13 +54,13 @@ namespace BansheeGz.BGDatabase.Editor
                 if (textureImporter.spriteImportMode != SpriteImportMode.Multiple)
                 {
                     ExitIfConstraintIsInvalid((BGFieldUnitySprite)(object)field,
-                        BGFieldUnitySprite.LocationConstraintEnum.FilePath);
+                        BGFieldUnitySprite.LocationConstraintEnum.File);
                     field.SetStoredValue(entityIndex, path);
                     return;
                 }
 
                 ExitIfConstraintIsInvalid((BGFieldUnitySprite)(object)field,
-                    BGFieldUnitySprite.LocationConstraintEnum.FilePathAndSpriteName);
+                    BGFieldUnitySprite.LocationConstraintEnum.Folder);
                 //sprite is part of the sprites set - add extra information to the string
                 var location =
                     new BGFieldUnitySprite.SpriteLocation(BGFieldUnitySprite.LocationEnum.FileAndName, path, sprite.name);

@@ -92,7 +92,7 @@ namespace BansheeGz.BGDatabase.Editor
                                 entityList.AddRange(list);
                             }
                             Set(entityProp, entityList);
-                        }, () => LeftSectionWidth - Spacer, new BGEntityViewContext(BGEntityViewContext.ModeEnum.Table, new BGHistoryManager()));
+                        }, () => LeftSectionWidth - Spacer, new BGEntityViewContext(BGEntityViewContext.ModeEnum.Table, new BGHistoryManager(null)));
 
                         BGMetaManagerA managerA = BGMetaManagerA.GetManager(meta.GetType());
                         

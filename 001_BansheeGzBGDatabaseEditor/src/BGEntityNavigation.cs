@@ -333,7 +333,7 @@ namespace BansheeGz.BGDatabase.Editor
 			effect.Process();
 		}
 
-		public static bool OnNavigationButtonPressed(BGMetaEntity targetMeta, EffectOrigin origin)
+		public static bool OnNavigationButtonPressed(BGMetaEntity targetMeta, EffectOrigin origin = EffectOrigin.Inspector)
 		{
 			if (BGEditorPrefs.DisableRightClickNavigation) return false;
 			
@@ -349,7 +349,7 @@ namespace BansheeGz.BGDatabase.Editor
 			return true;
 		}
 
-		public static bool OnNavigationButtonPressed(BGEntity targetEntity, EffectOrigin origin)
+		public static bool OnNavigationButtonPressed(BGEntity targetEntity, EffectOrigin origin = EffectOrigin.Inspector)
 		{
 			if (BGEditorPrefs.DisableRightClickNavigation) return false;
 			

@@ -30,7 +30,7 @@ namespace BansheeGz.BGDatabase.Editor
         /// The history manager is accepted but not stored. parentView stays null with this
         /// overload.
         /// </summary>
-        public BGEntityViewContext(ModeEnum mode, BGHistoryManager historyManager)
+        public BGEntityViewContext(ModeEnum mode, BGHistoryManager historyManager = null)
         {
             this.mode = mode;
         }

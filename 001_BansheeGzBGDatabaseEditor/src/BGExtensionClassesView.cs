@@ -18,7 +18,7 @@ namespace BansheeGz.BGDatabase.Editor {
         var fieldBuilder = BGExtensionClassesMeta.GetFieldBuilder(field.GetType(), field, generator.GetFieldName(field), generator);
 
         // Fields the generator treats as read-only get a getter only.
-        Add(new Property(generator.GetFieldName(field), fieldBuilder.Type, generator.IsReadonly(field) ? Property.PropertyTypeEnum.Get : Property.PropertyTypeEnum.Get_Set) {Comment = field.Comment});
+        Add(new Property(generator.GetFieldName(field), fieldBuilder.Type, generator.IsReadonly(field) ? Property.PropertyTypeEnum.GetOnly : Property.PropertyTypeEnum.GetSet) {Comment = field.Comment});
       });
 
       foreach (var metaId in view.Mappings.IncludedMetas) {

@@ -388,7 +388,7 @@ namespace BansheeGz.BGDatabase.Editor
                     // The table was built for overrides but the row no longer stores any, so it is
                     // stale.
                     if (usingOverrides) throw new TableRebuildException();
-                    BGCalcVarEditorA.Get(v.TypeCode.TypeCode).Edit(variable: v, context: viewContext);
+                    BGCalcVarEditorA.Get(v.TypeCode.TypeCode).Edit(variable: v, options: viewContext);
                     return;
                 }
 
@@ -396,7 +396,7 @@ namespace BansheeGz.BGDatabase.Editor
                 // Table is stale if the row now owns its graph, which takes precedence over
                 // overrides.
                 if (field.Graph != null) throw new TableRebuildException();
-                BGCalcVarEditorA.Get(v.TypeCode.TypeCode).Edit(variable: v, context: viewContext);
+                BGCalcVarEditorA.Get(v.TypeCode.TypeCode).Edit(variable: v, options: viewContext);
             };
             return table;
         }

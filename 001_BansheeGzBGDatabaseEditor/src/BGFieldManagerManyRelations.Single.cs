@@ -75,7 +75,7 @@ namespace BansheeGz.BGDatabase.Editor
 					fieldContext,
 					out var rect,
 					() => { buttonPressed = GUILayout.Button(message, BGFieldManagerWithButtonA.GetButtonStyle(fieldContext.Last, related != null), fieldContext.Options); },
-					newRect => BGSpriteEditor.ShowValueWithAspectRatio(newRect, sprite.sprite, height: (int) fieldContext.Height, filterModel: sprite.editor.GetFilterMode(sprite.sprite, sprite.parentObject))
+					newRect => BGSpriteEditor.ShowValueWithAspectRatio(newRect, sprite.sprite, true, (int) fieldContext.Height, true, false, sprite.editor.GetFilterMode(sprite.sprite, sprite.parentObject))
 				);
 			}
 			else buttonPressed = GUILayout.Button(message, BGFieldManagerWithButtonA.GetButtonStyle(fieldContext.Last, related != null), fieldContext.Options);
@@ -90,7 +90,7 @@ namespace BansheeGz.BGDatabase.Editor
 
 			// A navigation click jumps to the linked row instead of opening the chooser; the
 			// origin depends on whether the view is a widget or a table.
-			if (BGEntityNavigation.OnNavigationButtonPressed(related, context.Mode == BGEntityViewModeEnum.Widget ? BGEntityNavigation.EffectOrigin.Inspector : BGEntityNavigation.EffectOrigin.Table)) return;
+			if (BGEntityNavigation.OnNavigationButtonPressed(related, context.Mode == BGEntityViewContext.ModeEnum.Editor ? BGEntityNavigation.EffectOrigin.Inspector : BGEntityNavigation.EffectOrigin.TableRelation)) return;
 
 			//otherwise open entity choser window
 			BGMetaManagerA.SelectEntity(

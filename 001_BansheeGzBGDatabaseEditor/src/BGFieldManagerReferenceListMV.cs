@@ -339,7 +339,7 @@ namespace BansheeGz.BGDatabase.Editor
 
 					if (!result) return;
 					BGEditorUtility.CopyToClipboard(row.id.ToString());
-					effect = new BGEditorUtility.EditorFloatingEffect(Window, "Id is copied!", 0.3f);
+					effect = new BGEditorUtility.EditorFloatingEffect(Wizard.Window, "Id is copied!", 0.3f);
 					// The static field is cleared when the effect finishes, so Gui stops
 					// processing it.
 					effect.OnFinish += () => { effect = null; };

@@ -72,8 +72,8 @@ namespace BansheeGz.BGDatabase.Editor
             BGEditorUtility.ResetKeyboardControl();
 
             // A navigation click on a linked entity jumps to it instead of opening the chooser;
-            // the effect origin depends on whether the data is edited directly.
-            if (BGEntityNavigation.OnNavigationButtonPressed(entityRelated, context.Mode == BGEntityViewContext.DataControlMode.Direct ? BGEntityNavigation.EffectOrigin.DirectData : BGEntityNavigation.EffectOrigin.Inspector)) return;
+            // the effect origin depends on whether the cell is drawn in a table.
+            if (BGEntityNavigation.OnNavigationButtonPressed(entityRelated, context.Mode == BGEntityViewContext.ModeEnum.Table ? BGEntityNavigation.EffectOrigin.TableRelation : BGEntityNavigation.EffectOrigin.Inspector)) return;
 
             var manager = BGMetaManagerA.GetManager(related.GetType());
             var choser = manager.GetEntityChoser(related);

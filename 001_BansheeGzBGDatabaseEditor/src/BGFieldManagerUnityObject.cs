@@ -42,7 +42,7 @@ namespace BansheeGz.BGDatabase.Editor{
                     // When sub-asset display is enabled, the caption shows the sub-asset name
                     // instead of the loader's caption for the file.
                     if (valueWithAttributes.location.Location == BGFieldUnityObject.AssetLocationEnum.Asset &&
-                        BGEditorPrefs.SubAssets == BGEditorPrefs.SubAssetsEnum.Show){
+                        BGEditorPrefs.SubAssets == 1){ //1: subasset name only
                         buttonCaption = valueWithAttributes.location.SubAssetPath;
                     }
                 }

@@ -114,7 +114,7 @@ namespace BansheeGz.BGDatabase.Editor
             return GetButtonStyle(last, hasValue);
         }
 
-        public static GUIStyle GetButtonStyle(bool last, bool hasValue)
+        public static GUIStyle GetButtonStyle(bool last, bool hasValue = true)
         {
             GUIStyle buttonStyle;
             if (hasValue)

@@ -51,7 +51,7 @@ namespace BansheeGz.BGDatabase.Editor
                     if (metaEntity != null)
                     {
                         var id = GetId(fieldProp.stringValue);
-                        if (!id.IsEmpty) field = metaEntity.GetField(id);
+                        if (!id.IsEmpty) field = metaEntity.GetField(id, false);
                     }
 
                     if (GUI.Button(rect, field == null ? "[None]" : field.Name, field == null ? BGStyle.ButtonError : BGStyle.Button))

@@ -25,11 +25,23 @@ namespace BansheeGz.BGDatabase.Editor
             }
         }
 
-        public BGFieldViewContext(float width, float height, int columnIndex, int columnsCount)
+        /// <summary>
+        /// Where a cell drawn outside a table stands: Left has a neighbour on its right, so it is not Last.
+        /// </summary>
+        public enum LayoutMode
+        {
+            Left
+        }
+
+        public BGFieldViewContext(float width, float height = BGEditorUtility.MinRowHeight, int columnIndex = 0, int columnsCount = 1)
         {
             Set(width, height);
             ColumnIndex = columnIndex;
             ColumnsCount = columnsCount;
+        }
+
+        public BGFieldViewContext(float width, float height, int columnIndex, LayoutMode mode) : this(width, height, columnIndex, columnIndex + 2)
+        {
         }
 
         public void Set(float width, float height)

@@ -61,11 +61,11 @@ namespace BansheeGz.BGDatabase.Editor
             private readonly float settingsWidth;
             private float errorWidth;
 
-            protected override int NodesCount => fields.Count;
+            protected int NodesCount => fields.Count;
 
-            protected override List<FieldInformation> Nodes => fields;
+            protected List<FieldInformation> Nodes => fields;
 
-            protected override Column[] Columns =>
+            protected Column[] Columns =>
                 new Column[]
                 {
                     Column("Field name", () => nameWidth, width =>

@@ -54,7 +54,7 @@ namespace BansheeGz.BGDatabase.Editor
         }
         private GUILayoutOption[] FoldButtonOptions => BGEditorUtility.GetOptions(9, 22);
 
-        public BGFoldableToolbar(bool folded, Action<bool> setFolded, Action gui)
+        public BGFoldableToolbar(bool folded, Action<bool> setFolded = null, Action gui = null)
         {
             this.gui = gui;
             this.setFolded = setFolded;

@@ -67,7 +67,7 @@ namespace BansheeGz.BGDatabase.Editor
         /// GetWindow reuses an open wizard, so this re-initialises it and drops any structure read
         /// earlier.
         /// </summary>
-        public static void Open(BGDsExcel excelDataSource, BGDsGoogleSheets ghDataSource, bool transferData)
+        public static void Open(BGDsExcel excelDataSource, BGDsGoogleSheets ghDataSource, bool transferData = false)
         {
             var window = GetWindow<BGImportStructureWizard>();
             window.Init(excelDataSource, ghDataSource, transferData);

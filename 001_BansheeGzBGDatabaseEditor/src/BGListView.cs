@@ -86,7 +86,7 @@ namespace BansheeGz.BGDatabase.Editor
 		protected float LabelHeight;
 		protected Vector2 scrollViewPosition;
 
-		public BGListView(string name, Func<List<T>> provider)
+		public BGListView(string name, Func<List<T>> provider = null)
 		{
 			this.name = name;
 			Provider = provider;

@@ -89,7 +89,7 @@ namespace BansheeGz.BGDatabase.Editor
 						// The property is named and given read access from the first table's
 						// field, so readonly status in the other tables is ignored.
 						var sampleFieldFromCommon = relations[0].GetField(commonField.Item1, true);
-						var property = new BGCodeGenInterface.Property(generator.GetFieldName(sampleFieldFromCommon), commonField.Item2, sampleFieldFromCommon.ReadOnly ? BGCodeGenInterface.Property.PropertyTypeEnum.Getter : BGCodeGenInterface.Property.PropertyTypeEnum.GetterSetter);
+						var property = new BGCodeGenInterface.Property(generator.GetFieldName(sampleFieldFromCommon), commonField.Item2, sampleFieldFromCommon.ReadOnly ? BGCodeGenInterface.Property.PropertyTypeEnum.GetOnly : BGCodeGenInterface.Property.PropertyTypeEnum.GetSet);
 						interfaze.Add(property);
 					}
 

@@ -98,7 +98,7 @@ namespace BansheeGz.BGDatabase.Editor
 
         public enum SourceEnum
         {
-            NotDefined, Meta, Field, Entities, Entity, Addon, Metas, Fields, Key, Index, View
+            NotDefined, Meta, Field, Entities, Entity, Addon, Metas, Fields, Key, Index, View, Locale
         }
     }
 }

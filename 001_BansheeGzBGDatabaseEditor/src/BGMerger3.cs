@@ -56,7 +56,7 @@ namespace BansheeGz.BGDatabase.Editor
         private void MergeViews(BGMergeResult result)
         {
             // System views and views owned by an add-on are excluded from the merge.
-            Iterate(repo1.ForEachView, repo2.ForEachView, t => !t.System && string.IsNullOrEmpty(t.Addon), t => t.Id, repo0.GetView, repo2.GetView, t => result.Add(new BGMergeViewAdded(repo1, t)), t => result.Add(new BGMergeViewDeleted(repo2, t)),
+            Iterate<BGMetaView, BGId>(repo1.ForEachView, repo2.ForEachView, t => !t.System && string.IsNullOrEmpty(t.Addon), t => t.Id, repo0.GetView, repo2.GetView, t => result.Add(new BGMergeViewAdded(repo1, t)), t => result.Add(new BGMergeViewDeleted(repo2, t)),
                 t => result.AddLocal(new BGMergeViewAdded(repo1, t)), t => result.AddLocal(new BGMergeViewDeleted(repo2, t)),
                 (t0, t1, t2) =>
                 {
@@ -76,7 +76,7 @@ namespace BansheeGz.BGDatabase.Editor
         private void MergeAddons(BGMergeResult result)
         {
             // Add-ons are keyed by their runtime type, so each type is treated as a single item.
-            Iterate(repo1.Addons.ForEachAddon, repo2.Addons.ForEachAddon, null, t => t.GetType(), repo0.Addons.Get, repo2.Addons.Get,
+            Iterate<BGAddon, Type>(repo1.Addons.ForEachAddon, repo2.Addons.ForEachAddon, null, t => t.GetType(), repo0.Addons.Get, repo2.Addons.Get,
                 t => result.Add(new BGMergeAddonAdded(repo1, repo2, t)), t => result.Add(new BGMergeAddonDeleted(repo1, repo2, t)),
                 t => result.AddLocal(new BGMergeAddonAdded(repo1, repo2, t)), t => result.AddLocal(new BGMergeAddonDeleted(repo1, repo2, t)),
                 (t0, t1, t2) =>
@@ -92,7 +92,7 @@ namespace BansheeGz.BGDatabase.Editor
         private void MergeMetas(BGMergeResult result)
         {
             // Nested tables, system tables and add-on tables are skipped here.
-            Iterate(repo1.ForEachMeta, repo2.ForEachMeta, t => !(t is BGMetaNested) && !t.System && string.IsNullOrEmpty(t.Addon), t => t.Id, repo0.GetMeta, repo2.GetMeta, t => result.Add(new BGMergeMetaAdded(repo1, t)),
+            Iterate<BGMetaEntity, BGId>(repo1.ForEachMeta, repo2.ForEachMeta, t => !(t is BGMetaNested) && !t.System && string.IsNullOrEmpty(t.Addon), t => t.Id, repo0.GetMeta, repo2.GetMeta, t => result.Add(new BGMergeMetaAdded(repo1, t)),
                 t => result.Add(new BGMergeMetaDeleted(repo2, t)),
                 t => result.AddLocal(new BGMergeMetaAdded(repo1, t)), t => result.AddLocal(new BGMergeMetaDeleted(repo2, t)),
                 (t0, t1, t2) =>
@@ -122,9 +122,9 @@ namespace BansheeGz.BGDatabase.Editor
 
                 // Fields, keys and indexes use the same filter and classification. Field changes
                 // go through ProcessMatchingFields so that type changes are handled first.
-                Iterate(m1.ForEachField, m2.ForEachField, t => !t.System && string.IsNullOrEmpty(t.Addon), t => t.Id, id => m0?.GetField(id, false), id => m2.GetField(id, false), t => result.Add(new BGMergeFieldAdded(repo1, t)),
+                Iterate<BGField, BGId>(m1.ForEachField, m2.ForEachField, t => !t.System && string.IsNullOrEmpty(t.Addon), t => t.Id, id => m0?.GetField(id, false), id => m2.GetField(id, false), t => result.Add(new BGMergeFieldAdded(repo1, t)),
                     t => result.Add(new BGMergeFieldDeleted(repo2, t)), t => result.AddLocal(new BGMergeFieldAdded(repo1, t)), t => result.AddLocal(new BGMergeFieldDeleted(repo2, t)), (t0, t1, t2) => ProcessMatchingFields(result, t0, t1, t2));
-                Iterate(m1.ForEachKey, m2.ForEachKey, t => !t.System && string.IsNullOrEmpty(t.Addon), t => t.Id, id => m0?.GetKey(id, false), id => m2.GetKey(id, false), t => result.Add(new BGMergeKeyAdded(repo1, t)),
+                Iterate<BGKey, BGId>(m1.ForEachKey, m2.ForEachKey, t => !t.System && string.IsNullOrEmpty(t.Addon), t => t.Id, id => m0?.GetKey(id, false), id => m2.GetKey(id, false), t => result.Add(new BGMergeKeyAdded(repo1, t)),
                     t => result.Add(new BGMergeKeyDeleted(repo2, t)), t => result.AddLocal(new BGMergeKeyAdded(repo1, t)), t => result.AddLocal(new BGMergeKeyDeleted(repo2, t)), (t0, t1, t2) =>
                     {
                         var merger = new BGMerger3FieldManager<BGKey, BGMerge3KeyChanged.TypeEnum>(result, t0, t1, t2, name => new BGMerge3KeyChanged(t1, t2, name), name => new BGMerge3KeyChanged(t2, t1, name),
@@ -136,7 +136,7 @@ namespace BansheeGz.BGDatabase.Editor
                         merger.Check(m => m.Comment, BGMerge3KeyChanged.TypeEnum.Comment);
                         merger.Check(m => m.ConfigToString(), BGMerge3KeyChanged.TypeEnum.Config);
                     });
-                Iterate(m1.ForEachIndex, m2.ForEachIndex, t => !t.System && string.IsNullOrEmpty(t.Addon), t => t.Id, id => m0?.GetIndex(id, false), id => m2.GetIndex(id, false), t => result.Add(new BGMergeIndexAdded(repo1, t)),
+                Iterate<BGIndex, BGId>(m1.ForEachIndex, m2.ForEachIndex, t => !t.System && string.IsNullOrEmpty(t.Addon), t => t.Id, id => m0?.GetIndex(id, false), id => m2.GetIndex(id, false), t => result.Add(new BGMergeIndexAdded(repo1, t)),
                     t => result.Add(new BGMergeIndexDeleted(repo2, t)), t => result.AddLocal(new BGMergeIndexAdded(repo1, t)), t => result.AddLocal(new BGMergeIndexDeleted(repo2, t)), (t0, t1, t2) =>
                     {
                         var merger = new BGMerger3FieldManager<BGIndex, BGMerge3IndexChanged.TypeEnum>(result, t0, t1, t2, name => new BGMerge3IndexChanged(t1, t2, name), name => new BGMerge3IndexChanged(t2, t1, name),

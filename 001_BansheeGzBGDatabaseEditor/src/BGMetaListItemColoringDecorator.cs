@@ -42,7 +42,7 @@ namespace BansheeGz.BGDatabase.Editor
         public Texture2D GetTexture(int metaIndex, BGId metaId, bool isCurrent)
         {
             var metaSetting = BGColoringSettings.Model.GetMetaSetting(metaId);
-            if (metaSetting == null || metaSetting.Mode == BGColoringMode.None) return null;
+            if (metaSetting == null || metaSetting.Mode == BGColoringModelMeta.BGColoringModeEnum.NoColor) return null;
 
             if (isCurrent && !BGColoringSettings.Model.ApplyToSelectedMeta) return null;
 

@@ -83,7 +83,7 @@ namespace BansheeGz.BGDatabase.Editor{
         }
 
         public void Sort(){
-            if (BGSettingsEditor.Model.MetasOrder == BGSettingsEditorModel.MetaOrderEnum.Name){
+            if (BGSettingsEditor.Model.MetasOrder == BGSettingsEditorModel.MetaOrderEnum.Alphabetical){
                 // Sort reads Meta on every item; the default model holds no separators, so Meta is
                 // never null here.
                 metas.Sort((e1, e2) => String.CompareOrdinal(e1.Meta.Name, e2.Meta.Name));

@@ -76,7 +76,7 @@ namespace BansheeGz.BGDatabase.Editor
                         case BGRelationI relationI:
                         {
                             var classWithPackage = codeGenAddon.GetMetaTypeWithPackage(relationI.RelatedMeta.Name);
-                            BGEditorUtility.Throw(BGUtil.GetType(classWithPackage, true) == null,
+                            BGEditorUtility.Throw(BGUtil.GetType(classWithPackage) == null,
                                 $"You turned 'Use addon classes' parameter on, however generated addon class {classWithPackage} can not be found." +
                                                   "Please, turn off 'Use addon classes' parameter or generate addon classes first (Addons->CodeGen) ");
                             break;
@@ -91,7 +91,7 @@ namespace BansheeGz.BGDatabase.Editor
                             foreach (var bgMetaEntity in metas)
                             {
                                 var classWithPackage = codeGenAddon.GetMetaTypeWithPackage(bgMetaEntity.Name);
-                                BGEditorUtility.Throw(BGUtil.GetType(classWithPackage, true) == null,
+                                BGEditorUtility.Throw(BGUtil.GetType(classWithPackage) == null,
                                     $"You turned 'Use addon classes' parameter on, however generated addon class {classWithPackage} can not be found." +
                                                       "Please, turn off 'Use addon classes' parameter or generate addon classes first (Addons->CodeGen) ");
                             }
@@ -219,7 +219,7 @@ namespace BansheeGz.BGDatabase.Editor
             });
 
         private static BGMonoBehaviorField Find<T>(Type type, Dictionary<Type, BGMonoBehaviorField> dict, Action<Dictionary<Type, BGMonoBehaviorField>, T, BGMonoBehaviorField> add)
-                where T : Attribute
+                where T : System.Attribute
         {
             // The registry is filled lazily on first lookup by scanning all BGMonoBehaviorField
             // subtypes, and stays filled for the process lifetime. When two builders claim the

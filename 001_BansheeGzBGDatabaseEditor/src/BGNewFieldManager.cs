@@ -53,7 +53,7 @@ namespace BansheeGz.BGDatabase.Editor
         }
 
         private static Texture2D SeparatorTexture
-            => BGEditorUtility.Texture1X1(ref separatorTexture, () => BGStyle.GuiSkin == BGStyle.SkinType.Light ? Color.blue : Color.white);
+            => BGEditorUtility.Texture1X1(ref separatorTexture, () => BGStyle.GuiSkin == BGGuiSkin.Light ? Color.blue : Color.white);
 
         public static void Open(BGTableMetaFields table, BGMetaEntity meta, Func<Type, bool> filter = null)
         {

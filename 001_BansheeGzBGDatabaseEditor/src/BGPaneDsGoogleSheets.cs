@@ -488,6 +488,19 @@ namespace BansheeGz.BGDatabase.Editor
             tabbedView.Gui();
         }
 
+        /// <summary>
+        /// The data source's settings as the JSON text they are saved in, read-only, with a button to copy it.
+        /// </summary>
+        private static BGView GetJsonView(BGDsGoogleSheets ds)
+        {
+            return new BGScrollView.DefaultScrollView(() =>
+            {
+                var json = ds.ConfigToString();
+                if (BGEditorUtility.Button("Copy to clipboard", 140)) BGEditorUtility.CopyToClipboard(json);
+                using (BGUsingEditor.DisableGUI(true)) EditorGUILayout.TextArea(json, BGStyle.Editor_textArea, GUILayout.ExpandHeight(true));
+            }, false, false);
+        }
+
         private void ShowRequestLocale()
         {
             if (!BGEditorUtility.Button(

@@ -76,7 +76,7 @@ namespace BansheeGz.BGDatabase.Editor
 
                     // The label is a delegate so it is rebuilt each frame and follows a skin
                     // switch.
-                    ColorField(() => "Current row highlight color (" + (guiSkin.Current == BGGuiSkin.Dark ? "Dark" : "Light") + " skin)",
+                    ColorField(() => "Current row highlight color (" + ((BGGuiSkin) guiSkin.Current == BGGuiSkin.Dark ? "Dark" : "Light") + " skin)",
                         "The color to use for highlighting current row in the table under 'Database' tab",
                         highlightColor,
                         color =>
@@ -84,7 +84,7 @@ namespace BansheeGz.BGDatabase.Editor
                             // Light and Dark skins keep separate colors, so the edit goes to the
                             // preference of the skin that is current now.
                             highlightColor = color;
-                            switch (guiSkin.Current)
+                            switch ((BGGuiSkin) guiSkin.Current)
                             {
                                 case BGGuiSkin.Light:
                                     BGEditorPrefs.CurrentRowColor = color;
@@ -102,7 +102,7 @@ namespace BansheeGz.BGDatabase.Editor
                         {
                             // Reset restores the default for the current skin only; the other
                             // skin's stored color is untouched.
-                            switch (guiSkin.Current)
+                            switch ((BGGuiSkin) guiSkin.Current)
                             {
                                 case BGGuiSkin.Light:
                                     highlightColor = BGEditorPrefs.ResetHighlightColor();
@@ -115,13 +115,13 @@ namespace BansheeGz.BGDatabase.Editor
                             }
                         });
 
-                    ColorField(() => "Selected row highlight color (" + (guiSkin.Current == BGGuiSkin.Dark ? "Dark" : "Light") + " skin)",
+                    ColorField(() => "Selected row highlight color (" + ((BGGuiSkin) guiSkin.Current == BGGuiSkin.Dark ? "Dark" : "Light") + " skin)",
                         "The color to use for highlighting selected rows in the table under 'Database' tab",
                         selectedColor,
                         color =>
                         {
                             selectedColor = color;
-                            switch (guiSkin.Current)
+                            switch ((BGGuiSkin) guiSkin.Current)
                             {
                                 case BGGuiSkin.Light:
                                     BGEditorPrefs.SelectedRowColor = color;
@@ -135,7 +135,7 @@ namespace BansheeGz.BGDatabase.Editor
                         },
                         () =>
                         {
-                            switch (guiSkin.Current)
+                            switch ((BGGuiSkin) guiSkin.Current)
                             {
                                 case BGGuiSkin.Light:
                                     selectedColor = BGEditorPrefs.ResetSelectedColor();
@@ -148,13 +148,13 @@ namespace BansheeGz.BGDatabase.Editor
                             }
                         });
 
-                    ColorField(() => "Asset background color (" + (guiSkin.Current == BGGuiSkin.Dark ? "Dark" : "Light") + " skin)",
+                    ColorField(() => "Asset background color (" + ((BGGuiSkin) guiSkin.Current == BGGuiSkin.Dark ? "Dark" : "Light") + " skin)",
                         "The color to use as a background color for Unity assets preview (works well for transparent sprites mostly)",
                         assetBackColor,
                         color =>
                         {
                             assetBackColor = color;
-                            switch (guiSkin.Current)
+                            switch ((BGGuiSkin) guiSkin.Current)
                             {
                                 case BGGuiSkin.Light:
                                     BGEditorPrefs.AssetBackColor = color;
@@ -172,7 +172,7 @@ namespace BansheeGz.BGDatabase.Editor
                         },
                         () =>
                         {
-                            switch (guiSkin.Current)
+                            switch ((BGGuiSkin) guiSkin.Current)
                             {
                                 case BGGuiSkin.Light:
                                     assetBackColor = BGEditorPrefs.ResetAssetBackColor();
@@ -449,9 +449,9 @@ namespace BansheeGz.BGDatabase.Editor
             guiSkin.Current = BGEditorPrefs.GuiSkin;
 
             //row color
-            highlightColor = guiSkin.Current == BGGuiSkin.Dark ? BGEditorPrefs.CurrentRowColorDS : BGEditorPrefs.CurrentRowColor;
-            selectedColor = guiSkin.Current == BGGuiSkin.Dark ? BGEditorPrefs.SelectedRowColorDS : BGEditorPrefs.SelectedRowColor;
-            assetBackColor = guiSkin.Current == BGGuiSkin.Dark ? BGEditorPrefs.AssetBackColorDS : BGEditorPrefs.AssetBackColor;
+            highlightColor = (BGGuiSkin) guiSkin.Current == BGGuiSkin.Dark ? BGEditorPrefs.CurrentRowColorDS : BGEditorPrefs.CurrentRowColor;
+            selectedColor = (BGGuiSkin) guiSkin.Current == BGGuiSkin.Dark ? BGEditorPrefs.SelectedRowColorDS : BGEditorPrefs.SelectedRowColor;
+            assetBackColor = (BGGuiSkin) guiSkin.Current == BGGuiSkin.Dark ? BGEditorPrefs.AssetBackColorDS : BGEditorPrefs.AssetBackColor;
 
             //popup editor
             showPopupEditorColumn = BGEditorPrefs.ShowPopupEditorColumn;

@@ -54,7 +54,7 @@ namespace BansheeGz.BGDatabase.Editor
             SetFilesByCs(cli, state2, repo, server);
             // Branch is read back from the changeset rather than copied from the argument, so it
             // gets the same form as other states, without a leading slash.
-            state2.Branch = GetBranchByCs(cli,state2.ChangeSet);
+            state2.Branch = BGPlasticSCMStateDbA.GetBranchByCs(cli,state2.ChangeSet);
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace BansheeGz.BGDatabase.Editor
         public static void SetFilesByCs(BGPlasticSCMCliHelper cli, BGPlasticSCMStateDb2 state2, string repo, string server)
         {
             List<string> files = GetFiles(cli,state2.RealServerPath, state2.ChangeSet, repo, server);
-            bool exists = FilterDbFiles(files);
+            bool exists = BGPlasticSCMStateDbA.FilterDbFiles(files);
 
             BGPlasticSCMException.Throw(!exists, "Main database file " +
                                          BGPlasticSCMConstants.MainDbFileName +
@@ -93,7 +93,7 @@ namespace BansheeGz.BGDatabase.Editor
                 "Unable to parse changeset as int, changeset=" + changeSet);
 
             List<string> files = GetFiles(state.Cli, state.DB0State.ServerPath, state2.ChangeSet, state.DB0State.Repo, state.DB0State.Server);
-            bool exists = FilterDbFiles(files);
+            bool exists = BGPlasticSCMStateDbA.FilterDbFiles(files);
 
             if (exists)
             {
@@ -138,7 +138,7 @@ namespace BansheeGz.BGDatabase.Editor
                     // The list is re-read at the found path; if it still lacks the main file the
                     // Throw below fires.
                     files = GetFiles(state.Cli, state2.ServerPath, state2.ChangeSet, state.DB0State.Repo, state.DB0State.Server);
-                    exists = FilterDbFiles(files);
+                    exists = BGPlasticSCMStateDbA.FilterDbFiles(files);
                 }
             }
 

@@ -440,7 +440,7 @@ namespace BansheeGz.BGDatabase.Editor
 
             AddActionCategoryWithTooltip(builder, "\"Get the number of rows for " + meta.Name + " meta\"");
 
-            builder.Add(meta.GetMetaProperty());
+            builder.Add(BGExtensionClassesMeta.GetMetaProperty(meta));
             builder.Add(new BGCodeGenClass.Property {IsPublic = true, VariableName = "Count", Type = "FsmInt", Attributes = new List<BGCodeGenClass.Attribute>(new[] {new BGCodeGenClass.Attribute("UIHint", "UIHint.Variable"), new BGCodeGenClass.Attribute("HutongGames.PlayMaker.Tooltip", "\"Entities count\"")})});
 
             builder.Add(new BGCodeGenClass.Method("OnEnter", "void", b =>
@@ -508,7 +508,7 @@ namespace BansheeGz.BGDatabase.Editor
 
             AddActionCategoryWithTooltip(builder, "\"Delete the row by its index for " + meta.Name + " meta\"");
 
-            builder.Add(meta.GetMetaProperty());
+            builder.Add(BGExtensionClassesMeta.GetMetaProperty(meta));
             builder.Add(new BGCodeGenClass.Property {IsPublic = true, VariableName = IndexFieldName, Type = "FsmInt", Attributes = new List<BGCodeGenClass.Attribute>(new[] {new BGCodeGenClass.Attribute("RequiredField", null), new BGCodeGenClass.Attribute("HutongGames.PlayMaker.Tooltip", "\"Entity index\"")})});
 
             builder.Add(new BGCodeGenClass.Method("OnEnter", "void", b =>
@@ -836,7 +836,7 @@ namespace BansheeGz.BGDatabase.Editor
 
             AddActionCategoryWithTooltip(builder, "\"" + tooltip + "\"");
 
-            builder.Add(meta.GetMetaProperty());
+            builder.Add(BGExtensionClassesMeta.GetMetaProperty(meta));
             ForEachField(meta, (field, playmakerType) => { builder.Add(new BGExtensionClassesFieldMeta(field, GetFieldName(field)) {ProperyName = GetFieldPropertyName(GetFieldName(field))}); }, forSet);
 
             beforeAddingFields?.Invoke(builder);

@@ -53,7 +53,7 @@ namespace BansheeGz.BGDatabase.Editor
 
 				// The width at drag start is captured so each delta is applied to it, not to the
 				// already changed width.
-				resizer.Gui(resizerRect, delegate (float startPos) { startWidth = GetLeftWidth(); }, delegate (float delta)
+				resizer.Process(resizerRect, delegate (float startPos) { startWidth = GetLeftWidth(); }, delegate (float delta)
 				{
 					var newWidth = startWidth + delta;
 					// Widths under 80 are ignored, so the left pane never shrinks below WidthMin.

@@ -57,7 +57,7 @@ namespace BansheeGz.BGDatabase.Editor
         /// <param name="meta">meta to select. Can be any meta</param>
         /// <param name="entity">Can be null</param>
         /// <param name="owner">Can be null</param>
-        public void Select(BGMetaEntity meta, BGEntity entity, BGEntity owner = null)
+        public void Select(BGMetaEntity meta, BGEntity entity = null, BGEntity owner = null)
         {
             //if it's nested we need to find the top owner level, because view is never for nested meta
             BGMetaEntity metaToSelect;

@@ -99,7 +99,7 @@ namespace BansheeGz.BGDatabase.Editor
 
                 //if not main asset
                 if (value.location.Location != BGFieldUnitySprite.LocationEnum.MainAsset &&
-                    BGEditorPrefs.SubAssets == BGEditorPrefs.SubAssetsEnum.SubName)
+                    BGEditorPrefs.SubAssets == 1) //1: subasset name only
                     name = value.location.SubAssetPath;
 
                 float valueWidth;

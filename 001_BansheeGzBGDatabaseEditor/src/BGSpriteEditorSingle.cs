@@ -38,7 +38,7 @@ namespace BansheeGz.BGDatabase.Editor
 					cache.Add(loader, location.FullPath, sprite);
 				}
 			}
-			return new BGSpriteWithAttributes(sprite, this, location: location);
+			return new BGSpriteWithAttributes(sprite, this, null, location);
 		}
 	}
 }

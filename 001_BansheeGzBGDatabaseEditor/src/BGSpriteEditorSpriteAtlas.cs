@@ -139,7 +139,7 @@ namespace BansheeGz.BGDatabase.Editor
 		{
 			SpriteAtlas spriteAtlas = obj as SpriteAtlas;
 			BGEditorUtility.ExitIf(spriteAtlas == null, "SpriteAtlas is null ");
-			ChoseSpriteByParent(spriteAtlas, null, context, assetField, entity, loaderManager, assetPath);
+			ChoseSpriteByParent(spriteAtlas, null, context, assetField, entity, loaderManager, assetPath, null);
 		}
 
 		/// <summary>

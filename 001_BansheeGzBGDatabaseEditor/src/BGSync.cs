@@ -349,7 +349,7 @@ namespace BansheeGz.BGDatabase.Editor
             Run(action, () =>
             {
                 buttonEffect?.Dispose();
-                buttonEffect = new BGButtonEffect(BGRepoWindow.Instance, isExport ? BGButtonEffect.Case.Export : BGButtonEffect.Case.Import);
+                buttonEffect = new BGButtonEffect(BGRepoWindow.Instance, isExport ? 0 : 1);
             });
         }
 

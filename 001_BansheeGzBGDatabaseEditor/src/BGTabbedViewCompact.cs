@@ -18,7 +18,7 @@ namespace BansheeGz.BGDatabase.Editor
 
 		public bool ExpandHeight { get; set; }
 
-		public BGTabbedViewCompact(string[] options, BGView[] views) : base(options, views)
+		public BGTabbedViewCompact(string[] options, params BGView[] views) : base(options, views)
 		{
 		}
 
@@ -96,7 +96,7 @@ namespace BansheeGz.BGDatabase.Editor
 				// space.
 				lastRectLine.x = xMin;
 				lastRectLine.width = xMax - xMin;
-				GUI.DrawTextureWithTexCoords(lastRectLine, BGStyle.GuiSkin == GuiSkin.Light ? LineTextureLight : LineTextureDark, new Rect(0, 0, 1, 1));	
+				GUI.DrawTextureWithTexCoords(lastRectLine, BGStyle.GuiSkin == BGGuiSkin.Light ? LineTextureLight : LineTextureDark, new Rect(0, 0, 1, 1));	
 			}
 
 		}

@@ -82,7 +82,7 @@ namespace BansheeGz.BGDatabase.Editor
 			// persist.
 			var tabbed = new TabbedView(hiddenFields, columnOrder ,pinnedColumns);
 			
-			BGPopup.Popup("Table settings", width: 460, height: PopupHeight, gui: popup =>
+			BGPopup.Popup("Table settings", width: 460, height: PopupHeight, guiAction: popup =>
 			{
 				tabbed.Gui();
 			});

@@ -19,7 +19,7 @@ namespace BansheeGz.BGDatabase.Editor
         private static Texture2D selectedTexture;
 
         public static Texture2D SelectedTexture => BGEditorUtility.Texture1X1(ref selectedTexture,
-            () => BGEditorPrefs.GuiSkin == BGGuiSkin.Dark
+            () => (BGGuiSkin) BGEditorPrefs.GuiSkin == BGGuiSkin.Dark
                 ? BGEditorPrefs.SelectedRowColorDS
                 : BGEditorPrefs.SelectedRowColor);
 
@@ -30,7 +30,7 @@ namespace BansheeGz.BGDatabase.Editor
         /// use builds them again.
         /// </summary>
         private static Texture2D CurrentTexture => BGEditorUtility.Texture1X1(ref currentTexture,
-            () => BGEditorPrefs.GuiSkin == BGGuiSkin.Dark
+            () => (BGGuiSkin) BGEditorPrefs.GuiSkin == BGGuiSkin.Dark
                 ? BGEditorPrefs.CurrentRowColorDS
                 : BGEditorPrefs.CurrentRowColor);
 

@@ -36,7 +36,7 @@ namespace BansheeGz.BGDatabase.Editor
         //row height adjustment is supported as we have SetRowHeight method
         private bool RowHeightAdjustmentSupported => SetRowHeight != null;
 
-        public BGTableView(string name, Func<List<T>> provider)
+        public BGTableView(string name = null, Func<List<T>> provider = null)
         {
             this.name = name;
             Provider = provider;
@@ -663,6 +663,10 @@ namespace BansheeGz.BGDatabase.Editor
             private readonly BGEditorUtility.EditorFloatingEffect effect = new BGEditorUtility.EditorFloatingEffect();
 
             public Func<bool> IsGuiEnabled; //is it always enabled
+
+            protected ColumnIdWithMenu(BGMetaEntity meta) : this("Id", meta)
+            {
+            }
 
             protected ColumnIdWithMenu(string name, BGMetaEntity meta) : base(name, model => ((BGObjectI) model).Id)
             {

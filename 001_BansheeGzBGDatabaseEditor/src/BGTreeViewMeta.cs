@@ -59,7 +59,7 @@ namespace BansheeGz.BGDatabase.Editor
 
             // Ordinal comparison, so case matters: "Zeta" sorts before "alpha". Without this
             // setting the repository's own order is kept.
-            if (BGSettingsEditor.Model.MetasOrder == BGSettingsData.MetaOrderType.Alphabetic)
+            if (BGSettingsEditor.Model.MetasOrder == BGSettingsEditorModel.MetaOrderEnum.Alphabetical)
                 TempList.Sort((meta1, meta2) => string.Compare(meta1.Name, meta2.Name, StringComparison.Ordinal));
 
             foreach (var metaObject in TempList)

@@ -35,7 +35,7 @@ namespace BansheeGz.BGDatabase.Editor
 
                 // The theme is read only on first load, so a theme switch needs Reset to load the
                 // other asset.
-                var guid = BGEditorPrefs.GuiSkin == BGGuiSkin.Light ? LightThemeGuid : DarkThemeGuid;
+                var guid = (BGGuiSkin) BGEditorPrefs.GuiSkin == BGGuiSkin.Light ? LightThemeGuid : DarkThemeGuid;
                 var assetPath = AssetDatabase.GUIDToAssetPath(guid);
                 if (string.IsNullOrEmpty(assetPath))
                     throw new System.Exception("Can not resolve " + "BGLocalization" + " resource asset with GUID: " +

@@ -11,7 +11,7 @@ namespace BansheeGz.BGDatabase.Editor
         public void Definition(BGBoltV1 bolt, BGCodeGenBuilder.BuilderI builderI)
         {
             // Throws InvalidCastException if the meta is not a single-value localization table.
-            var type = BGDBLocaleFieldValueProvider.GetValueTypeByField((BGMetaLocalizationSingleValue) bolt.Context.Meta);
+            var type = BGDBLocaleFieldValueProvider.GetValueTypeByField((BGMetaLocalizationSingleValue) ((BGBoltMetaAV1) bolt).Context.Meta);
             // A null value type means no locale output is generated for this table.
             if (type == null) return;
 
@@ -24,7 +24,7 @@ namespace BansheeGz.BGDatabase.Editor
 
         public void Build(BGBoltV1 bolt)
         {
-            var type = BGDBLocaleFieldValueProvider.GetValueTypeByField((BGMetaLocalizationSingleValue) bolt.Context.Meta);
+            var type = BGDBLocaleFieldValueProvider.GetValueTypeByField((BGMetaLocalizationSingleValue) ((BGBoltMetaAV1) bolt).Context.Meta);
             if (type == null) return;
 
             if (bolt is BGBoltGetterV1)

@@ -11,7 +11,7 @@ namespace BansheeGz.BGDatabase.Editor
         {
         }
 
-        public override OperationEnum Operation => OperationEnum.AddLocale;
+        public override OperationEnum Operation => OperationEnum.LocaleAdded;
 
 
         /// <summary>

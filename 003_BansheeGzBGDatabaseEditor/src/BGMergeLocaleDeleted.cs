@@ -16,7 +16,7 @@ namespace BansheeGz.BGDatabase.Editor
         {
         }
 
-        public override OperationEnum Operation => OperationEnum.DeleteLocale;
+        public override OperationEnum Operation => OperationEnum.LocaleDeleted;
 
         public override void Apply()
         {

@@ -8,7 +8,7 @@ namespace BansheeGz.BGDatabase.Editor
     {
         public BGMergeLocalizationAdded(BGRepo repo, BGRepo repo2, BGAddonLocalization addon) : base(repo, repo2, addon) {}
 
-        public override OperationEnum Operation => OperationEnum.AddLocalization;
+        public override OperationEnum Operation => OperationEnum.Added;
 
         public override void Apply()
         {

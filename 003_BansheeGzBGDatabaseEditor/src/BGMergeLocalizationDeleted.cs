@@ -8,7 +8,7 @@ namespace BansheeGz.BGDatabase.Editor
     {
         public BGMergeLocalizationDeleted(BGRepo repo, BGRepo repo2, BGAddonLocalization addon) : base(repo, repo2, addon) {}
 
-        public override OperationEnum Operation => OperationEnum.DeleteLocalization;
+        public override OperationEnum Operation => OperationEnum.Deleted;
 
         public override void Apply()
         {

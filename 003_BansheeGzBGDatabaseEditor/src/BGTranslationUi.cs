@@ -231,7 +231,7 @@ namespace BansheeGz.BGDatabase.Editor
                     {
                         normal =
                         {
-                            textColor = BGStyle.GuiSkin == BGGuiSkin.Free
+                            textColor = BGStyle.GuiSkin == BGGuiSkin.Light
                                 ? Color.red
                                 : new Color(1f, 0.61f, 0.63f)
                         }

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using UnityEngine;
+using UnityEngine.U2D;
 using Object = UnityEngine.Object;
 
 namespace BansheeGz.BGDatabase
@@ -213,12 +215,149 @@ namespace BansheeGz.BGDatabase
     [BGField.FieldDescriptor(Name = "unitySprite", Folder = "Unity", ManagerType = "BansheeGz.BGDatabase.Editor.BGFieldManagerUnitySprite")]
     public class BGFieldUnitySprite : BGFieldUnityAssetA<Sprite>
     {
+        /// <summary>
+        /// Where a stored sprite lives. The numbers are the indexes of the editor's sprite editors
+        /// (single file, sprite sheet, sprite atlas); the other names are the editor's names for the same places.
+        /// </summary>
+        public enum LocationEnum
+        {
+            /// <summary>The sprite is the main asset at the path (stored as "path")</summary>
+            File = 0,
+
+            /// <summary>The sprite is a sub-asset of the texture (sprite sheet) at the path (stored as "path|spriteName")</summary>
+            Asset = 1,
+
+            /// <summary>The sprite is packed into the SpriteAtlas at the path (stored as "path||spriteName")</summary>
+            Atlas = 2,
+
+            MainAsset = File,
+            Direct = File,
+            Child = Asset,
+            FileAndName = Asset,
+            AtlasAndName = Atlas
+        }
+
+        /// <summary>
+        /// Sprite locations a field accepts (None: any). The editor lists the values in order and maps
+        /// option i (from 1) to bit i-1, so every value but None is one bit.
+        /// </summary>
+        [Flags]
+        public enum LocationConstraintEnum
+        {
+            None = 0,
+
+            /// <summary>A single sprite file (LocationEnum.File)</summary>
+            File = 1,
+
+            /// <summary>A sprite of a sprite sheet (LocationEnum.Asset)</summary>
+            Folder = 2,
+
+            /// <summary>A sprite of a SpriteAtlas (LocationEnum.Atlas)</summary>
+            Atlas = 4
+        }
+
+        /// <summary>
+        /// The parse of a stored value: "path" (main asset), "path|spriteName" (a sprite of the texture at path)
+        /// or "path||spriteName" (a sprite of the SpriteAtlas at path). '|' can not be a part of an asset path.
+        /// </summary>
+        public class SpriteLocation
+        {
+            public const char Separator = '|';
+
+            public LocationEnum Location { get; }
+
+            /// <summary>Path (for the field's loader) of the file or atlas</summary>
+            public string AssetPath { get; }
+
+            /// <summary>Sprite name inside the file or atlas (null for the main asset)</summary>
+            public string SubAssetPath { get; }
+
+            /// <summary>The stored value</summary>
+            public string FullPath
+            {
+                get
+                {
+                    switch (Location)
+                    {
+                        case LocationEnum.Asset: return AssetPath + Separator + SubAssetPath;
+                        case LocationEnum.Atlas: return AssetPath + Separator + Separator + SubAssetPath;
+                        default: return AssetPath;
+                    }
+                }
+            }
+
+            public SpriteLocation(string storedPath)
+            {
+                var index = storedPath == null ? -1 : storedPath.IndexOf(Separator);
+                if (index < 0)
+                {
+                    Location = LocationEnum.File;
+                    AssetPath = storedPath;
+                    return;
+                }
+
+                AssetPath = storedPath.Substring(0, index);
+                var atlas = index + 1 < storedPath.Length && storedPath[index + 1] == Separator;
+                Location = atlas ? LocationEnum.Atlas : LocationEnum.Asset;
+                SubAssetPath = storedPath.Substring(index + (atlas ? 2 : 1));
+            }
+
+            public SpriteLocation(LocationEnum location, string assetPath, string subAssetPath)
+            {
+                Location = location;
+                AssetPath = assetPath;
+                SubAssetPath = location == LocationEnum.File ? null : subAssetPath;
+            }
+
+            public override string ToString() => FullPath;
+        }
+
+        /// <summary>
+        /// Sprite locations this field accepts (kept in the field's settings)
+        /// </summary>
+        public LocationConstraintEnum LocationConstraint { get; set; }
+
         public BGFieldUnitySprite(BGMetaEntity meta, string name) : base(meta, name)
         {
         }
 
         public BGFieldUnitySprite(BGMetaEntity meta, BGId id, string name) : base(meta, id, name)
         {
+        }
+
+        /// <summary>
+        /// Loads the sprite the stored location names: the main asset, the sprite of the texture with that name,
+        /// or the atlas's sprite with that name
+        /// </summary>
+        protected override Sprite StoredToValue(string stored)
+        {
+            if (string.IsNullOrEmpty(stored)) return null;
+            var location = new SpriteLocation(stored);
+            switch (location.Location)
+            {
+                case LocationEnum.Asset:
+                    var sprites = AssetLoader.LoadAll<Sprite>(location.AssetPath);
+                    return sprites == null ? null : Array.Find(sprites, sprite => sprite != null && sprite.name == location.SubAssetPath);
+                case LocationEnum.Atlas:
+                    var atlas = AssetLoader.Load<SpriteAtlas>(location.AssetPath);
+                    return atlas == null || string.IsNullOrEmpty(location.SubAssetPath) ? null : atlas.GetSprite(location.SubAssetPath);
+                default:
+                    return AssetLoader.Load<Sprite>(location.AssetPath);
+            }
+        }
+
+        /// <summary>
+        /// "loader" + "\n" + location constraint (a number)
+        /// </summary>
+        public override string ConfigToString() => base.ConfigToString() + "\n" + ((int) LocationConstraint).ToString(CultureInfo.InvariantCulture);
+
+        public override void ConfigFromString(string config)
+        {
+            var parts = (config ?? "").Split('\n');
+            base.ConfigFromString(parts[0]);
+            LocationConstraint = parts.Length > 1 && int.TryParse(parts[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out var constraint)
+                ? (LocationConstraintEnum) constraint
+                : LocationConstraintEnum.None;
         }
     }
 
@@ -289,6 +428,62 @@ namespace BansheeGz.BGDatabase
         /// </summary>
         public bool AllowSubclasses { get; set; }
 
+        /// <summary>
+        /// Where a stored asset lives; PathAndName is the editor's other name for Asset
+        /// </summary>
+        public enum AssetLocationEnum
+        {
+            /// <summary>The main asset at the path (stored as "path")</summary>
+            File = 0,
+
+            /// <summary>The sub-asset with that name of the file at the path (stored as "path|name")</summary>
+            Asset = 1,
+
+            PathAndName = Asset
+        }
+
+        /// <summary>
+        /// The parse of a stored value: "path" (main asset) or "path|name" (the sub-asset with that name
+        /// of the file at path). '|' can not be a part of an asset path.
+        /// </summary>
+        public class AssetLocation
+        {
+            public AssetLocationEnum Location { get; }
+
+            /// <summary>Path (for the field's loader) of the file</summary>
+            public string AssetPath { get; }
+
+            /// <summary>Sub-asset name (null for the main asset)</summary>
+            public string SubAssetPath { get; }
+
+            /// <summary>The stored value</summary>
+            public string FullPath => Location == AssetLocationEnum.Asset ? AssetPath + BGFieldUnitySprite.SpriteLocation.Separator + SubAssetPath : AssetPath;
+
+            public AssetLocation(string storedPath)
+            {
+                var index = storedPath == null ? -1 : storedPath.IndexOf(BGFieldUnitySprite.SpriteLocation.Separator);
+                if (index < 0)
+                {
+                    Location = AssetLocationEnum.File;
+                    AssetPath = storedPath;
+                    return;
+                }
+
+                Location = AssetLocationEnum.Asset;
+                AssetPath = storedPath.Substring(0, index);
+                SubAssetPath = storedPath.Substring(index + 1);
+            }
+
+            public AssetLocation(AssetLocationEnum location, string assetPath, string subAssetPath)
+            {
+                Location = location;
+                AssetPath = assetPath;
+                SubAssetPath = location == AssetLocationEnum.File ? null : subAssetPath;
+            }
+
+            public override string ToString() => FullPath;
+        }
+
         public BGFieldUnityObject(BGMetaEntity meta, string name) : base(meta, name)
         {
         }
@@ -297,10 +492,21 @@ namespace BansheeGz.BGDatabase
         {
         }
 
+        /// <summary>
+        /// Loads the main asset, or for "path|name" the first asset with that name among all assets at the path
+        /// </summary>
         protected override Object StoredToValue(string stored)
         {
             if (string.IsNullOrEmpty(stored)) return null;
-            var asset = AssetLoader.Load<Object>(stored);
+            var location = new AssetLocation(stored);
+            Object asset;
+            if (location.Location == AssetLocationEnum.Asset)
+            {
+                var all = AssetLoader.LoadAll<Object>(location.AssetPath);
+                asset = all == null ? null : Array.Find(all, o => o != null && o.name == location.SubAssetPath);
+            }
+            else asset = AssetLoader.Load<Object>(stored);
+
             return asset == null || CanBeAssigned(asset) ? asset : null;
         }
 

@@ -95,6 +95,12 @@ namespace BansheeGz.BGDatabase
         public bool Singleton { get; set; }
 
         /// <summary>
+        /// Is the lazy-load add-on on and the table's content not loaded yet? This runtime loads the content of every
+        /// table together with the database, so a table's content is never left to load later.
+        /// </summary>
+        public bool LazyLoadingEnabledAndNotLoadedYet => false;
+
+        /// <summary>
         /// Readonly flag set by the user (affects generated code)
         /// </summary>
         public bool UserDefinedReadonly { get; set; }

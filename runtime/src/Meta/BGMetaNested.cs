@@ -51,6 +51,20 @@ namespace BansheeGz.BGDatabase
         public BGEntity GetOwner(BGEntity nestedEntity) => OwnerRelation?[nestedEntity.Index];
 
         /// <summary>
+        /// New row of the owner row (the owner relation is set silently, before the row-added events fire)
+        /// </summary>
+        public BGEntity NewEntity(BGEntity owner) => NewEntity(owner, new NewEntityContext(null));
+
+        public BGEntity NewEntity(BGEntity owner, BGId entityId) => NewEntity(owner, new NewEntityContext(null) {Id = entityId});
+
+        public BGEntity NewEntity(BGEntity owner, NewEntityContext context) =>
+            NewEntity(new NewEntityContext(entity =>
+            {
+                Repo.Events.WithEventsDisabled(() => OwnerRelation[entity.Index] = owner);
+                context.Callback?.Invoke(entity);
+            }) {Id = context.Id});
+
+        /// <summary>
         /// The nested rows of the owner row
         /// </summary>
         public System.Collections.Generic.List<BGEntity> GetNested(BGEntity owner) =>

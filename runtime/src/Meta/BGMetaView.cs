@@ -215,7 +215,7 @@ namespace BansheeGz.BGDatabase
         /// <summary>
         /// Ids of the included tables
         /// </summary>
-        public List<BGId> IncludedMetas => new List<BGId>(includedMetas);
+        public BGId[] IncludedMetas => includedMetas.ToArray();
 
         public bool IsIncluded(BGId metaId) => includedMetas.Contains(metaId);
 

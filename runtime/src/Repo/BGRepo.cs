@@ -49,6 +49,16 @@ namespace BansheeGz.BGDatabase
             addons = new BGAddons(this);
         }
 
+        /// <summary>
+        /// A copy of the source database (through its binary form); without copyEntities the tables
+        /// of the copy have no rows.
+        /// </summary>
+        public BGRepo(BGRepo source, bool copyEntities) : this()
+        {
+            Load(source.Save());
+            if (!copyEntities) ForEachMeta(meta => meta.ClearEntities());
+        }
+
         //================================================================================================
         //                                              Metas
         //================================================================================================

@@ -29,5 +29,16 @@ namespace BansheeGz.BGDatabase
             foreach (var error in errors) builder.AppendLine(error);
             return builder.ToString();
         }
+
+        /// <summary>
+        /// At most maxErrors lines, then a line counting the rest.
+        /// </summary>
+        public string ToString(int maxErrors)
+        {
+            var builder = new StringBuilder();
+            for (var i = 0; i < errors.Count && i < maxErrors; i++) builder.AppendLine(errors[i]);
+            if (errors.Count > maxErrors) builder.AppendLine("... (" + (errors.Count - maxErrors) + " more)");
+            return builder.ToString();
+        }
     }
 }
