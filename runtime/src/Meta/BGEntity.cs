@@ -47,9 +47,22 @@ namespace BansheeGz.BGDatabase
         /// </summary>
         public string FullName => meta.Name + "." + (string.IsNullOrEmpty(Name) ? Id.ToString() : Name);
 
-        internal BGEntity(BGMetaEntity meta, BGId id) : base(id)
+        protected internal BGEntity(BGMetaEntity meta, BGId id) : base(id)
         {
             this.meta = meta;
+        }
+
+        protected BGEntity(BGMetaEntity meta) : this(meta, BGId.NewId)
+        {
+        }
+
+        /// <summary>
+        /// Creates a table's rows as instances of the class generated for the table (code generation add-on)
+        /// </summary>
+        public interface EntityFactory
+        {
+            BGEntity NewEntity(BGMetaEntity meta);
+            BGEntity NewEntity(BGMetaEntity meta, BGId id);
         }
 
         internal void MarkDeleted()

@@ -347,7 +347,8 @@ namespace BansheeGz.BGDatabase
         {
             if (id2Entity.ContainsKey(id)) throw new BGException("Row with id $ already exists in table $", id, Name);
             DataVersion++;
-            var entity = new BGEntity(this, id) {index = entities.Count};
+            var entity = NewEntityInstance(id);
+            entity.index = entities.Count;
             entities.Add(entity);
             id2Entity.Add(id, entity);
             foreach (var field in fields) field.OnEntityAdded(entity.index);

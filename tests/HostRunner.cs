@@ -1,0 +1,40 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace BGDatabase.Tests
+{
+    /// <summary>Runs stubs/EditorHost as its own process on a project folder with a script of steps.</summary>
+    public static class HostRunner
+    {
+        /// <summary>A new engine project folder (with Assets/) under the temp folder.</summary>
+        public static string NewProject()
+        {
+            var project = Path.Combine(Path.GetTempPath(), "bg-host-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(project, "Assets"));
+            return project;
+        }
+
+        public static (int exitCode, string output) Run(string projectFolder, string script)
+        {
+            var scriptFile = Path.Combine(projectFolder, "steps.txt");
+            File.WriteAllText(scriptFile, script);
+            var dotnet = Environment.GetEnvironmentVariable("DOTNET_HOST_PATH");
+            var start = new ProcessStartInfo(string.IsNullOrEmpty(dotnet) ? "dotnet" : dotnet)
+            {
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false
+            };
+            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "EditorHost.dll"));
+            start.ArgumentList.Add(projectFolder);
+            start.ArgumentList.Add(scriptFile);
+            using var process = Process.Start(start);
+            var stderr = process.StandardError.ReadToEndAsync();
+            var output = process.StandardOutput.ReadToEnd();
+            Assert.True(process.WaitForExit(120000), "host did not finish");
+            return (process.ExitCode, output + stderr.Result);
+        }
+    }
+}
