@@ -25,6 +25,11 @@ namespace BansheeGz.BGDatabase.Editor
         public int Height => height;
 
         /// <summary>
+        /// The name the texture gets (the icon's name), so an icon-only control can be told apart.
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
         /// The texture for this resource. A texture destroyed outside this class (Unity null) is
         /// created again.
         /// </summary>
@@ -34,6 +39,7 @@ namespace BansheeGz.BGDatabase.Editor
             {
                 if (texture != null) return texture;
                 texture = CreateBlank(width, height);
+                if (Name != null) texture.name = Name;
                 return texture;
             }
         }

@@ -8,6 +8,8 @@ namespace BansheeGz.BGDatabase.Editor
     /// </summary>
     public static class BGBinaryResourcesDark
     {
+        static BGBinaryResourcesDark() => BGEditorIcon.NameFields(typeof(BGBinaryResourcesDark));
+
         public static readonly BGEditorIcon BGAttention = new BGEditorIcon();
         public static readonly BGEditorIcon BGBackground = new BGEditorIcon();
         public static readonly BGEditorIcon BGBatchWrite = new BGEditorIcon();

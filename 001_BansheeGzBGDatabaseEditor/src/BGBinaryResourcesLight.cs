@@ -8,6 +8,8 @@ namespace BansheeGz.BGDatabase.Editor
     /// </summary>
     public static class BGBinaryResourcesLight
     {
+        static BGBinaryResourcesLight() => BGEditorIcon.NameFields(typeof(BGBinaryResourcesLight));
+
         public static readonly BGEditorIcon BGAttention = new BGEditorIcon();
         public static readonly BGEditorIcon BGBackground = new BGEditorIcon();
         public static readonly BGEditorIcon BGBatchWrite = new BGEditorIcon();

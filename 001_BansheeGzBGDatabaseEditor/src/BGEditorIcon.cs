@@ -45,6 +45,17 @@ namespace BansheeGz.BGDatabase.Editor
         }
 
         /// <summary>
+        /// Names each icon held in a public static field of the given class after its field.
+        /// </summary>
+        public static void NameFields(Type holder)
+        {
+            foreach (var field in holder.GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+            {
+                if (field.GetValue(null) is BGEditorIcon icon) icon.Name = field.Name;
+            }
+        }
+
+        /// <summary>
         /// Decompresses a gzip-compressed byte array.
         /// </summary>
         public static byte[] Unzip(byte[] bytes)

@@ -66,8 +66,8 @@ namespace BansheeGz.BGDatabase.Editor
 				});
 	
 
-				//right
-				BGEditorUtility.Vertical(rightViewStyle, () => { RightView.Gui(); },
+				//right (empty until a pane is assigned: the filter split pane sets it on selection)
+				BGEditorUtility.Vertical(rightViewStyle, () => { RightView?.Gui(); },
 					GUILayout.ExpandHeight(true) );
 			});
 		}

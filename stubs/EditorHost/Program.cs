@@ -7,6 +7,8 @@
 //   menu <path>                    runs the static method with [MenuItem(path)]
 //   click <label>                  the next button/toggle/foldout/tab with that text (or tooltip) is clicked;
 //                                  if only a plain label/row has that text, the mouse goes down and up on it
+//                                  (`click <label> #n`: the n-th control with that label, e.g. a row's icon button;
+//                                  `click " #n"`: the n-th control with no label, e.g. a table cell's toggle)
 //   set <label> <value>            the next field with that label returns the value (see the rule below)
 //   choose <item path>             picks that item of the context/popup menu shown last (or of the next one)
 //   answer <button text>           the next dialog returns that button
@@ -69,6 +71,8 @@ namespace EditorHost
         public static int Run(string projectFolder, string script)
         {
             HostState.ProjectFolder = Path.GetFullPath(projectFolder).TrimEnd('/', '\\').Replace('\\', '/');
+            // the editor runs in its project folder: project-relative paths ("Assets/...") resolve there
+            Directory.SetCurrentDirectory(HostState.ProjectFolder);
             foreach (var name in PartAssemblies)
             {
                 try

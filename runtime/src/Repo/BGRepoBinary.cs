@@ -167,6 +167,8 @@ namespace BansheeGz.BGDatabase
         public void Read(BGRepo repo, byte[] content)
         {
             if (content == null) throw new BGException("Can not read database: content is null");
+            // an empty file is a new, empty database (the editor's create page writes one)
+            if (content.Length == 0) return;
             var reader = new BGBinaryReader(content);
             foreach (var c in Magic)
                 if (reader.IsEnd || reader.ReadByte() != (byte) c)

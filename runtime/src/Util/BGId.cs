@@ -54,15 +54,31 @@ namespace BansheeGz.BGDatabase
 
         private static Guid ParseGuid(string value)
         {
-            if (!Guid.TryParse(value == null ? null : value.Trim(), out var guid)) throw new BGException("Can not parse id from string: $", value);
+            if (!TryParseGuid(value, out var guid)) throw new BGException("Can not parse id from string: $", value);
             return guid;
+        }
+
+        /// <summary>
+        /// The Guid form or the short form (22 chars: the 16 bytes in base64 without padding, as the editor's fixed ids are written)
+        /// </summary>
+        private static bool TryParseGuid(string value, out Guid guid)
+        {
+            guid = Guid.Empty;
+            if (string.IsNullOrEmpty(value)) return false;
+            value = value.Trim();
+            if (Guid.TryParse(value, out guid)) return true;
+            if (value.Length != 22) return false;
+            var bytes = new byte[16];
+            if (!Convert.TryFromBase64String(value + "==", bytes, out var written) || written != 16) return false;
+            guid = new Guid(bytes);
+            return true;
         }
 
         public static BGId Parse(string value) => new BGId(ParseGuid(value));
 
         public static bool TryParse(string value, out BGId id)
         {
-            if (!string.IsNullOrEmpty(value) && Guid.TryParse(value.Trim(), out var guid))
+            if (TryParseGuid(value, out var guid))
             {
                 id = new BGId(guid);
                 return true;

@@ -85,11 +85,9 @@ namespace UnityEngine
 
     public static class Time
     {
-        private static readonly Stopwatch Clock = Stopwatch.StartNew();
+        public static float realtimeSinceStartup => (float) UnityStub.HostState.Now;
 
-        public static float realtimeSinceStartup => (float) Clock.Elapsed.TotalSeconds;
-
-        public static double realtimeSinceStartupAsDouble => Clock.Elapsed.TotalSeconds;
+        public static double realtimeSinceStartupAsDouble => UnityStub.HostState.Now;
 
         public static float time => realtimeSinceStartup;
 

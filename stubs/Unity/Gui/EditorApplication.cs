@@ -19,8 +19,6 @@ namespace UnityEditor
 
         public delegate void HierarchyWindowItemCallback(int instanceID, Rect selectionRect);
 
-        private static readonly Stopwatch clock = Stopwatch.StartNew();
-
         /// <summary>run once, after the windows are drawn</summary>
         public static CallbackFunction delayCall;
 
@@ -37,7 +35,7 @@ namespace UnityEditor
 
         public static bool isCompiling => false;
 
-        public static double timeSinceStartup => clock.Elapsed.TotalSeconds;
+        public static double timeSinceStartup => UnityStub.HostState.Now;
 
         public static void RepaintHierarchyWindow()
         {

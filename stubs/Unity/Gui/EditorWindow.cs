@@ -110,9 +110,13 @@ namespace UnityEditor
         public void ShowAsDropDown(Rect buttonRect, Vector2 windowSize)
         {
             position = new Rect(buttonRect.x, buttonRect.yMax, windowSize.x, windowSize.y);
+            dropDown = true;
             Show();
             Focus();
         }
+
+        /// <summary>shown with ShowAsDropDown: the editor closes it once it loses focus</summary>
+        private bool dropDown;
 
         public void Close()
         {
@@ -132,6 +136,7 @@ namespace UnityEditor
             var previous = focusedWindow;
             focusedWindow = this;
             if (previous) previous.SendMessageInternal("OnLostFocus");
+            if (previous && previous.dropDown) previous.Close();
             SendMessageInternal("OnFocus");
         }
 

@@ -98,7 +98,7 @@ namespace UnityEngine
         public static bool Button(Rect position, GUIContent content, GUIStyle style)
         {
             Imgui.LastRect = position;
-            var label = content?.Label ?? "";
+            var label = Imgui.ButtonLabel(content, style);
             var clicked = Imgui.Click(label);
             Imgui.Record("Button", label, "", position);
             return clicked;

@@ -72,7 +72,7 @@ namespace UnityEngine
         public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options)
         {
             var rect = Imgui.Next(content, style, options);
-            var label = content?.Label ?? "";
+            var label = Imgui.ButtonLabel(content, style);
             var clicked = Imgui.Click(label);
             Imgui.Record("Button", label, "", rect);
             return clicked;

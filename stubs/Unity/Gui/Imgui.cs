@@ -268,6 +268,15 @@ namespace UnityStub
             return result;
         }
 
+        /// <summary>a button's label: its text or tooltip; an icon-only button without either is named by its image (the content's, else its style's background), as a person tells it by its icon</summary>
+        internal static string ButtonLabel(GUIContent content, GUIStyle style)
+        {
+            var label = content?.Label ?? "";
+            if (label.Length > 0) return label;
+            var image = content?.image?.name;
+            return string.IsNullOrEmpty(image) ? style?.normal?.background?.name ?? "" : image;
+        }
+
         /// <summary>a clickable control (button, toggle, foldout, tab) reports the pending click</summary>
         internal static bool Click(string label)
         {

@@ -99,6 +99,8 @@ namespace UnityStub
             found ??= inspectors.FirstOrDefault(i => i.Title == typeName || i.Component.GetType().Name == typeName || i.Editor.GetType().Name == typeName);
             if (found == null) return "no open window '" + typeName + "' (open: " + string.Join(", ", Surfaces) + ")";
             target = found;
+            // a person turning to a window clicks into it: it gets the focus (a drop-down losing it closes)
+            if (found is EditorWindow window) window.Focus();
             return null;
         }
 
@@ -138,6 +140,7 @@ namespace UnityStub
         /// <summary>one frame: every open window and inspector is drawn (Layout pass, mouse passes for a click on a plain label, Repaint pass), then the deferred menu callbacks and EditorApplication.delayCall/update</summary>
         public static void Frame()
         {
+            HostState.AdvanceClock();
             Imgui.DisabledHits.Clear();
             LastFrame.Clear();
             if (target is EditorWindow closed && !closed.IsOpen) target = null;

@@ -34,11 +34,29 @@ namespace UnityStub
             if (depth > 0) depth--;
         }
 
+        //================================= the clock
+        /// <summary>how long a person's step takes on the editor's clock: time-based effects (a page slide, a delayed save) end between two steps</summary>
+        public const double StepSeconds = 1;
+
+        private static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+
+        private static int frames;
+
+        /// <summary>seconds since start-up on the editor's clock: real time plus StepSeconds a frame drawn</summary>
+        public static double Now => clock.Elapsed.TotalSeconds + frames * StepSeconds;
+
+        /// <summary>one frame begins (the host calls it once a frame)</summary>
+        public static void AdvanceClock()
+        {
+            frames++;
+        }
+
         /// <summary>clears the frame lines and the group depth (the host calls it before drawing)</summary>
         public static void BeginFrame()
         {
             Frame.Clear();
             depth = 0;
+            clicksSeen = 0;
         }
 
         /// <summary>resets the group depth only (a new window or pass inside the same frame)</summary>
@@ -79,10 +97,26 @@ namespace UnityStub
             if (Failure == null) Failure = message;
         }
 
-        /// <summary>buttons, toggles, foldouts, tabs, rows, UIElements buttons</summary>
+        /// <summary>controls with the label of a pending `label #n` click passed over in this pass</summary>
+        private static int clicksSeen;
+
+        /// <summary>buttons, toggles, foldouts, tabs, rows, UIElements buttons; `label #n` is the n-th control with that label in the pass (e.g. the delete button of the second row; ` #n` with no label: the n-th unlabeled one)</summary>
         public static bool TakeClick(string label)
         {
-            if (!Accepting || PendingClick == null || label == null || !string.Equals(PendingClick, label.Trim(), StringComparison.Ordinal)) return false;
+            if (!Accepting || PendingClick == null || label == null) return false;
+            // a label of more than one line is named as the dump shows it (line breaks as \n)
+            label = label.Replace("\r", "").Replace("\n", "\\n");
+            var wanted = PendingClick;
+            var ordinal = 1;
+            var hash = wanted.LastIndexOf(" #", StringComparison.Ordinal);
+            if (!string.Equals(wanted, label.Trim(), StringComparison.Ordinal) && hash >= 0 && int.TryParse(wanted.Substring(hash + 2), out var n) && n > 0)
+            {
+                wanted = wanted.Substring(0, hash);
+                ordinal = n;
+            }
+
+            if (!string.Equals(wanted, label.Trim(), StringComparison.Ordinal)) return false;
+            if (++clicksSeen < ordinal) return false;
             PendingClick = null;
             return true;
         }
