@@ -23,15 +23,16 @@ namespace BGDatabase.Tests
 
         /// <summary>
         /// Assets/Sprites/hero.png and villain.png (sprites), addressable as "chars/hero" and "chars/villain";
-        /// a table "items" with one row and a sprite field "icon" loaded by the given loader.
+        /// a table "items" with one row "sword" and a sprite field "icon" loaded by the given loader, holding storedPath.
         /// </summary>
-        private static string NewProject(BGAssetLoaderA loader)
+        private static string NewProject(BGAssetLoaderA loader, string storedPath = null)
         {
             var project = HostRunner.NewProject();
             var repo = new BGRepo();
             var items = new BGMetaRow(repo, "items");
             var icon = new BGFieldUnitySprite(items, "icon") {AssetLoader = loader};
             items.NewEntity().Name = "sword";
+            icon.SetAssetPath(0, storedPath);
             Directory.CreateDirectory(Path.GetDirectoryName(DatabasePath(project)));
             File.WriteAllBytes(DatabasePath(project), new BGRepoBinary().Write(repo));
 
@@ -47,13 +48,14 @@ namespace BGDatabase.Tests
             return project;
         }
 
-        /// <summary>a 4x4 PNG (signature, IHDR, IEND) with a meta whose importer makes it a single sprite</summary>
+        /// <summary>a 4x4 transparent PNG with a meta whose importer makes it a single sprite</summary>
         private static void WriteSprite(string folder, string name, string guid)
         {
             var png = new byte[]
             {
                 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A,
                 0, 0, 0, 13, 0x49, 0x48, 0x44, 0x52, 0, 0, 0, 4, 0, 0, 0, 4, 8, 6, 0, 0, 0, 0xA9, 0xF1, 0x9E, 0x7E,
+                0, 0, 0, 12, 0x49, 0x44, 0x41, 0x54, 0x78, 0xDA, 0x63, 0x60, 0xA0, 0x1C, 0, 0, 0, 0x44, 0, 0x01, 0xE9, 0x1E, 0x9B, 0x51,
                 0, 0, 0, 0, 0x49, 0x45, 0x4E, 0x44, 0xAE, 0x42, 0x60, 0x82
             };
             File.WriteAllBytes(Path.Combine(folder, name + ".png"), png);
@@ -73,10 +75,59 @@ namespace BGDatabase.Tests
         }
 
         [Fact]
-        public void Scratch()
+        public void SpriteIsPickedByAddressKeptAfterReloadAndResolvedByGuid()
         {
             var project = NewProject(new BGAssetLoaderAddressables());
-            File.WriteAllText("/tmp/job002/proj.txt", project);
+            try
+            {
+                // the row's sprite is chosen in the Database tab: the file is looked up among the addressable entries
+                Run(project, Open + "click items\nclick None\nwindow BGPopup\nfile Assets/Sprites/hero.png\nclick Choose\nwindow BGRepoWindow\n" + Save);
+                Assert.Equal("chars/hero", SavedIcon(project).GetAssetPath(0));
+
+                // reloaded: the cell loads the entry; then the field's loader is switched to guid mode in the
+                // Configuration tab and the other sprite is chosen
+                var output = Run(project, Open + "click items\nclick hero\nwindow BGPopup\ndump\n" +
+                                          "window BGRepoWindow\nclick Configuration\nclick items\nclick BGButtonSettings\nwindow BGPopup\nset Loader AddressablesByGuid\n" +
+                                          "window BGRepoWindow\nclick Database\nclick items\nclick hero\nwindow BGPopup\nfile Assets/Sprites/villain.png\nclick Choose\n" +
+                                          "window BGRepoWindow\nclick villain.png\nwindow BGPopup\ndump\nwindow BGRepoWindow\n" + Save);
+                Assert.Contains("[TextField] Loader: Addressables\n", output);
+                Assert.Contains("[TextField] Path: chars/hero\n", output);
+                Assert.Contains("[TextField] Full Path: Assets/Sprites/hero.png\n", output);
+                Assert.Contains("[Label] Size: 69.00 Bytes", output);
+                Assert.Contains("[TextField] Loader: AddressablesByGuid\n", output);
+                Assert.Contains("[TextField] Path: " + VillainGuid + "\n", output);
+                Assert.Contains("[TextField] Full Path: Assets/Sprites/villain.png\n", output);
+
+                var icon = SavedIcon(project);
+                Assert.IsType<BGAssetLoaderAddressablesByGuid>(icon.AssetLoader);
+                Assert.Equal(VillainGuid, icon.GetAssetPath(0));
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
+
+        [Fact]
+        public void AddressNoEntryHasIsNotLoadedAndAFileThatIsNotAddressableIsRefused()
+        {
+            var project = NewProject(new BGAssetLoaderAddressables(), "chars/ghost");
+            try
+            {
+                var sprites = Path.Combine(project, "Assets", "Sprites");
+                WriteSprite(sprites, "plain", "3333333333333333cccccccccccccccc");
+
+                var output = Run(project, Open + "click items\nclick None[not loaded]\nwindow BGPopup\ndump\n" +
+                                          "file Assets/Sprites/plain.png\nclick Choose\nwindow BGRepoWindow\n" + Save);
+                Assert.Contains("[TextField] Path: chars/ghost\n", output);
+                Assert.Contains("[TextField] : Asset can not be found", output);
+                Assert.Contains("[Dialog] Error: Asset is not addressable!", output);
+                Assert.Equal("chars/ghost", SavedIcon(project).GetAssetPath(0));
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
         }
     }
 }

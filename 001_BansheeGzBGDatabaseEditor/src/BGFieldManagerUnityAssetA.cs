@@ -251,7 +251,8 @@ namespace BansheeGz.BGDatabase.Editor
       for (var i = Size2Label.Length - 1; i >= 0; i--)
       {
         var pair = Size2Label[i];
-        if (value >= pair.Key) return (value / (double) pair.Key).ToString("0.00") + pair.Value;
+        // " Byte" and " Bytes" both count single bytes: the key 2 only marks where the plural starts.
+        if (value >= pair.Key) return (value / (double) (pair.Key < 1024L ? 1L : pair.Key)).ToString("0.00") + pair.Value;
       }
 
       return "unknown";
