@@ -11,5 +11,11 @@ namespace BansheeGz.BGDatabase.Editor
         public BGEditorLocalizationGo()
         {
         }
+
+        protected override void OnEnable()
+        {
+            if (delegateEditor == null)
+                delegateEditor = new BGEditorEntityGoLocalization(new BGEditorEntityGoDefault.BGEditorEntityGoContext((BGEntityGo) target, serializedObject, Repaint));
+        }
     }
 }

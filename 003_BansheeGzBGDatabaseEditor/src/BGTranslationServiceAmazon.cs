@@ -93,6 +93,8 @@ namespace BansheeGz.BGDatabase.Editor
                 value => BGSettingsLocalization.Model.AmazonKey = value, true);
             BGSettingsEditor.TextField(new GUIContent("Access Secret (*)", "Access secret must be obtained from Amazon"), BGSettingsLocalization.Model.AmazonSecret,
                 value => BGSettingsLocalization.Model.AmazonSecret = value, true);
+            BGSettingsEditor.TextField(new GUIContent("Endpoint", "Amazon Translate service url"), BGSettingsLocalization.Model.AmazonUrl,
+                value => BGSettingsLocalization.Model.AmazonUrl = value);
             base.SettingsViewGui();
         }
 

@@ -120,9 +120,11 @@ namespace BansheeGz.BGDatabase
 
     /// <summary>
     /// The localization add-on's settings table ("Localization", one row): its nested table "Locale" lists the
-    /// locales and its relation field "current" points to the current locale. Created by the add-on.
+    /// locales and its relation field "current" points to the current locale. Created by the add-on; listed in the
+    /// Database tab, where the locales are managed ("Database->Localization"); it has no descriptor name, so it is not
+    /// offered when a table is added by hand.
     /// </summary>
-    [MetaDescriptor(Name = "localizationSettings", SkipInList = true, ManagerType = "BansheeGz.BGDatabase.Editor.BGMetaManagerLocalizationSettings")]
+    [MetaDescriptor(ManagerType = "BansheeGz.BGDatabase.Editor.BGMetaManagerLocalizationSettings")]
     public class BGMetaLocalizationSettings : BGMetaEntity
     {
         public BGMetaLocalizationSettings(BGRepo repo, BGId id, string name) : base(repo, id, name)

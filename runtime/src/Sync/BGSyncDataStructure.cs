@@ -286,7 +286,9 @@ namespace BansheeGz.BGDatabase
                     if (string.IsNullOrEmpty(name) || string.Equals(name, BGSyncEngine.IdColumn)) continue;
                     var fieldData = new BGSyncFieldData(metaData, name);
                     var existing = meta?.GetField(name, false);
-                    fieldData.fieldType = existing != null ? existing.GetType() : GuessType(sheet, column);
+                    //a new table gets the name field of every row table: its "name" column goes there
+                    fieldData.fieldType = existing != null ? existing.GetType()
+                        : meta == null && string.Equals(name, BGFieldEntityName.NameFieldName) ? typeof(BGFieldEntityName) : GuessType(sheet, column);
                     metaData.fields.Add(fieldData);
                 }
 

@@ -74,7 +74,10 @@ namespace BansheeGz.BGDatabase
             return true;
         }
 
-        public static BGId Parse(string value) => new BGId(ParseGuid(value));
+        /// <summary>
+        /// The id of the string form; Empty if the value is null, empty or not an id (the editor's callers test IsEmpty)
+        /// </summary>
+        public static BGId Parse(string value) => TryParse(value, out var id) ? id : Empty;
 
         public static bool TryParse(string value, out BGId id)
         {

@@ -192,16 +192,19 @@ namespace UnityStub
             HostState.Accepting = target == null || target == surface;
             Pass(EventType.Layout, Event.Nowhere, rect, onGui, printed);
 
+            // a window that closed itself in a pass gets no further passes
+            bool Closed() => surface is EditorWindow window && !window.IsOpen;
+
             // a click no button took, on a plain label or row: the mouse goes down and up on it
-            if (HostState.Accepting && HostState.PendingClick != null && Imgui.LabelRects.TryGetValue(HostState.PendingClick, out var labelRect))
+            if (!Closed() && HostState.Accepting && HostState.PendingClick != null && Imgui.LabelRects.TryGetValue(HostState.PendingClick, out var labelRect))
             {
                 HostState.PendingClick = null;
                 var point = labelRect.center;
                 Pass(EventType.MouseDown, point, rect, onGui, printed);
-                Pass(EventType.MouseUp, point, rect, onGui, printed);
+                if (!Closed()) Pass(EventType.MouseUp, point, rect, onGui, printed);
             }
 
-            Pass(EventType.Repaint, Event.Nowhere, rect, onGui, printed);
+            if (!Closed()) Pass(EventType.Repaint, Event.Nowhere, rect, onGui, printed);
             LastFrame.AddRange(HostState.Frame);
             HostState.Accepting = true;
         }

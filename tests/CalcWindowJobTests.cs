@@ -1,0 +1,170 @@
+using System;
+using System.IO;
+using BansheeGz.BGDatabase;
+using Xunit;
+
+namespace BGDatabase.Tests
+{
+    /// <summary>
+    /// Job 11 (the calc graph window, BGCalcWindow) and the Diagram add-on's window (BGDiagramWindow) of job 9, run
+    /// through the host from `menu Window/BGDatabase` on a project whose database file the test builds with the runtime.
+    /// </summary>
+    public class CalcWindowJobTests
+    {
+        private static string DatabasePath(string project) => Path.Combine(project, "Assets", "Resources", "bansheegz_database.bytes");
+
+        private static string NewProject(Action<BGRepo> build)
+        {
+            var project = HostRunner.NewProject();
+            var repo = new BGRepo();
+            build(repo);
+            Directory.CreateDirectory(Path.Combine(project, "Assets", "Resources"));
+            File.WriteAllBytes(DatabasePath(project), new BGRepoBinary().Write(repo));
+            return project;
+        }
+
+        /// <summary>a table "items" with an int field "count" (one row, count 5) and a calc int field "total"</summary>
+        private static string NewCalcProject()
+        {
+            return NewProject(repo =>
+            {
+                var items = new BGMetaRow(repo, "items");
+                var count = new BGFieldInt(items, "count");
+                new BGFieldCalcInt(items, "total");
+                count[items.NewEntity().Index] = 5;
+            });
+        }
+
+        private static BGRepo Saved(string project) => new BGRepoBinary().Read(File.ReadAllBytes(DatabasePath(project)));
+
+        private static string Run(string project, string script)
+        {
+            var (exitCode, output) = HostRunner.Run(project, script);
+            Assert.True(exitCode == 0, output);
+            Assert.DoesNotContain("[Exception]", output);
+            return output;
+        }
+
+        /// <summary>Save Repo writes the file two editor ticks later: two more frames</summary>
+        private const string Save = "window BGRepoWindow\nclick Save Repo\nwindow BGRepoWindow\nwindow BGRepoWindow\n";
+
+        /// <summary>from the main window to the calc window of the first row's "total" cell, giving the row its own graph</summary>
+        private const string OpenRowGraph = "menu Window/BGDatabase\nclick items\nclick 0\nwindow BGPopup\nclick Create\nclick Edit [1 nodes]\nwindow BGCalcWindow\n";
+
+        [Fact]
+        public void CalcCellShowsTheGraphResultOfIntFieldPlusLiteral()
+        {
+            var project = NewCalcProject();
+            try
+            {
+                var output = Run(project, OpenRowGraph +
+                                          "search Get current entity\nsearch Get [items]\nsearch Math/Int/Add\nsearch Int literal\nsearch Set result\n" +
+                                          "connect START.Out \"Set result.In\"\n" +
+                                          "connect \"Current entity.Entity[Entity]\" \"Get [items].Entity[EntityRuntime]\"\n" +
+                                          "connect \"Get [items].count[Int]\" \"Add (int).X[Int]\"\n" +
+                                          "connect \"Int literal.Value[Int]\" \"Add (int).Y[Int]\"\n" +
+                                          "connect \"Add (int).Sum[Int]\" \"Set result.Result[Int]\"\n" +
+                                          // the literal's value: its button opens a small editor window
+                                          "click 0\nwindow PopupEditor\nset IntegerField 7\n" +
+                                          // the cell shows count + 7; then count changes to 9
+                                          "window BGRepoWindow\ndump\nset \"\" 9\ndump\n" + Save);
+
+                Assert.Contains("[Edge] Add (int).Sum[Int]: Set result.Result[Int]", output);
+                Assert.Contains("[Edge] Int literal.Value[Int]: Add (int).Y[Int]", output);
+                Assert.Contains("[Button] 7: ", output);
+                Assert.Matches(@"\[IntField\] : 5\s+\[Button\] 12: ", output);
+                Assert.Matches(@"\[IntField\] : 9\s+\[Button\] 16: ", output);
+
+                var items = Saved(project).GetMeta("items");
+                Assert.Equal(9, ((BGFieldInt) items.GetField("count"))[0]);
+                var total = (BGFieldCalcInt) items.GetField("total");
+                Assert.Equal(6, total.GetStoredValue(0).Graph.UnitsCount);
+                Assert.Equal(16, total[0]);
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
+
+        [Fact]
+        public void VariablesAddedInTheWindowAreKeptAfterSaveAndReload()
+        {
+            var project = NewCalcProject();
+            try
+            {
+                var output = Run(project, OpenRowGraph +
+                                          "click BGGraphExpand\nclick Press to add\nwindow BGPopup\nset Var type Int\nset Var name bonus\nclick Add a variable\n" +
+                                          // the Public toggle of the new variable (the first control with no label)
+                                          "window BGCalcWindow\nclick \" #1\"\n" +
+                                          // a second variable of the same name is refused with the code's message
+                                          "click Press to add\nwindow BGPopup\nset Var name bonus\nclick Add a variable\n" + Save +
+                                          // reload the database from its file and open the graph again
+                                          "click Reload\nwindow BGRepoWindow\nclick items\nclick 0\nwindow BGPopup\nclick Edit [1 nodes]\n" +
+                                          "window BGCalcWindow\nclick BGGraphExpand\ndump\n");
+
+                Assert.Contains("Name should be unique. Var with such name 'bonus' already exists", output);
+                var reopened = output.Substring(output.LastIndexOf("== BGCalcWindow (BGDatabase:Graph) ==", StringComparison.Ordinal));
+                Assert.Matches(@"\[TextField\] : bonus\s+\[TextField\] : Int \(disabled\)\s+\[Toggle\] : true", reopened);
+
+                var graph = ((BGFieldCalcInt) Saved(project).GetMeta("items").GetField("total")).GetStoredValue(0).Graph;
+                var variable = graph.GetVars().GetVar("bonus");
+                Assert.NotNull(variable);
+                Assert.True(variable.IsPublic);
+                Assert.Single(graph.GetVars().Variables);
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
+
+        /// <summary>
+        /// The host has no step that drags a node, so the test stores a moved position for the "items" node in the
+        /// add-on's model the way the window's move callback (BGDiagramGraph.GraphViewChanged) does: Ensure(metaId).X/Y.
+        /// </summary>
+        [Fact]
+        public void DiagramWindowShowsRelatedTablesAndKeepsAMovedNodePosition()
+        {
+            BGId itemsId = default;
+            var project = NewProject(repo =>
+            {
+                var shops = new BGMetaRow(repo, "shops");
+                var items = new BGMetaRow(repo, "items");
+                var heroes = new BGMetaRow(repo, "heroes");
+                new BGFieldRelationSingle(items, "shop", shops);
+                new BGFieldRelationSingle(heroes, "item", items);
+                new BGFieldRelationSingle(heroes, "home", shops);
+                itemsId = items.Id;
+                var diagram = new BGAddonDiagram();
+                repo.Addons.Add(diagram);
+                var moved = diagram.Ensure(items.Id);
+                moved.X = 400;
+                moved.Y = 250;
+            });
+            try
+            {
+                var output = Run(project, "menu Window/BGDatabase\nclick Addons\nclick Diagram\nclick Edit graph\nwindow BGDiagramWindow\ndump\n" + Save);
+
+                var diagram = output.Substring(output.LastIndexOf("== BGDiagramWindow (BGDatabase:Diagram) ==", StringComparison.Ordinal));
+                // a node with a stored position is not new; the other two are laid out as new ones
+                Assert.Contains("[Node] items [row]: ", diagram);
+                Assert.Contains("[Node] (NEW*) shops [row]: ", diagram);
+                Assert.Contains("[Node] (NEW*) heroes [row]: ", diagram);
+                Assert.Contains("[Edge] items [row].shop [relationSingle]: (NEW*) shops [row].items.shop", diagram);
+                Assert.Contains("[Edge] (NEW*) heroes [row].item [relationSingle]: items [row].heroes.item", diagram);
+                Assert.Contains("[Edge] (NEW*) heroes [row].home [relationSingle]: (NEW*) shops [row].heroes.home", diagram);
+
+                var saved = Saved(project).Addons.Get<BGAddonDiagram>();
+                Assert.NotNull(saved);
+                var position = saved.Get(itemsId);
+                Assert.Equal(400, position.X);
+                Assert.Equal(250, position.Y);
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
+    }
+}
