@@ -44,6 +44,7 @@ namespace BansheeGz.BGDatabase.Editor
                 Add(BGMergeModelA.SourceEnum.Key, New(253, 226, 149));
                 Add(BGMergeModelA.SourceEnum.Index, New(251, 207, 160));
                 Add(BGMergeModelA.SourceEnum.View, New(227, 193, 187));
+                Add(BGMergeModelA.SourceEnum.Locale, New(190, 120, 255));
             }
         }
 

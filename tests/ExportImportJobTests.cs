@@ -1,0 +1,339 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Http;
+using System.Runtime.CompilerServices;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using BansheeGz.BGDatabase;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
+using Xunit;
+
+namespace BGDatabase.Tests
+{
+    /// <summary>
+    /// Job 7 (Export/Import tab) and the import structure wizard, run through the host from `menu Window/BGDatabase` on a project
+    /// whose database has tables "type" (a, b) and "item" (sword: price 10, type a; shield: price 20, type b).
+    /// The Google Sheets test sets the process's BG_GOOGLE_SHEETS_URL (the host inherits it): tests doing the same belong in this collection.
+    /// </summary>
+    [Collection("BG_GOOGLE_SHEETS_URL")]
+    public class ExportImportJobTests
+    {
+        private const string Open = "menu Window/BGDatabase\nclick Export/Import\n";
+
+        private static string NewProjectWithDatabase()
+        {
+            var project = HostRunner.NewProject();
+            var repo = new BGRepo();
+            var types = new BGMetaRow(repo, "type");
+            var items = new BGMetaRow(repo, "item");
+            new BGFieldInt(items, "price");
+            new BGFieldRelationSingle(items, "type", types);
+            var a = types.NewEntity();
+            a.Name = "a";
+            var b = types.NewEntity();
+            b.Name = "b";
+            foreach (var (name, price, type) in new[] {("sword", 10, a), ("shield", 20, b)})
+            {
+                var item = items.NewEntity();
+                item.Name = name;
+                item.Set("price", price);
+                item.Set("type", type);
+            }
+
+            var path = DatabaseFile(project);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllBytes(path, new BGRepoBinary().Write(repo));
+            return project;
+        }
+
+        private static string DatabaseFile(string project) => Path.Combine(project, "Assets", "Resources", "bansheegz_database.bytes");
+
+        private static BGRepo SavedRepo(string project) => new BGRepoBinary().Read(File.ReadAllBytes(DatabaseFile(project)));
+
+        /// <summary>steps adding a data source of that type with that name (it is selected after)</summary>
+        private static string AddDataSource(string type, string name) =>
+            $"click Data Sources\nclick BGButtonAdd\nwindow BGPopup\nset Name {name}\nset \"DataSource Type\" {type}\nclick Add\nwindow BGRepoWindow\n";
+
+        /// <summary>steps adding a job of that type with that name using the data source</summary>
+        private static string AddJob(string type, string name, string dataSource) =>
+            $"click Jobs\nclick BGButtonAdd\nwindow BGPopup\nset Name {name}\nset \"Job Type\" {type}\nclick Add\nwindow BGRepoWindow\nset DataSource {dataSource}\n";
+
+        private static string Run(string project, string script)
+        {
+            var (exitCode, output) = HostRunner.Run(project, script);
+            Assert.True(exitCode == 0, output);
+            Assert.DoesNotContain("[Exception]", output);
+            return output;
+        }
+
+        private static void EditSheet(string path, Action<IWorkbook> edit)
+        {
+            IWorkbook workbook;
+            using (var stream = File.OpenRead(path)) workbook = new XSSFWorkbook(stream);
+            edit(workbook);
+            using (var stream = File.Create(path)) workbook.Write(stream);
+        }
+
+        /// <summary>the cell of a sheet in the column with that header, on the row whose "name" column holds the name</summary>
+        private static ICell Cell(IWorkbook workbook, string sheetName, string rowName, string column)
+        {
+            var sheet = workbook.GetSheet(sheetName);
+            Assert.NotNull(sheet);
+            var header = sheet.GetRow(0);
+            int Column(string name)
+            {
+                for (var i = 0; i < header.LastCellNum; i++)
+                    if (header.GetCell(i)?.StringCellValue == name)
+                        return i;
+                throw new Exception("no column " + name + " in " + sheetName);
+            }
+
+            var nameColumn = Column("name");
+            for (var r = 1; r <= sheet.LastRowNum; r++)
+            {
+                var row = sheet.GetRow(r);
+                if (row?.GetCell(nameColumn)?.StringCellValue == rowName) return row.GetCell(Column(column)) ?? row.CreateCell(Column(column));
+            }
+
+            throw new Exception("no row " + rowName);
+        }
+
+        [Fact]
+        public void ExcelJobExportsThenImportsAnEditedCell()
+        {
+            var project = NewProjectWithDatabase();
+            Run(project, Open + AddDataSource("Excel", "xls") + "set File data.xlsx\n" + AddJob("Excel", "xjob", "xls") + "click Export\nclick \"Save All\"\ndump\n");
+
+            var file = Path.Combine(project, "data.xlsx");
+            EditSheet(file, book =>
+            {
+                Assert.Equal(10d, Cell(book, "item", "sword", "price").NumericCellValue);
+                Assert.Equal("a", Cell(book, "type", "a", "name").StringCellValue);
+                Cell(book, "item", "sword", "price").SetCellValue(42d);
+            });
+
+            Run(project, Open + "click Jobs\nclick \"[Excel] xjob\"\nclick Import\nclick \"Save All\"\ndump\n");
+            var items = SavedRepo(project)["item"];
+            Assert.Equal(42, items.GetEntity("sword").Get<int>("price"));
+            Assert.Equal(20, items.GetEntity("shield").Get<int>("price"));
+            Assert.Equal("b", items.GetEntity("shield").Get<BGEntity>("type").Name);
+        }
+
+        [Fact]
+        public void JsonJobExportsThenImportsAnEditedValue()
+        {
+            var project = NewProjectWithDatabase();
+            Run(project, Open + AddDataSource("Json", "js") + "set File data.json\n" + AddJob("Json", "jjob", "js") + "click Export\nclick \"Save All\"\ndump\n");
+
+            //the "item" table's rows: a header row, then one array a row
+            var file = Path.Combine(project, "data.json");
+            var json = JsonNode.Parse(File.ReadAllText(file));
+            var edited = false;
+            foreach (var meta in json["metas"].AsArray())
+            {
+                if ((string) meta["name"] != "item") continue;
+                var rows = meta["rows"].AsArray();
+                var header = rows[0].AsArray();
+                int nameColumn = -1, priceColumn = -1;
+                for (var i = 0; i < header.Count; i++)
+                {
+                    if ((string) header[i] == "name") nameColumn = i;
+                    if ((string) header[i] == "price") priceColumn = i;
+                }
+                for (var r = 1; r < rows.Count; r++)
+                {
+                    if ((string) rows[r][nameColumn] != "shield") continue;
+                    Assert.Equal("20", rows[r][priceColumn].ToString());
+                    rows[r][priceColumn] = "25";
+                    edited = true;
+                }
+            }
+
+            Assert.True(edited);
+            File.WriteAllText(file, json.ToJsonString());
+
+            Run(project, Open + "click Jobs\nclick \"[Json] jjob\"\nclick Import\nclick \"Save All\"\ndump\n");
+            var repo = SavedRepo(project);
+            Assert.Equal(25, repo["item"].GetEntity("shield").Get<int>("price"));
+            Assert.Equal(10, repo["item"].GetEntity("sword").Get<int>("price"));
+            Assert.Equal("a", repo["item"].GetEntity("sword").Get<BGEntity>("type").Name);
+            Assert.Equal(2, repo["type"].CountEntities);
+        }
+
+        [Fact]
+        public void GoogleSheetsJobSignsInThroughTheStandInExportsAndImports()
+        {
+            var project = NewProjectWithDatabase();
+            var data = Path.Combine(project, "sheets");
+            Directory.CreateDirectory(data);
+            var book = Path.Combine(data, "book1.json");
+            File.WriteAllText(book, "{\"properties\":{\"title\":\"Test book\",\"locale\":\"en_US\"},\"sheets\":[]}");
+            using (var standIn = StartStandIn(data, out var url))
+            {
+                Environment.SetEnvironmentVariable(BGDsGoogleSheets.UrlVariable, url);
+                try
+                {
+                    //the person signs in with the browser: the sign-in page shows the code to copy into the token window
+                    string code;
+                    using (var client = new HttpClient()) code = Regex.Match(client.GetStringAsync(url + "/auth?client_id=client").Result, "code-[0-9a-f]+").Value;
+                    Assert.NotEmpty(code);
+
+                    var output = Run(project, Open + AddDataSource("GoogleSheets", "gs")
+                                              + "set \"Client Id\" client\nset \"Client secret\" secret\nset \"Application name\" app\nset \"Spreadsheet ID\" book1\n"
+                                              + "click Get new tokens\nwindow BGOath2WindowRedirect\nclick I want to enter token manually >>\nset \"Code:\" " + code
+                                              + "\nclick Go!\nwindow BGRepoWindow\n"
+                                              + AddJob("GoogleSheets", "gjob", "gs") + "click Export\nclick \"Save All\"\ndump\n");
+                    Assert.Contains("[OpenURL] " + url + "/auth?", output);
+
+                    var json = JsonNode.Parse(File.ReadAllText(book));
+                    JsonNode itemSheet = null;
+                    foreach (var sheet in json["sheets"].AsArray())
+                        if ((string) sheet["properties"]["title"] == "item")
+                            itemSheet = sheet;
+                    Assert.NotNull(itemSheet);
+                    Assert.Equal("price", (string) itemSheet["values"][0][2]);
+                    Assert.Equal("sword", (string) itemSheet["values"][1][1]);
+                    itemSheet["values"][1][2] = 55;
+                    File.WriteAllText(book, json.ToJsonString());
+
+                    Run(project, Open + "click Jobs\nclick \"[GoogleSheets] gjob\"\nclick Import\nclick \"Save All\"\ndump\n");
+                    Assert.Equal(55, SavedRepo(project)["item"].GetEntity("sword").Get<int>("price"));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable(BGDsGoogleSheets.UrlVariable, null);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The Excel data source maps table "item" to sheet "Goods" and field "price" to column "Cost"; the job's merge
+        /// settings update only the "name" field of "item": a changed price in the file stays out, a changed name comes in.
+        /// </summary>
+        [Fact]
+        public void NamesMapAndFieldsToUpdateChangeWhatMoves()
+        {
+            var project = NewProjectWithDatabase();
+            Run(project, Open + AddDataSource("Excel", "xls") + "set File data.xlsx\nclick Names mappings\nset Enable true\n"
+                         + "set \"Meta [row] item\" Goods\nset \"Field: [int] price\" Cost\n"
+                         + AddJob("Excel", "xjob", "xls") + "click Export\n"
+                         + "click \"Merge Settings [2]\"\nclick Create custom settings\nset Update matching true\nset Choose fields to update true\nset Include true\n"
+                         + "click \"Save All\"\ndump\n");
+
+            var file = Path.Combine(project, "data.xlsx");
+            EditSheet(file, book =>
+            {
+                Assert.Null(book.GetSheet("item"));
+                Assert.Equal(10d, Cell(book, "Goods", "sword", "Cost").NumericCellValue);
+                Cell(book, "Goods", "sword", "Cost").SetCellValue(99d);
+                Cell(book, "Goods", "shield", "name").SetCellValue("buckler");
+            });
+
+            Run(project, Open + "click Jobs\nclick \"[Excel] xjob\"\nclick Import\nclick \"Save All\"\ndump\n");
+            var items = SavedRepo(project)["item"];
+            Assert.Equal(10, items.GetEntity("sword").Get<int>("price"));
+            Assert.Null(items.GetEntity("shield"));
+            Assert.Equal(20, items.GetEntity("buckler").Get<int>("price"));
+        }
+
+        [Fact]
+        public void ImportStructureWizardCreatesTablesAndFieldsFromAnExcelFile()
+        {
+            var project = NewProjectWithDatabase();
+            var workbook = new XSSFWorkbook();
+            var sheet = workbook.CreateSheet("weapon");
+            var header = sheet.CreateRow(0);
+            header.CreateCell(0).SetCellValue("name");
+            header.CreateCell(1).SetCellValue("damage");
+            header.CreateCell(2).SetCellValue("note");
+            var row = sheet.CreateRow(1);
+            row.CreateCell(0).SetCellValue("axe");
+            row.CreateCell(1).SetCellValue(7d);
+            row.CreateCell(2).SetCellValue("heavy");
+            using (var stream = File.Create(Path.Combine(project, "weapons.xlsx"))) workbook.Write(stream);
+
+            var output = Run(project, Open + AddDataSource("Excel", "xls") + "set File weapons.xlsx\nclick Data structure extraction wizard\n"
+                                      + "window BGImportStructureWizard\nset \"Transfer data\" true\nclick \"(Step 1/3) Read data >>\"\ndump\n"
+                                      + "answer Yes\nclick \"(Step 2/3) Import >>\"\ndump\nwindow BGRepoWindow\nclick \"Save All\"\ndump\n");
+
+            Assert.Contains("[Label] Ok (New):", output);
+            Assert.Contains("Info: Changes were applied to the database.", output);
+            Assert.DoesNotContain("error(s)", output);
+            var weapon = SavedRepo(project)["weapon"];
+            Assert.True(weapon != null, output);
+            Assert.NotNull(weapon.GetField("damage", false));
+            Assert.IsType<BGFieldString>(weapon.GetField("note", false));
+            Assert.Equal(1, weapon.CountEntities);
+            Assert.Equal("axe", weapon.GetEntity(0).Name);
+            Assert.NotNull(SavedRepo(project)["item"]);
+        }
+
+        [Fact]
+        public void JobWithADataSourceWithoutFileShowsTheDataSourceError()
+        {
+            var project = NewProjectWithDatabase();
+            var output = Run(project, Open + AddDataSource("Excel", "xls") + AddJob("Excel", "xjob", "xls") + "click Export\n");
+            Assert.Contains("[Dialog] Error: DataSource [xls] error: File path is not set", output);
+            Assert.False(File.Exists(Path.Combine(project, "data.xlsx")));
+        }
+
+        private sealed class StandIn : IDisposable
+        {
+            public Process Process;
+
+            public void Dispose()
+            {
+                try
+                {
+                    Process.StandardInput.Close();
+                    if (!Process.WaitForExit(5000)) Process.Kill();
+                }
+                catch (Exception)
+                {
+                    // already gone
+                }
+
+                Process.Dispose();
+            }
+        }
+
+        /// <summary>Builds stubs/GoogleSheets and starts it on a free port (its first output line names the address)</summary>
+        private static StandIn StartStandIn(string data, out string url)
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "bg-sheets-bin-" + Guid.NewGuid().ToString("N"));
+            var bin = Path.Combine(folder, "bin");
+            var build = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            foreach (var arg in new[] {"build", Path.Combine(RepoRoot(), "stubs", "GoogleSheets", "GoogleSheets.csproj"), "-o", bin, "--artifacts-path", Path.Combine(folder, "artifacts"), "-v", "q", "-nologo"})
+                build.ArgumentList.Add(arg);
+            using (var process = Process.Start(build))
+            {
+                var error = process.StandardError.ReadToEndAsync();
+                var output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                Assert.True(process.ExitCode == 0, output + error.Result);
+            }
+
+            var start = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
+            start.ArgumentList.Add(Path.Combine(bin, "GoogleSheets.dll"));
+            start.ArgumentList.Add(data);
+            var standIn = Process.Start(start);
+            var firstLine = new System.Threading.Tasks.TaskCompletionSource<string>();
+            standIn.OutputDataReceived += (sender, args) => firstLine.TrySetResult(args.Data ?? "");
+            standIn.BeginOutputReadLine();
+            Assert.True(firstLine.Task.Wait(30000), "the stand-in did not start");
+            Assert.StartsWith("Listening on ", firstLine.Task.Result);
+            url = firstLine.Task.Result.Substring("Listening on ".Length).TrimEnd('/');
+            return new StandIn { Process = standIn };
+        }
+
+        private static string RepoRoot([CallerFilePath] string sourceFile = null)
+        {
+            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+                if (File.Exists(Path.Combine(dir.FullName, "stubs", "GoogleSheets", "GoogleSheets.csproj")))
+                    return dir.FullName;
+            return Path.GetDirectoryName(Path.GetDirectoryName(sourceFile));
+        }
+    }
+}
