@@ -17,6 +17,7 @@
 //   connect <node>.<port> <node>.<port>   graph windows: the two ports get an edge
 //   inspect <component type> [on <game object>]   adds the component to a game object of the open scene and shows its inspector
 //   window <type name>             the following click/set steps go to that open window (or inspector) only
+//                                  (no window of that type: the open window with that title)
 //   dump                           prints the frame: one line a control, "[Kind] label: value", indented by layout group
 //
 // Arguments: text in double quotes is one argument ("a b"; \" and \\ inside quotes are a quote and a backslash).

@@ -92,10 +92,11 @@ namespace UnityStub
             return null;
         }
 
-        /// <summary>the following steps go to the open window of that type (its class name or full name); returns why not, or null</summary>
+        /// <summary>the following steps go to the open window of that type (its class name or full name; else the window with that title); returns why not, or null</summary>
         public static string SelectWindow(string typeName)
         {
             object found = EditorWindow.OpenWindows.FirstOrDefault(w => w.GetType().Name == typeName || w.GetType().FullName == typeName);
+            found ??= EditorWindow.OpenWindows.FirstOrDefault(w => w.titleContent.text == typeName);
             found ??= inspectors.FirstOrDefault(i => i.Title == typeName || i.Component.GetType().Name == typeName || i.Editor.GetType().Name == typeName);
             if (found == null) return "no open window '" + typeName + "' (open: " + string.Join(", ", Surfaces) + ")";
             target = found;

@@ -1,0 +1,332 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using BansheeGz.BGDatabase;
+using Xunit;
+
+namespace BGDatabase.Tests
+{
+    /// <summary>
+    /// Jobs 9 and 10 run through the host from `menu Window/BGDatabase`: the Addons tab (enable, configure, save,
+    /// reopen; code generation; partitions) and the Settings tab (backups, command line, the settings views).
+    /// </summary>
+    public class AddonsJobTests
+    {
+        private const string DatabasePath = "Assets/Resources/bansheegz_database.bytes";
+
+        /// <summary>a project with a small database: Hero (hp, speed; rows Arthur, Merlin) and Item (owner relation to Hero; row Sword)</summary>
+        internal static string NewProjectWithDatabase()
+        {
+            var project = HostRunner.NewProject();
+            var repo = new BGRepo();
+            var hero = new BGMetaRow(repo, "Hero");
+            var hp = new BGFieldInt(hero, "hp");
+            new BGFieldFloat(hero, "speed");
+            var item = new BGMetaRow(repo, "Item");
+            var owner = new BGFieldRelationSingle(item, "owner", hero);
+            var arthur = hero.NewEntity();
+            arthur.Name = "Arthur";
+            hp[arthur.Index] = 10;
+            var merlin = hero.NewEntity();
+            merlin.Name = "Merlin";
+            hp[merlin.Index] = 7;
+            var sword = item.NewEntity();
+            sword.Name = "Sword";
+            owner[sword.Index] = arthur;
+            var path = Path.Combine(project, DatabasePath);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllBytes(path, new BGRepoBinary().Write(repo));
+            Directory.CreateDirectory(Path.Combine(project, "Assets/Scripts"));
+            return project;
+        }
+
+        private static BGRepo ReadDatabase(string project) => new BGRepoBinary().Read(File.ReadAllBytes(Path.Combine(project, DatabasePath)));
+
+        /// <summary>runs the steps: all taken, and no exception unless the code logs one itself (a mistake's error path logs it before its message)</summary>
+        internal static string RunOk(string project, string script, bool mistakeLogged = false)
+        {
+            var (exitCode, output) = HostRunner.Run(project, script);
+            Assert.True(exitCode == 0, output);
+            if (!mistakeLogged) Assert.DoesNotContain("[Exception]", output);
+            return output;
+        }
+
+        /// <summary>the part of the output from the last frame on</summary>
+        private static string LastFrame(string output) => output.Substring(output.LastIndexOf("== BGRepoWindow", StringComparison.Ordinal));
+
+        [Fact]
+        public void EachAddonIsEnabledConfiguredAndKeptAfterReopen()
+        {
+            var project = NewProjectWithDatabase();
+            try
+            {
+                RunOk(project, string.Join("\n",
+                    "menu Window/BGDatabase", "click Addons",
+                    "click Diagram", "click Enabled",
+                    "click LazyLoad", "click Enabled", "click Disconnect Entities",
+                    "click LiveUpdate", "click Enabled", "set \"Spreadsheet Id\" sheet123",
+                    "click Modding", "click Enabled", "click In builds only",
+                    "click MT", "click Enabled", "click Multi-threaded updates",
+                    "click Partition", "click Enabled", "click Enable",
+                    "click SaveLoad", "click Enabled", "click Add missing entities",
+                    "click Save All", "dump"));
+
+                var repo = ReadDatabase(project);
+                Assert.True(repo.Addons.Has<BGAddonDiagram>());
+                Assert.True(repo.Addons.Get<BGAddonLazyLoad>() != null && repo.Addons.Get<BGAddonModding>() != null && repo.Addons.Get<BGAddonMT>() != null);
+                Assert.True(repo.HasMeta("DbPartition"));
+
+                var output = RunOk(project, string.Join("\n",
+                    "menu Window/BGDatabase", "click Addons",
+                    "click Diagram", "dump", "click LazyLoad", "dump", "click LiveUpdate", "dump", "click Modding", "dump",
+                    "click MT", "dump", "click Partition", "dump", "click SaveLoad", "dump"));
+                var frames = output.Split("== BGRepoWindow").Skip(1).ToArray();
+                Assert.Equal(7, frames.Length);
+                Assert.All(frames, frame => Assert.Contains("[Toggle] Enabled: true", frame));
+                Assert.Contains("[Toggle] Disconnect Entities: true", frames[1]);
+                Assert.Contains("[TextField] Spreadsheet Id: sheet123", frames[2]);
+                Assert.Contains("[Toggle] In builds only: true", frames[3]);
+                Assert.Contains("[Toggle] Multi-threaded updates: true", frames[4]);
+                Assert.Contains("[Label] Ok. 0 partition(s) found", frames[5]);
+                Assert.Contains("[Toggle] Add missing entities: false", frames[6]);
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
+
+        [Fact]
+        public void CodeGenAddonWritesClassesThatCompileAndRegeneratesFromKeptSettings()
+        {
+            var project = NewProjectWithDatabase();
+            try
+            {
+                var output = RunOk(project, string.Join("\n",
+                    "menu Window/BGDatabase", "click Addons", "click CodeGen", "click Enabled",
+                    "file Assets/Scripts/Db.cs", "click Choose file",
+                    "set Package MyGame.Data",
+                    "click Save All", "click Generate"));
+                Assert.Contains("[Dialog] Information: Generated ok!", output);
+                var file = Path.Combine(project, "Assets/Scripts/Db.cs");
+                var code = File.ReadAllText(file);
+                Assert.Contains("namespace MyGame.Data", code);
+                Assert.Contains("public partial class D_Hero : BGEntity", code);
+                Assert.Contains("public partial class D_Item : BGEntity", code);
+                Assert.Contains("public System.Int32 f_hp", code);
+                Assert.Contains("public System.Single f_speed", code);
+                Assert.Contains("public D_Hero f_owner", code);
+
+                Compile(code);
+
+                // reopen: the header CodeGen button runs the add-on's generator with the settings kept in the database
+                File.Delete(file);
+                output = RunOk(project, "menu Window/BGDatabase\nclick CodeGen\n");
+                Assert.Contains("[Dialog] Information: Generated ok!", output);
+                Assert.Contains("namespace MyGame.Data", File.ReadAllText(file));
+                Assert.Contains("public partial class D_Hero : BGEntity", File.ReadAllText(file));
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
+
+        /// <summary>compiles a generated source file against the runtime (a temp project built by `dotnet build`)</summary>
+        private static void Compile(string code)
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "bg-gen-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                File.WriteAllText(Path.Combine(folder, "Generated.cs"), code);
+                var bin = AppContext.BaseDirectory;
+                File.WriteAllText(Path.Combine(folder, "gen.csproj"),
+                    "<Project Sdk=\"Microsoft.NET.Sdk\"><PropertyGroup><TargetFramework>net10.0</TargetFramework><ImplicitUsings>disable</ImplicitUsings><Nullable>disable</Nullable></PropertyGroup>" +
+                    "<ItemGroup><Reference Include=\"" + Path.Combine(bin, "BansheeGz.BGDatabase.dll") + "\" /><Reference Include=\"" + Path.Combine(bin, "UnityStub.dll") + "\" /></ItemGroup></Project>");
+                var dotnet = Environment.GetEnvironmentVariable("DOTNET_HOST_PATH");
+                var start = new ProcessStartInfo(string.IsNullOrEmpty(dotnet) ? "dotnet" : dotnet)
+                {
+                    RedirectStandardOutput = true,
+                    RedirectStandardError = true,
+                    UseShellExecute = false,
+                    WorkingDirectory = folder
+                };
+                foreach (var argument in new[] {"build", "-nologo", "-v", "q", "-clp:ErrorsOnly"}) start.ArgumentList.Add(argument);
+                using var process = Process.Start(start);
+                var stderr = process.StandardError.ReadToEndAsync();
+                var output = process.StandardOutput.ReadToEnd();
+                Assert.True(process.WaitForExit(180000), "dotnet build did not finish");
+                Assert.True(process.ExitCode == 0, "generated code does not compile:\n" + output + stderr.Result);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void CodeGenMistakesShowTheGeneratorMessage()
+        {
+            var project = NewProjectWithDatabase();
+            try
+            {
+                // no source file chosen, then a class prefix that is not an identifier start, then the source file's folder missing
+                var output = RunOk(project, string.Join("\n",
+                    "menu Window/BGDatabase", "click Addons", "click CodeGen", "click Enabled",
+                    "click Save All", "click Generate",
+                    "set \"Class names prefix\" 1D",
+                    "file Assets/Scripts/Db.cs", "click Choose file",
+                    "click Save All", "click Generate",
+                    "set \"Class names prefix\" D_",
+                    "file Assets/NoSuchFolder/Db.cs", "click Choose file",
+                    "click Save All", "click Generate"), true);
+                Assert.Contains("[Dialog] Error: [CodeGen addon generator] error: Source file is not set", output);
+                Assert.Contains("[Dialog] Error: [CodeGen addon generator] error: Class Prefix should start with a letter or underscore", output);
+                Assert.Contains("[Dialog] Error: [CodeGen addon generator] error: Folder for source file does not exist", output);
+                Assert.False(File.Exists(Path.Combine(project, "Assets/Scripts/Db.cs")));
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
+
+        [Fact]
+        public void PartitionedTableIsSavedToItsPartitionFileAndLoadedBack()
+        {
+            var project = NewProjectWithDatabase();
+            try
+            {
+                // partition Hero by an int field: 1 = the first partition; Arthur goes there through the popup row editor
+                RunOk(project, string.Join("\n",
+                    "menu Window/BGDatabase",
+                    "click Settings", "click Preferences", "click Show editor column",
+                    "click Addons", "click Partition", "click Enabled", "click Enable",
+                    "click Non partitioned metas", "click Enable", "choose Int",
+                    "click Database", "click DbPartition", "click Press to add",
+                    "click Hero", "click f",
+                    "window BGEntityEditWindow", "set dbPartition 1",
+                    "window BGRepoWindow", "click Save All", "dump"));
+
+                var partitionFile = Path.Combine(project, "Assets/Resources/bansheegz_database_partition0.bytes");
+                Assert.True(File.Exists(partitionFile));
+                var main = ReadDatabase(project);
+                var hero = main.GetMeta("Hero");
+                Assert.Equal(new[] {"Merlin"}, Enumerable.Range(0, hero.CountEntities).Select(i => hero.GetEntity(i).Name).ToArray());
+
+                var output = RunOk(project, "menu Window/BGDatabase\nclick Database\nclick Hero\ndump\n");
+                Assert.Contains("[TextField] 0: Merlin", output);
+                Assert.Contains("[TextField] 1: Arthur", output);
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
+
+        [Fact]
+        public void BackupIsMadeOnSaveAndRestoredThroughTheMergeTool()
+        {
+            var project = NewProjectWithDatabase();
+            try
+            {
+                var output = RunOk(project, string.Join("\n",
+                    "menu Window/BGDatabase", "click Database", "click Hero", "click Press to add", "click Save All",
+                    "click Settings", "click Local Backups", "click Refresh data", "dump"));
+                Assert.Equal(3, ReadDatabase(project).GetMeta("Hero").CountEntities);
+                var frame = LastFrame(output);
+                Assert.DoesNotContain("No backups found", frame);
+                Assert.Contains("[Toggle] ", frame);
+                var folderLine = frame.Split('\n').First(l => l.Contains("[TextField] Backup folder (readonly): "));
+                var folder = folderLine.Substring(folderLine.IndexOf("): ", StringComparison.Ordinal) + 3).Trim();
+                if (!Path.IsPathRooted(folder)) folder = Path.Combine(project, folder);
+                var backup = Path.Combine(folder, "Instant0", "bansheegz_database.bytes");
+                Assert.True(File.Exists(backup), backup);
+                Assert.Equal(2, new BGRepoBinary().Read(File.ReadAllBytes(backup)).GetMeta("Hero").CountEntities);
+
+                // restore: merge the backup into the database (the added row is deleted) and save
+                output = RunOk(project, string.Join("\n",
+                    "menu Window/BGDatabase", "click Merge Tool",
+                    "file " + backup, "click Select file", "click MERGE >>", "dump",
+                    "click Apply", "click Save All", "dump"));
+                Assert.Contains("[Button] 1 entities deleted", output);
+                Assert.Contains("[HelpBox] Info: No changes found", LastFrame(output));
+                var hero = ReadDatabase(project).GetMeta("Hero");
+                Assert.Equal(new[] {"Arthur", "Merlin"}, Enumerable.Range(0, hero.CountEntities).Select(i => hero.GetEntity(i).Name).ToArray());
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
+
+        [Fact]
+        public void CommandLineScriptRunsFromTheSettingsTabAndAMistakeShowsItsError()
+        {
+            var project = NewProjectWithDatabase();
+            try
+            {
+                File.WriteAllText(Path.Combine(project, "script.txt"), "CREATE TABLE Monster\nattack int\nlabel text\n");
+                File.WriteAllText(Path.Combine(project, "bad.txt"), "CREATE TABLE Ghost\nfear intt\n");
+                var output = RunOk(project, string.Join("\n",
+                    "menu Window/BGDatabase", "click Settings", "click CommandLine",
+                    "file script.txt", "click Run file", "dump",
+                    "click Save Repo",
+                    "file bad.txt", "click Run file", "dump",
+                    "click Database", "dump"), true);
+                Assert.Contains("1 commands executed successfully.", output);
+                var repo = ReadDatabase(project);
+                var monster = repo.GetMeta("Monster");
+                Assert.NotNull(monster);
+                Assert.NotNull(monster.GetField("attack", false));
+                Assert.NotNull(monster.GetField("label", false));
+                Assert.Null(repo.GetMeta("Ghost"));
+
+                var frames = output.Split("== BGRepoWindow").Skip(1).ToArray();
+                Assert.Contains("<color=#e22626>error</color>", frames[1]);
+                Assert.Contains("Error: Unknown field type for 'CREATE TABLE' command, line(2) : intt", frames[1]);
+                Assert.Contains("[Label] Monster: ", frames[2]);
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
+
+        [Fact]
+        public void SettingsViewsDrawAndAChangedSettingIsKeptInTheSettingsFile()
+        {
+            var project = NewProjectWithDatabase();
+            try
+            {
+                var views = new[]
+                {
+                    "Main", "Preferences", "Local Backups", "MonoBehavior code generation", "Visual Scripting (ex-Bolt)", "Playmaker",
+                    "Flow Canvas", "Enumerations", "CommandLine", "Data Binding", "Delta Mode"
+                };
+                var output = RunOk(project, "menu Window/BGDatabase\nclick Settings\n" + string.Join("\n", views.Select(v => "click \"" + v + "\"\ndump")) +
+                                            "\nclick \"Local Backups\"\nset \"Number of instant backups (0-10)\" 5\nclick Save settings\ndump\n");
+                var frames = output.Split("== BGRepoWindow").Skip(1).ToArray();
+                Assert.Equal(views.Length + 1, frames.Length);
+                Assert.Contains("[TextField] Database path (Resources):: Assets/Resources/bansheegz_database.bytes", frames[0]);
+                Assert.Contains("[ColorField] Current row highlight color (Light skin)", frames[1]);
+                Assert.Contains("[Label] MonoBehavior Classes", frames[3]);
+                Assert.Contains("[Label] Visual Scripting units", frames[4]);
+                Assert.Contains("[Label] Playmaker Actions", frames[5]);
+                Assert.Contains("[Label] Flow Canvas nodes", frames[6]);
+                Assert.Contains("[Button] Type names mapping", frames[7]);
+                Assert.Contains("[Button] Run file", frames[8]);
+                Assert.Contains("[Label] Binders in opened scenes", frames[9]);
+
+                output = RunOk(project, "menu Window/BGDatabase\nclick Settings\nclick \"Local Backups\"\ndump\n");
+                Assert.Contains("[TextField] Number of instant backups (0-10): 5", output);
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
+    }
+}
