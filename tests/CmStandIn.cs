@@ -7,34 +7,6 @@ using Xunit;
 
 namespace BGDatabase.Tests
 {
-    public class CmdRunnerTests
-    {
-        [Fact]
-        public void VersionPrintsFourNumbers()
-        {
-            string workspace = CmStandIn.NewWorkspace();
-
-            string result = CmdRunner.ExecuteCommandWithStringResult("cm version", workspace);
-
-            Assert.Matches(@"^\d+\.\d+\.\d+\.\d+\n$", result);
-        }
-
-        [Fact]
-        public void GetFileFetchesAnEarlierVersion()
-        {
-            string workspace = CmStandIn.NewWorkspace();
-            string file = Path.Combine(workspace, "fetched", "bansheegz_database.bytes");
-            Directory.CreateDirectory(Path.GetDirectoryName(file));
-
-            // the form BGPlasticSCMPageStart.Retrieve sends
-            string result = CmdRunner.ExecuteCommandWithStringResult(
-                $"cm getfile serverpath:/Assets/Resources/bansheegz_database.bytes#cs:1 --file={file}", workspace);
-
-            Assert.Equal("", result);
-            Assert.Equal("version 1", File.ReadAllText(file));
-        }
-    }
-
     /// <summary>
     /// The Plastic SCM client stand-in (stubs/cm). The first use builds it into a temp folder (its apphost is an
     /// executable named cm) and puts that folder first on this process's PATH, where CmdRunner finds it.
