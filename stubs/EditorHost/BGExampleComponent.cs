@@ -6,7 +6,8 @@ using UnityEngine;
 namespace EditorHost
 {
     /// <summary>
-    /// Example component: a table, a row, rows and a field of the default database, chosen in the inspector.
+    /// Example component: a table, a row, rows and a field of the default database, chosen in the inspector,
+    /// and a text for a data binder to fill.
     /// </summary>
     public class BGExampleComponent : MonoBehaviour
     {
@@ -14,6 +15,9 @@ namespace EditorHost
         public BGEntityReference row = new BGEntityReference();
         public BGEntityListReference rows = new BGEntityListReference();
         public BGFieldReference field = new BGFieldReference();
+
+        /// <summary>a plain text a data binder can fill from a cell</summary>
+        public string caption;
 
         /// <summary>
         /// What the references point to, one a line
@@ -25,6 +29,7 @@ namespace EditorHost
             builder.AppendLine("row: " + (row.Entity == null ? "[None]" : row.Entity.FullName));
             builder.AppendLine("rows: " + rows.Entities.Count);
             builder.AppendLine("field: " + (field.Field == null ? "[None]" : field.Field.FullName));
+            builder.AppendLine("caption: " + caption);
             return builder.ToString();
         }
 

@@ -43,9 +43,10 @@ namespace BansheeGz.BGDatabase
             /// </summary>
             public SpecialValueProvider ValueProvider => special == null ? null : SpecialValueProvider.Get(special);
 
+            /// <param name="field">the field (null: no field chosen yet, e.g. the current choice of a pop-up)</param>
             public FieldPath(BGField field, List<BGFieldRelationSingle> basePath = null)
             {
-                targetField = field ?? throw new ArgumentNullException(nameof(field));
+                targetField = field;
                 relations = basePath == null ? new List<BGFieldRelationSingle>() : new List<BGFieldRelationSingle>(basePath);
             }
 
@@ -70,7 +71,7 @@ namespace BansheeGz.BGDatabase
                 {
                     var result = "";
                     foreach (var relation in relations) result += relation.Id + "" + Separator;
-                    return result + (special ?? targetField.Id.ToString());
+                    return result + (special ?? (targetField == null ? "" : targetField.Id.ToString()));
                 }
             }
 
@@ -83,7 +84,7 @@ namespace BansheeGz.BGDatabase
                 {
                     var result = "";
                     foreach (var relation in relations) result += relation.Name + Separator;
-                    return result + (special ?? targetField.Name);
+                    return result + (special ?? (targetField == null ? "" : targetField.Name));
                 }
             }
 
