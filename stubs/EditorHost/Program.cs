@@ -16,6 +16,8 @@
 //   search <entry>                 graph windows: the node search picks that entry
 //   connect <node>.<port> <node>.<port>   graph windows: the two ports get an edge
 //   inspect <component type> [on <game object>]   adds the component to a game object of the open scene and shows its inspector
+//                                  (on Assets/....prefab: the prefab's instance, put into the scene first; a component
+//                                  of that type it already has is the one shown)
 //   window <type name>             the following click/set steps go to that open window (or inspector) only
 //                                  (no window of that type: the open window with that title)
 //   dump                           prints the frame: one line a control, "[Kind] label: value", indented by layout group

@@ -112,8 +112,22 @@ namespace UnityStub
                 .FirstOrDefault(t => typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && (t.FullName == componentType || t.Name == componentType));
             if (type == null) return "no component type '" + componentType + "'";
             gameObjectName ??= type.Name;
-            var go = GameObject.Find(gameObjectName) ?? new GameObject(gameObjectName);
-            var component = go.AddComponent(type);
+            GameObject go;
+            Component component = null;
+            if (gameObjectName.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase))
+            {
+                // a prefab asset path: its instance in the scene (put there first, as dragging the prefab into the hierarchy does);
+                // a component of that type the prefab already has is the one shown
+                var prefab = AssetDatabase.LoadAssetAtPath<GameObject>(gameObjectName);
+                if (prefab == null) return "no prefab '" + gameObjectName + "'";
+                go = Object.FindObjectsOfType<GameObject>().FirstOrDefault(o => PrefabUtility.GetCorrespondingObjectFromSource(o) == prefab)
+                     ?? (GameObject) PrefabUtility.InstantiatePrefab(prefab);
+                gameObjectName = go.name;
+                component = go.GetComponent(type);
+            }
+            else go = GameObject.Find(gameObjectName) ?? new GameObject(gameObjectName);
+
+            component ??= go.AddComponent(type);
             if (component == null) return "could not add " + type.Name + " to " + gameObjectName;
             var editor = Editor.CreateEditor(component);
             var inspector = new Inspector {Component = component, Editor = editor, Title = type.Name + " on " + gameObjectName};
