@@ -271,6 +271,33 @@ namespace BGDatabase.Tests
         }
 
         [Fact]
+        public void DisabledConfigLeavesItsTableOutOfTheImportStructureWizard()
+        {
+            var project = NewProjectWithDatabase();
+            var workbook = new XSSFWorkbook();
+            foreach (var (sheetName, rowName) in new[] {("weapon", "axe"), ("armor", "helmet")})
+            {
+                var sheet = workbook.CreateSheet(sheetName);
+                sheet.CreateRow(0).CreateCell(0).SetCellValue("name");
+                sheet.CreateRow(1).CreateCell(0).SetCellValue(rowName);
+            }
+            using (var stream = File.Create(Path.Combine(project, "gear.xlsx"))) workbook.Write(stream);
+
+            var output = Run(project, Open + AddDataSource("Excel", "xls") + "set File gear.xlsx\nclick Disabled config\nclick Press to add\nset \"\" weapon\n"
+                                      + "click Data structure extraction wizard\n"
+                                      + "window BGImportStructureWizard\nset \"Transfer data\" true\nclick \"(Step 1/3) Read data >>\"\ndump\n"
+                                      + "answer Yes\nclick \"(Step 2/3) Import >>\"\ndump\nwindow BGRepoWindow\nclick \"Save All\"\ndump\n");
+
+            //the wizard shows the table the config names as ignored, and imports only the other one
+            Assert.Matches(@"\[TextField\] : weapon.*\n.*\n.*\[Toggle\] : true.*\n.*\[Label\] Disabled:", output);
+            Assert.Contains("Import table armor from sheet armor", output);
+            Assert.DoesNotContain("Import table weapon", output);
+            var repo = SavedRepo(project);
+            Assert.Null(repo["weapon"]);
+            Assert.Equal("helmet", repo["armor"].GetEntity(0).Name);
+        }
+
+        [Fact]
         public void JobWithADataSourceWithoutFileShowsTheDataSourceError()
         {
             var project = NewProjectWithDatabase();
