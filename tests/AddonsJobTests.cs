@@ -328,5 +328,51 @@ namespace BGDatabase.Tests
                 Directory.Delete(project, true);
             }
         }
+
+        [Fact]
+        public void SettingsAddonIsEnabledAndItsFormatZipAndEncryptorAreUsedForTheSavedFile()
+        {
+            var project = NewProjectWithDatabase();
+            try
+            {
+                // the Addons list row "Settings" is the second control with that text (the Settings tab is the first)
+                RunOk(project, string.Join("\n", "menu Window/BGDatabase", "click Addons", "click Settings #2", "click Enabled", "click JSON", "click Save All", "dump"));
+                var file = Path.Combine(project, DatabasePath);
+                var text = System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(file));
+                Assert.Contains("\"metas\":[", text);
+                Assert.Contains("\"Arthur\"", text);
+
+                // reopen: the JSON file loads; then binary, zipped and encrypted
+                var output = RunOk(project, string.Join("\n",
+                    "menu Window/BGDatabase", "click Database", "click Item", "dump",
+                    "click Addons", "click Settings #2", "click Binary", "click Zipped content",
+                    "set \"Encryptor class\" BansheeGz.BGDatabase.BGEncryptorAes", "set \"\" secret", "click Check encryptor",
+                    "click Save All", "dump"));
+                Assert.Contains("[TextField] 0: Sword", output);
+                Assert.Contains("[Dialog] Information: It seems like it works ok.", output);
+                var bytes = File.ReadAllBytes(file);
+                text = System.Text.Encoding.UTF8.GetString(bytes);
+                Assert.StartsWith("BGDB", text);
+                Assert.DoesNotContain("Arthur", text);
+                Assert.DoesNotContain("Hero", text);
+                var repo = new BGRepoBinary().Read(bytes);
+                var settings = repo.Addons.Get<BGAddonSettings>();
+                Assert.True(settings.ZippedContent && settings.Format == BGAddonSettings.FormatEnum.Binary);
+                Assert.Equal(typeof(BGEncryptorAes).FullName, settings.EncryptorType);
+                Assert.Equal("Arthur", ((BGFieldRelationSingle) repo.GetMeta("Item").GetField("owner", false))[0].Name);
+
+                output = RunOk(project, "menu Window/BGDatabase\nclick Database\nclick Hero\ndump\nclick Addons\nclick Settings #2\ndump\n");
+                Assert.Contains("[TextField] 0: Arthur", output);
+                var frame = LastFrame(output);
+                Assert.Contains("[Toggle] Enabled: true", frame);
+                Assert.Contains("[Toggle] Zipped content: true", frame);
+                Assert.Contains("[Popup] Encryptor class: BansheeGz.BGDatabase.BGEncryptorAes", frame);
+                Assert.Contains("[TextArea] : secret", frame);
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.IO.Compression;
 using UnityEngine;
 
 namespace BansheeGz.BGDatabase
@@ -85,6 +87,60 @@ namespace BansheeGz.BGDatabase
         /// A new instance of the chosen encryptor (null if none is chosen)
         /// </summary>
         public BGEncryptor Encryptor => string.IsNullOrEmpty(model.encryptorType) ? null : BGUtil.Create<BGEncryptor>(BGUtil.GetType(model.encryptorType));
+
+        /// <summary>
+        /// True if the database file's content after the add-ons is written in another form than the plain binary one
+        /// (JSON, zipped or encrypted)
+        /// </summary>
+        public bool ChangesContent => model.format != FormatEnum.Binary || model.zippedContent || !string.IsNullOrEmpty(model.encryptorType);
+
+        /// <summary>
+        /// The content as it goes to the file: zipped (if set), then encrypted (if an encryptor is chosen)
+        /// </summary>
+        public byte[] Encode(byte[] content)
+        {
+            var result = new ArraySegment<byte>(content);
+            if (model.zippedContent)
+            {
+                using (var stream = new MemoryStream())
+                {
+                    using (var zip = new GZipStream(stream, CompressionLevel.Optimal, true)) zip.Write(result.Array, result.Offset, result.Count);
+                    result = new ArraySegment<byte>(stream.ToArray());
+                }
+            }
+
+            var encryptor = EncryptorOrError;
+            if (encryptor != null) result = encryptor.Encrypt(result, model.encryptorConfig);
+            return result.Offset == 0 && result.Count == result.Array.Length ? result.Array : result.ToArray();
+        }
+
+        /// <summary>
+        /// The content as it was before Encode: decrypted (if an encryptor is chosen), then unzipped (if set)
+        /// </summary>
+        public ArraySegment<byte> Decode(ArraySegment<byte> content)
+        {
+            var encryptor = EncryptorOrError;
+            if (encryptor != null) content = encryptor.Decrypt(content, model.encryptorConfig);
+            if (!model.zippedContent) return content;
+            using (var source = new MemoryStream(content.Array, content.Offset, content.Count))
+            using (var zip = new GZipStream(source, CompressionMode.Decompress))
+            using (var result = new MemoryStream())
+            {
+                zip.CopyTo(result);
+                return new ArraySegment<byte>(result.ToArray());
+            }
+        }
+
+        private BGEncryptor EncryptorOrError
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(model.encryptorType)) return null;
+                var type = BGUtil.GetType(model.encryptorType);
+                if (type == null) throw new BGException("Encryptor type $ is not found", model.encryptorType);
+                return BGUtil.Create<BGEncryptor>(type);
+            }
+        }
 
         private void Set<T>(ref T field, T value)
         {

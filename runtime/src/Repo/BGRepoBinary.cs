@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text;
 
 namespace BansheeGz.BGDatabase
 {
@@ -15,6 +16,8 @@ namespace BansheeGz.BGDatabase
     ///   keys and indexes: per table: int count, per key: id, name, flags, addon, comment, controller, field ids;
     ///            int count, per index: id, name, flags, addon, comment, controller, field id
     ///   views:   int count, per view: type name, id, name, flags, addon, comment, controller, config bytes
+    /// With the Settings add-on set to JSON, zipped content or an encryptor, everything after the add-ons is one byte array:
+    /// the tables to views part (or, for JSON, the BGJson text of the whole database), zipped, then encrypted.
     /// </summary>
     public class BGRepoBinary
     {
@@ -51,86 +54,108 @@ namespace BansheeGz.BGDatabase
                     writer.AddByteArray(addon.ConfigToBytes());
                 }
 
-                //structure
-                var metas = repo.FindMetas();
-                writer.AddInt(metas.Count);
-                foreach (var meta in metas)
-                {
-                    writer.AddString(meta.GetType().FullName);
-                    writer.AddId(meta.Id);
-                    writer.AddString(meta.Name);
-                    writer.AddByte((byte) ((meta.System ? FlagSystem : 0) | (meta.EmptyName ? FlagEmptyName : 0) | (meta.UniqueName ? FlagUniqueName : 0)
-                                           | (meta.Singleton ? FlagSingleton : 0) | (meta.UserDefinedReadonly ? FlagUserReadonly : 0)));
-                    WriteCommon(writer, meta);
-                    writer.AddByteArray(meta.ConfigToBytes());
-
-                    writer.AddInt(meta.CountFields);
-                    meta.ForEachField(field =>
-                    {
-                        writer.AddString(field.GetType().FullName);
-                        writer.AddId(field.Id);
-                        writer.AddString(field.Name);
-                        writer.AddByte((byte) ((field.System ? FlagSystem : 0) | (field.UserDefinedReadonly ? FlagUserReadonly : 0) | (field.Required ? FlagRequired : 0)));
-                        WriteCommon(writer, field);
-                        writer.AddString(field.DefaultValue);
-                        writer.AddString(field.CustomEditorTypeAsString);
-                        writer.AddString(field.CustomStringFormatterTypeAsString);
-                        writer.AddByteArray(field.ConfigToBytes());
-                    });
-
-                    writer.AddInt(meta.CountEntities);
-                    meta.ForEachEntity(entity => writer.AddId(entity.Id));
-                }
-
-                //values
-                foreach (var meta in metas)
-                    meta.ForEachField(field =>
-                    {
-                        using (var valuesWriter = new BGBinaryWriter())
-                        {
-                            for (var i = 0; i < meta.CountEntities; i++) field.WriteValue(valuesWriter, i);
-                            writer.AddByteArray(valuesWriter.ToArray());
-                        }
-                    });
-
-                //keys & indexes
-                foreach (var meta in metas)
-                {
-                    writer.AddInt(meta.CountKeys);
-                    meta.ForEachKey(key =>
-                    {
-                        writer.AddId(key.Id);
-                        writer.AddString(key.Name);
-                        writer.AddByte((byte) ((key.System ? FlagSystem : 0) | (key.IsUnique ? FlagUnique : 0)));
-                        WriteCommon(writer, key);
-                        writer.AddInt(key.CountFields);
-                        key.ForEachField(field => writer.AddId(field.Id));
-                    });
-                    writer.AddInt(meta.CountIndexes);
-                    meta.ForEachIndex(index =>
-                    {
-                        writer.AddId(index.Id);
-                        writer.AddString(index.Name);
-                        writer.AddByte((byte) (index.System ? FlagSystem : 0));
-                        WriteCommon(writer, index);
-                        writer.AddId(index.Field.Id);
-                    });
-                }
-
-                //views
-                var views = repo.FindViews();
-                writer.AddInt(views.Count);
-                foreach (var view in views)
-                {
-                    writer.AddString(view.GetType().FullName);
-                    writer.AddId(view.Id);
-                    writer.AddString(view.Name);
-                    writer.AddByte((byte) (view.System ? FlagSystem : 0));
-                    WriteCommon(writer, view);
-                    writer.AddByteArray(view.ConfigToBytes());
-                }
+                // the Settings add-on has the rest written as JSON, zipped or encrypted; the add-ons above stay plain, so the reader knows how to read it
+                var settings = repo.Addons.Get<BGAddonSettings>();
+                if (settings != null && settings.ChangesContent) writer.AddByteArray(settings.Encode(WriteContent(repo, settings.Format)));
+                else WriteContent(writer, repo);
 
                 return writer.ToArray();
+            }
+        }
+
+        /// <summary>
+        /// Tables, values, keys, indexes and views in the format the Settings add-on names
+        /// </summary>
+        private static byte[] WriteContent(BGRepo repo, BGAddonSettings.FormatEnum format)
+        {
+            if (format == BGAddonSettings.FormatEnum.JSON)
+                return Encoding.UTF8.GetBytes(BGJson.ToJson(repo, new BGJson.ExportRequest {mode = BGJsonTransferModeEnum.Full, format = BGJsonFormatEnum.CompactRowBased}).ToString());
+            using (var writer = new BGBinaryWriter())
+            {
+                WriteContent(writer, repo);
+                return writer.ToArray();
+            }
+        }
+
+        private static void WriteContent(BGBinaryWriter writer, BGRepo repo)
+        {
+            //structure
+            var metas = repo.FindMetas();
+            writer.AddInt(metas.Count);
+            foreach (var meta in metas)
+            {
+                writer.AddString(meta.GetType().FullName);
+                writer.AddId(meta.Id);
+                writer.AddString(meta.Name);
+                writer.AddByte((byte) ((meta.System ? FlagSystem : 0) | (meta.EmptyName ? FlagEmptyName : 0) | (meta.UniqueName ? FlagUniqueName : 0)
+                                       | (meta.Singleton ? FlagSingleton : 0) | (meta.UserDefinedReadonly ? FlagUserReadonly : 0)));
+                WriteCommon(writer, meta);
+                writer.AddByteArray(meta.ConfigToBytes());
+
+                writer.AddInt(meta.CountFields);
+                meta.ForEachField(field =>
+                {
+                    writer.AddString(field.GetType().FullName);
+                    writer.AddId(field.Id);
+                    writer.AddString(field.Name);
+                    writer.AddByte((byte) ((field.System ? FlagSystem : 0) | (field.UserDefinedReadonly ? FlagUserReadonly : 0) | (field.Required ? FlagRequired : 0)));
+                    WriteCommon(writer, field);
+                    writer.AddString(field.DefaultValue);
+                    writer.AddString(field.CustomEditorTypeAsString);
+                    writer.AddString(field.CustomStringFormatterTypeAsString);
+                    writer.AddByteArray(field.ConfigToBytes());
+                });
+
+                writer.AddInt(meta.CountEntities);
+                meta.ForEachEntity(entity => writer.AddId(entity.Id));
+            }
+
+            //values
+            foreach (var meta in metas)
+                meta.ForEachField(field =>
+                {
+                    using (var valuesWriter = new BGBinaryWriter())
+                    {
+                        for (var i = 0; i < meta.CountEntities; i++) field.WriteValue(valuesWriter, i);
+                        writer.AddByteArray(valuesWriter.ToArray());
+                    }
+                });
+
+            //keys & indexes
+            foreach (var meta in metas)
+            {
+                writer.AddInt(meta.CountKeys);
+                meta.ForEachKey(key =>
+                {
+                    writer.AddId(key.Id);
+                    writer.AddString(key.Name);
+                    writer.AddByte((byte) ((key.System ? FlagSystem : 0) | (key.IsUnique ? FlagUnique : 0)));
+                    WriteCommon(writer, key);
+                    writer.AddInt(key.CountFields);
+                    key.ForEachField(field => writer.AddId(field.Id));
+                });
+                writer.AddInt(meta.CountIndexes);
+                meta.ForEachIndex(index =>
+                {
+                    writer.AddId(index.Id);
+                    writer.AddString(index.Name);
+                    writer.AddByte((byte) (index.System ? FlagSystem : 0));
+                    WriteCommon(writer, index);
+                    writer.AddId(index.Field.Id);
+                });
+            }
+
+            //views
+            var views = repo.FindViews();
+            writer.AddInt(views.Count);
+            foreach (var view in views)
+            {
+                writer.AddString(view.GetType().FullName);
+                writer.AddId(view.Id);
+                writer.AddString(view.Name);
+                writer.AddByte((byte) (view.System ? FlagSystem : 0));
+                WriteCommon(writer, view);
+                writer.AddByteArray(view.ConfigToBytes());
             }
         }
 
@@ -187,6 +212,21 @@ namespace BansheeGz.BGDatabase
                 var addon = BGUtil.Create<BGAddon>(type);
                 addon.ConfigFromBytes(config);
                 repo.Addons.Add(addon);
+            }
+
+            // the Settings add-on: the rest is one byte array, encrypted, zipped or JSON
+            var settings = repo.Addons.Get<BGAddonSettings>();
+            if (settings != null && settings.ChangesContent)
+            {
+                var decoded = settings.Decode(reader.ReadByteArraySegment());
+                if (settings.Format == BGAddonSettings.FormatEnum.JSON)
+                {
+                    BGJson.FromJson(repo, JSON.Parse(Encoding.UTF8.GetString(decoded.Array, decoded.Offset, decoded.Count)),
+                        new BGJson.ImportRequest {mode = BGJsonTransferModeEnum.Full, format = BGJsonFormatEnum.CompactRowBased});
+                    return;
+                }
+
+                reader = new BGBinaryReader(decoded);
             }
 
             //structure: tables first, so relation settings can point to any table

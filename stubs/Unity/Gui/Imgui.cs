@@ -256,6 +256,8 @@ namespace UnityStub
             if (string.IsNullOrEmpty(text) || !GUI.enabled) return;
             var key = text.Trim();
             if (!LabelRects.ContainsKey(key)) LabelRects[key] = rect;
+            // `click <label> #n` on a plain label/row: the n-th control with that text, buttons before it counted
+            if (HostState.IsNthClickTarget(key)) LabelRects[HostState.PendingClick] = rect;
         }
 
         /// <summary>the label a field is named by: its own, or the label drawn just before it; consumes the prefix</summary>

@@ -121,6 +121,16 @@ namespace UnityStub
             return true;
         }
 
+        /// <summary>a plain label/row with that text is counted with the controls of a pending `label #n` click: true if it is the n-th one</summary>
+        public static bool IsNthClickTarget(string label)
+        {
+            if (!Accepting || PendingClick == null || label == null) return false;
+            var hash = PendingClick.LastIndexOf(" #", StringComparison.Ordinal);
+            if (hash < 0 || !int.TryParse(PendingClick.Substring(hash + 2), out var n) || n <= 0) return false;
+            if (!string.Equals(PendingClick.Substring(0, hash), label.Trim(), StringComparison.Ordinal)) return false;
+            return ++clicksSeen == n;
+        }
+
         /// <summary>the next field with that label returns value</summary>
         public static bool TakeSet(string label, out string value)
         {
