@@ -163,6 +163,26 @@ namespace BansheeGz.BGDatabase
             if (port is BGCalcValueOutputI vo) outValues.Remove(vo);
         }
 
+        /// <summary>removes the ports and their links</summary>
+        protected void RemovePorts(params BGCalcPortI[] portsToRemove)
+        {
+            foreach (var port in portsToRemove) RemovePort(port);
+        }
+
+        /// <summary>the one of the four source inputs the source chooses</summary>
+        protected static BGCalcValueInput SourceInput(BGCalcUnitSourceEnum source, BGCalcValueInput objectInput, BGCalcValueInput indexInput, BGCalcValueInput idInput,
+            BGCalcValueInput nameInput)
+        {
+            switch (source)
+            {
+                case BGCalcUnitSourceEnum.Entity: return objectInput;
+                case BGCalcUnitSourceEnum.Index: return indexInput;
+                case BGCalcUnitSourceEnum.Id: return idInput;
+                case BGCalcUnitSourceEnum.Name: return nameInput;
+                default: throw new ArgumentOutOfRangeException();
+            }
+        }
+
         //================================================================================================
         //                                              Variables
         //================================================================================================

@@ -53,28 +53,12 @@ namespace BansheeGz.BGDatabase
             AddValueInput(SourcePort);
         }
 
-        private BGCalcValueInput SourcePort
-        {
-            get
-            {
-                switch (Source)
-                {
-                    case BGCalcUnitSourceEnum.Entity: return entityInput;
-                    case BGCalcUnitSourceEnum.Index: return indexInput;
-                    case BGCalcUnitSourceEnum.Id: return idInput;
-                    case BGCalcUnitSourceEnum.Name: return nameInput;
-                    default: throw new ArgumentOutOfRangeException();
-                }
-            }
-        }
+        private BGCalcValueInput SourcePort => SourceInput(Source, entityInput, indexInput, idInput, nameInput);
 
         protected override void OnVarChanged(byte varId)
         {
             if (varId != SourceVarId) return;
-            RemovePort(entityInput);
-            RemovePort(indexInput);
-            RemovePort(idInput);
-            RemovePort(nameInput);
+            RemovePorts(entityInput, indexInput, idInput, nameInput);
             AddValueInput(SourcePort);
             OnSourceChange?.Invoke();
         }
@@ -238,28 +222,12 @@ namespace BansheeGz.BGDatabase
             AddValueInput(SourcePort);
         }
 
-        private BGCalcValueInput SourcePort
-        {
-            get
-            {
-                switch (Source)
-                {
-                    case BGCalcUnitSourceEnum.Entity: return dbObjectInput;
-                    case BGCalcUnitSourceEnum.Index: return indexInput;
-                    case BGCalcUnitSourceEnum.Id: return idInput;
-                    case BGCalcUnitSourceEnum.Name: return nameInput;
-                    default: throw new ArgumentOutOfRangeException();
-                }
-            }
-        }
+        private BGCalcValueInput SourcePort => SourceInput(Source, dbObjectInput, indexInput, idInput, nameInput);
 
         protected override void OnVarChanged(byte varId)
         {
             if (varId != SourceVarId) return;
-            RemovePort(dbObjectInput);
-            RemovePort(indexInput);
-            RemovePort(idInput);
-            RemovePort(nameInput);
+            RemovePorts(dbObjectInput, indexInput, idInput, nameInput);
             AddValueInput(SourcePort);
             OnSourceChange?.Invoke();
         }

@@ -129,6 +129,22 @@ namespace BansheeGz.BGDatabase
             return result;
         }
 
+        /// <summary>
+        /// ToIds for a field being created: if the tables can not be related, deletes the field and throws.
+        /// </summary>
+        internal static List<BGId> ToIdsOfNewField(BGField field, List<BGMetaEntity> metas)
+        {
+            try
+            {
+                return ToIds(field, metas);
+            }
+            catch
+            {
+                field.Delete();
+                throw;
+            }
+        }
+
         internal static List<BGMetaEntity> ToMetas(BGRepo repo, List<BGId> ids)
         {
             var result = new List<BGMetaEntity>(ids.Count);
@@ -212,15 +228,7 @@ namespace BansheeGz.BGDatabase
 
         public BGFieldManyRelationsSingle(BGMetaEntity meta, string name, List<BGMetaEntity> relatedMetas) : base(meta, name)
         {
-            try
-            {
-                relatedMetaIds = BGManyRelationsUtil.ToIds(this, relatedMetas);
-            }
-            catch
-            {
-                Delete();
-                throw;
-            }
+            relatedMetaIds = BGManyRelationsUtil.ToIdsOfNewField(this, relatedMetas);
         }
 
         public BGFieldManyRelationsSingle(BGMetaEntity meta, BGId id, string name) : base(meta, id, name)
@@ -351,15 +359,7 @@ namespace BansheeGz.BGDatabase
 
         public BGFieldManyRelationsMultiple(BGMetaEntity meta, string name, List<BGMetaEntity> relatedMetas) : base(meta, name)
         {
-            try
-            {
-                relatedMetaIds = BGManyRelationsUtil.ToIds(this, relatedMetas);
-            }
-            catch
-            {
-                Delete();
-                throw;
-            }
+            relatedMetaIds = BGManyRelationsUtil.ToIdsOfNewField(this, relatedMetas);
         }
 
         public BGFieldManyRelationsMultiple(BGMetaEntity meta, BGId id, string name) : base(meta, id, name)

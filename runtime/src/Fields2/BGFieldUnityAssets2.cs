@@ -26,9 +26,7 @@ namespace BansheeGz.BGDatabase
             {
                 if (value != null && !typeof(ScriptableObject).IsAssignableFrom(value))
                     throw new BGException("Type $ of field $ is not a ScriptableObject", value.FullName, FullName);
-                if (scriptableObjectType == value) return;
-                scriptableObjectType = value;
-                Repo.Events.FireStructureChange(this);
+                BGFieldUnityAssetsUtil.SetSetting(this, ref scriptableObjectType, value);
             }
         }
 
@@ -38,12 +36,7 @@ namespace BansheeGz.BGDatabase
         public bool AllowSubclasses
         {
             get => allowSubclasses;
-            set
-            {
-                if (allowSubclasses == value) return;
-                allowSubclasses = value;
-                Repo.Events.FireStructureChange(this);
-            }
+            set => BGFieldUnityAssetsUtil.SetSetting(this, ref allowSubclasses, value);
         }
 
         public BGFieldUnityScriptableObject(BGMetaEntity meta, string name) : base(meta, name)
@@ -87,6 +80,16 @@ namespace BansheeGz.BGDatabase
             var type = asset.GetType();
             return type == constraint || allowSubclasses && constraint.IsAssignableFrom(type);
         }
+
+        /// <summary>
+        /// Assigns a setting of the field and fires the structure change event if it differs.
+        /// </summary>
+        internal static void SetSetting<T>(BGField field, ref T setting, T value)
+        {
+            if (EqualityComparer<T>.Default.Equals(setting, value)) return;
+            setting = value;
+            field.Repo.Events.FireStructureChange(field);
+        }
     }
 
     /// <summary>
@@ -118,9 +121,7 @@ namespace BansheeGz.BGDatabase
             {
                 if (value != null && !typeof(Object).IsAssignableFrom(value))
                     throw new BGException("Type $ of field $ does not derive from UnityEngine.Object", value.FullName, FullName);
-                if (assetType == value) return;
-                assetType = value;
-                Repo.Events.FireStructureChange(this);
+                BGFieldUnityAssetsUtil.SetSetting(this, ref assetType, value);
             }
         }
 
@@ -130,12 +131,7 @@ namespace BansheeGz.BGDatabase
         public bool AllowSubclasses
         {
             get => allowSubclasses;
-            set
-            {
-                if (allowSubclasses == value) return;
-                allowSubclasses = value;
-                Repo.Events.FireStructureChange(this);
-            }
+            set => BGFieldUnityAssetsUtil.SetSetting(this, ref allowSubclasses, value);
         }
 
         public BGFieldUnityObjectList(BGMetaEntity meta, string name) : base(meta, name)

@@ -24,11 +24,22 @@ namespace BansheeGz.BGDatabase
     /// </summary>
     internal static class BGViewRelationsUtil
     {
+        /// <summary>
+        /// The view's id; if the view can not be related, deletes the field being created and throws.
+        /// </summary>
         internal static BGId CheckView(BGField field, BGMetaView view)
         {
-            if (view == null) throw new BGException("Can not create relation $: related view is null", field.Name);
-            if (view.Repo != field.Repo) throw new BGException("Can not create relation $: related view $ is in another database", field.Name, view.Name);
-            return view.Id;
+            try
+            {
+                if (view == null) throw new BGException("Can not create relation $: related view is null", field.Name);
+                if (view.Repo != field.Repo) throw new BGException("Can not create relation $: related view $ is in another database", field.Name, view.Name);
+                return view.Id;
+            }
+            catch
+            {
+                field.Delete();
+                throw;
+            }
         }
 
         internal static List<BGMetaEntity> RelatedMetas(BGRepo repo, BGMetaView view)
@@ -76,15 +87,7 @@ namespace BansheeGz.BGDatabase
 
         public BGFieldViewRelationSingle(BGMetaEntity meta, string name, BGMetaView view) : base(meta, name)
         {
-            try
-            {
-                viewId = BGViewRelationsUtil.CheckView(this, view);
-            }
-            catch
-            {
-                Delete();
-                throw;
-            }
+            viewId = BGViewRelationsUtil.CheckView(this, view);
         }
 
         public BGFieldViewRelationSingle(BGMetaEntity meta, BGId id, string name) : base(meta, id, name)
@@ -131,15 +134,7 @@ namespace BansheeGz.BGDatabase
 
         public BGFieldViewRelationMultiple(BGMetaEntity meta, string name, BGMetaView view) : base(meta, name)
         {
-            try
-            {
-                viewId = BGViewRelationsUtil.CheckView(this, view);
-            }
-            catch
-            {
-                Delete();
-                throw;
-            }
+            viewId = BGViewRelationsUtil.CheckView(this, view);
         }
 
         public BGFieldViewRelationMultiple(BGMetaEntity meta, BGId id, string name) : base(meta, id, name)

@@ -79,38 +79,17 @@ namespace BansheeGz.BGDatabase
         /// <summary>
         /// Custom settings of the table, created if missing with all three flags set to defaultValue.
         /// </summary>
-        public MetaSettings Ensure(BGId metaId, bool defaultValue)
-        {
-            var settings = Find(metaId);
-            if (settings != null) return settings;
-            settings = new MetaSettings(metaId, defaultValue);
-            settings.OnChange += FireChange;
-            EnsureMetas().Add(settings);
-            FireChange();
-            return settings;
-        }
+        public MetaSettings Ensure(BGId metaId, bool defaultValue) => Find(metaId) ?? AddMetaSettings(ref metas, new MetaSettings(metaId, defaultValue));
 
         /// <summary>
         /// Removes the custom settings of the table (the global flags apply to it again).
         /// </summary>
-        public void Remove(BGId metaId)
-        {
-            var settings = Find(metaId);
-            if (settings == null) return;
-            metas.Remove(settings);
-            settings.OnChange -= FireChange;
-            FireChange();
-        }
+        public void Remove(BGId metaId) => RemoveMetaSettings(metas, Find(metaId));
 
         /// <summary>
         /// Calls the action for these settings and then for each custom table settings object.
         /// </summary>
-        public void ForEachSetting(Action<BGMergeSettingsA> action)
-        {
-            action(this);
-            if (metas == null) return;
-            foreach (var settings in metas.ToArray()) action(settings);
-        }
+        public void ForEachSetting(Action<BGMergeSettingsA> action) => ForEachSettingIn(metas, action);
 
         //================================================================================================
         //                                              Rules
@@ -164,17 +143,7 @@ namespace BansheeGz.BGDatabase
             return count;
         }
 
-        private MetaSettings Find(BGId metaId)
-        {
-            if (metas == null) return null;
-            var id = metaId.ToString();
-            foreach (var settings in metas)
-                if (string.Equals(settings.metaId, id))
-                    return settings;
-            return null;
-        }
-
-        private List<MetaSettings> EnsureMetas() => metas ?? (metas = new List<MetaSettings>());
+        private MetaSettings Find(BGId metaId) => FindMetaSettings(metas, metaId, s => s.metaId);
 
         /// <summary>
         /// Custom settings of one table.

@@ -58,35 +58,14 @@ namespace BansheeGz.BGDatabase
         /// <summary>
         /// Custom settings of the table, created (included, no fields chosen) if missing.
         /// </summary>
-        public MetaSettings Ensure(BGId metaId)
-        {
-            var settings = Find(metaId);
-            if (settings != null) return settings;
-            settings = new MetaSettings(metaId);
-            settings.OnChange += FireChange;
-            (metas ?? (metas = new List<MetaSettings>())).Add(settings);
-            FireChange();
-            return settings;
-        }
+        public MetaSettings Ensure(BGId metaId) => Find(metaId) ?? AddMetaSettings(ref metas, new MetaSettings(metaId));
 
-        public void Remove(BGId metaId)
-        {
-            var settings = Find(metaId);
-            if (settings == null) return;
-            metas.Remove(settings);
-            settings.OnChange -= FireChange;
-            FireChange();
-        }
+        public void Remove(BGId metaId) => RemoveMetaSettings(metas, Find(metaId));
 
         /// <summary>
         /// Calls the action for these settings and then for each custom table settings object.
         /// </summary>
-        public void ForEachSetting(Action<BGMergeSettingsA> action)
-        {
-            action(this);
-            if (metas == null) return;
-            foreach (var settings in metas.ToArray()) action(settings);
-        }
+        public void ForEachSetting(Action<BGMergeSettingsA> action) => ForEachSettingIn(metas, action);
 
         /// <summary>
         /// A table is included if any option is on and, when it has custom settings, they include it.
@@ -108,15 +87,7 @@ namespace BansheeGz.BGDatabase
             return settings == null || settings.HasField(field.Id);
         }
 
-        private MetaSettings Find(BGId metaId)
-        {
-            if (metas == null) return null;
-            var id = metaId.ToString();
-            foreach (var settings in metas)
-                if (string.Equals(settings.metaId, id))
-                    return settings;
-            return null;
-        }
+        private MetaSettings Find(BGId metaId) => FindMetaSettings(metas, metaId, s => s.metaId);
 
         /// <summary>
         /// Custom settings of one table.

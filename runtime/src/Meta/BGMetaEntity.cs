@@ -307,22 +307,9 @@ namespace BansheeGz.BGDatabase
             return -1;
         }
 
-        public List<BGField> FindFields(List<BGField> result = null, Predicate<BGField> filter = null)
-        {
-            result = result ?? new List<BGField>();
-            result.Clear();
-            foreach (var field in fields)
-                if (filter == null || filter(field))
-                    result.Add(field);
-            return result;
-        }
+        public List<BGField> FindFields(List<BGField> result = null, Predicate<BGField> filter = null) => FindAll(fields, result, filter);
 
-        public void ForEachField(Action<BGField> action, Predicate<BGField> filter = null)
-        {
-            foreach (var field in fields.ToArray())
-                if (filter == null || filter(field))
-                    action(field);
-        }
+        public void ForEachField(Action<BGField> action, Predicate<BGField> filter = null) => ForEach(fields, action, filter);
 
         /// <summary>
         /// Swaps positions of two fields
@@ -541,76 +528,57 @@ namespace BansheeGz.BGDatabase
 
         public BGKey GetKey(int index) => keys[index];
 
-        public BGKey GetKey(string name, bool errorIfNotFound = true)
-        {
-            foreach (var key in keys)
-                if (string.Equals(key.Name, name))
-                    return key;
-            if (errorIfNotFound) throw new BGException("Can not find key with name $ in table $", name, Name);
-            return null;
-        }
+        public BGKey GetKey(string name, bool errorIfNotFound = true) => FindByName(keys, name, errorIfNotFound, "key");
 
-        public BGKey GetKey(BGId id, bool errorIfNotFound = true)
-        {
-            foreach (var key in keys)
-                if (key.Id == id)
-                    return key;
-            if (errorIfNotFound) throw new BGException("Can not find key with id $ in table $", id, Name);
-            return null;
-        }
+        public BGKey GetKey(BGId id, bool errorIfNotFound = true) => FindById(keys, id, errorIfNotFound, "key");
 
-        public List<BGKey> FindKeys(List<BGKey> result = null, Predicate<BGKey> filter = null)
-        {
-            result = result ?? new List<BGKey>();
-            result.Clear();
-            foreach (var key in keys)
-                if (filter == null || filter(key))
-                    result.Add(key);
-            return result;
-        }
+        public List<BGKey> FindKeys(List<BGKey> result = null, Predicate<BGKey> filter = null) => FindAll(keys, result, filter);
 
-        public void ForEachKey(Action<BGKey> action, Predicate<BGKey> filter = null)
-        {
-            foreach (var key in keys.ToArray())
-                if (filter == null || filter(key))
-                    action(key);
-        }
+        public void ForEachKey(Action<BGKey> action, Predicate<BGKey> filter = null) => ForEach(keys, action, filter);
 
         public BGIndex GetIndex(int index) => indexes[index];
 
-        public BGIndex GetIndex(string name, bool errorIfNotFound = true)
+        public BGIndex GetIndex(string name, bool errorIfNotFound = true) => FindByName(indexes, name, errorIfNotFound, "index");
+
+        public BGIndex GetIndex(BGId id, bool errorIfNotFound = true) => FindById(indexes, id, errorIfNotFound, "index");
+
+        public List<BGIndex> FindIndexes(List<BGIndex> result = null, Predicate<BGIndex> filter = null) => FindAll(indexes, result, filter);
+
+        public void ForEachIndex(Action<BGIndex> action, Predicate<BGIndex> filter = null) => ForEach(indexes, action, filter);
+
+        private T FindByName<T>(List<T> list, string name, bool errorIfNotFound, string kind) where T : BGMetaObject
         {
-            foreach (var index in indexes)
-                if (string.Equals(index.Name, name))
-                    return index;
-            if (errorIfNotFound) throw new BGException("Can not find index with name $ in table $", name, Name);
+            foreach (var item in list)
+                if (string.Equals(item.Name, name))
+                    return item;
+            if (errorIfNotFound) throw new BGException("Can not find " + kind + " with name $ in table $", name, Name);
             return null;
         }
 
-        public BGIndex GetIndex(BGId id, bool errorIfNotFound = true)
+        private T FindById<T>(List<T> list, BGId id, bool errorIfNotFound, string kind) where T : BGMetaObject
         {
-            foreach (var index in indexes)
-                if (index.Id == id)
-                    return index;
-            if (errorIfNotFound) throw new BGException("Can not find index with id $ in table $", id, Name);
+            foreach (var item in list)
+                if (item.Id == id)
+                    return item;
+            if (errorIfNotFound) throw new BGException("Can not find " + kind + " with id $ in table $", id, Name);
             return null;
         }
 
-        public List<BGIndex> FindIndexes(List<BGIndex> result = null, Predicate<BGIndex> filter = null)
+        private static List<T> FindAll<T>(List<T> list, List<T> result, Predicate<T> filter)
         {
-            result = result ?? new List<BGIndex>();
+            result = result ?? new List<T>();
             result.Clear();
-            foreach (var index in indexes)
-                if (filter == null || filter(index))
-                    result.Add(index);
+            foreach (var item in list)
+                if (filter == null || filter(item))
+                    result.Add(item);
             return result;
         }
 
-        public void ForEachIndex(Action<BGIndex> action, Predicate<BGIndex> filter = null)
+        private static void ForEach<T>(List<T> list, Action<T> action, Predicate<T> filter)
         {
-            foreach (var index in indexes.ToArray())
-                if (filter == null || filter(index))
-                    action(index);
+            foreach (var item in list.ToArray())
+                if (filter == null || filter(item))
+                    action(item);
         }
 
         //================================================================================================
@@ -619,19 +587,7 @@ namespace BansheeGz.BGDatabase
         /// <summary>
         /// Relation fields of all tables that point to this table
         /// </summary>
-        public List<BGAbstractRelationI> RelationsInbound
-        {
-            get
-            {
-                var result = new List<BGAbstractRelationI>();
-                repo.ForEachMeta(meta => meta.ForEachField(f =>
-                {
-                    var relation = (BGAbstractRelationI) f;
-                    if (relation.IsRelatedTo(Id)) result.Add(relation);
-                }, f => f is BGAbstractRelationI));
-                return result;
-            }
-        }
+        public List<BGAbstractRelationI> RelationsInbound => FindRelationsInbound();
 
         //================================================================================================
         //                                              Events

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
 namespace BansheeGz.BGDatabase
@@ -38,6 +39,20 @@ namespace BansheeGz.BGDatabase
         public string ControllerType { get; set; }
 
         public abstract BGRepo Repo { get; }
+
+        /// <summary>
+        /// Relation fields of all tables of the database that point to this object
+        /// </summary>
+        protected List<BGAbstractRelationI> FindRelationsInbound()
+        {
+            var result = new List<BGAbstractRelationI>();
+            Repo.ForEachMeta(meta => meta.ForEachField(f =>
+            {
+                var relation = (BGAbstractRelationI) f;
+                if (relation.IsRelatedTo(Id)) result.Add(relation);
+            }, f => f is BGAbstractRelationI));
+            return result;
+        }
 
         public virtual string Name
         {

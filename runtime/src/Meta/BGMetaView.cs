@@ -61,19 +61,7 @@ namespace BansheeGz.BGDatabase
         /// <summary>
         /// Relation fields of the database's tables that point to this view
         /// </summary>
-        public List<BGAbstractRelationI> RelationsInbound
-        {
-            get
-            {
-                var result = new List<BGAbstractRelationI>();
-                repo.ForEachMeta(meta => meta.ForEachField(f =>
-                {
-                    var relation = (BGAbstractRelationI) f;
-                    if (relation.IsRelatedTo(Id)) result.Add(relation);
-                }, f => f is BGAbstractRelationI));
-                return result;
-            }
-        }
+        public List<BGAbstractRelationI> RelationsInbound => FindRelationsInbound();
 
         /// <summary>
         /// Makes the view's fields the same (ids, names, types, order) as the other view's fields

@@ -124,17 +124,8 @@ namespace BansheeGz.BGDatabase
             var v3 = task as BGExcelServiceV3ExportTask;
             var workbook = Open(task.content, task.useXml);
             var book = Read(workbook);
-            new BGSyncEngine
-            {
-                repo = task.repo,
-                logger = task.logger,
-                rules = new BGSyncRules(task.modelSettingsEntity),
-                nameMapConfig = task.nameMapConfig,
-                idConfig = v3?.idConfig,
-                relationsConfig = v3?.relationsConfig,
-                printWarnings = v3?.printWarnings ?? false,
-                transferRowsOrder = task.transferRowsOrder
-            }.Export(book);
+            BGSyncEngine.ForTask(task.repo, task.logger, task.modelSettingsEntity, task.nameMapConfig, v3?.idConfig, v3?.relationsConfig, v3?.printWarnings ?? false,
+                task.transferRowsOrder).Export(book);
             Write(book, workbook);
             return ToBytes(workbook);
         }
@@ -147,18 +138,8 @@ namespace BansheeGz.BGDatabase
             var v3 = task as BGExcelServiceV3ImportTask;
             var workbook = Open(task.content, task.useXml);
             var book = Read(workbook);
-            new BGSyncEngine
-            {
-                repo = task.repo,
-                logger = task.logger,
-                rules = new BGSyncRules(task.modelSettingsEntity),
-                nameMapConfig = task.nameMapConfig,
-                idConfig = v3?.idConfig,
-                relationsConfig = v3?.relationsConfig,
-                printWarnings = v3?.printWarnings ?? false,
-                transferRowsOrder = task.transferRowsOrder,
-                updateNewIds = task.updateNewIds
-            }.Import(book);
+            BGSyncEngine.ForTask(task.repo, task.logger, task.modelSettingsEntity, task.nameMapConfig, v3?.idConfig, v3?.relationsConfig, v3?.printWarnings ?? false,
+                task.transferRowsOrder, task.updateNewIds).Import(book);
             if (!book.Changed) return null;
             task.logger?.AppendLine("New rows ids are written to the file");
             Write(book, workbook);

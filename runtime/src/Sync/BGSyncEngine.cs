@@ -23,6 +23,22 @@ namespace BansheeGz.BGDatabase
         public bool updateNewIds;
         public bool printWarnings;
 
+        /// <summary>an engine with the settings of an Excel or Google Sheets task</summary>
+        internal static BGSyncEngine ForTask(BGRepo repo, BGLogger logger, BGMergeSettingsEntity settingsEntity, BGSyncNameMapConfig nameMapConfig,
+            BGSyncIdConfig idConfig, BGSyncRelationsConfig relationsConfig, bool printWarnings, bool transferRowsOrder, bool updateNewIds = false) =>
+            new BGSyncEngine
+            {
+                repo = repo,
+                logger = logger,
+                rules = new BGSyncRules(settingsEntity),
+                nameMapConfig = nameMapConfig,
+                idConfig = idConfig,
+                relationsConfig = relationsConfig,
+                printWarnings = printWarnings,
+                transferRowsOrder = transferRowsOrder,
+                updateNewIds = updateNewIds
+            };
+
         //================================================================================================
         //                                              Names
         //================================================================================================
