@@ -238,6 +238,10 @@ namespace BGDatabase.Tests
             Assert.Equal(20, items.GetEntity("buckler").Get<int>("price"));
         }
 
+        /// <summary>steps through the open import structure wizard with data: read, import, then save the database</summary>
+        private const string WizardSteps = "window BGImportStructureWizard\nset \"Transfer data\" true\nclick \"(Step 1/3) Read data >>\"\ndump\n"
+                                           + "answer Yes\nclick \"(Step 2/3) Import >>\"\ndump\nwindow BGRepoWindow\nclick \"Save All\"\ndump\n";
+
         [Fact]
         public void ImportStructureWizardCreatesTablesAndFieldsFromAnExcelFile()
         {
@@ -255,8 +259,7 @@ namespace BGDatabase.Tests
             using (var stream = File.Create(Path.Combine(project, "weapons.xlsx"))) workbook.Write(stream);
 
             var output = Run(project, Open + AddDataSource("Excel", "xls") + "set File weapons.xlsx\nclick Data structure extraction wizard\n"
-                                      + "window BGImportStructureWizard\nset \"Transfer data\" true\nclick \"(Step 1/3) Read data >>\"\ndump\n"
-                                      + "answer Yes\nclick \"(Step 2/3) Import >>\"\ndump\nwindow BGRepoWindow\nclick \"Save All\"\ndump\n");
+                                      + WizardSteps);
 
             Assert.Contains("[Label] Ok (New):", output);
             Assert.Contains("Info: Changes were applied to the database.", output);
@@ -285,8 +288,7 @@ namespace BGDatabase.Tests
 
             var output = Run(project, Open + AddDataSource("Excel", "xls") + "set File gear.xlsx\nclick Disabled config\nclick Press to add\nset \"\" weapon\n"
                                       + "click Data structure extraction wizard\n"
-                                      + "window BGImportStructureWizard\nset \"Transfer data\" true\nclick \"(Step 1/3) Read data >>\"\ndump\n"
-                                      + "answer Yes\nclick \"(Step 2/3) Import >>\"\ndump\nwindow BGRepoWindow\nclick \"Save All\"\ndump\n");
+                                      + WizardSteps);
 
             //the wizard shows the table the config names as ignored, and imports only the other one
             Assert.Matches(@"\[TextField\] : weapon.*\n.*\n.*\[Toggle\] : true.*\n.*\[Label\] Disabled:", output);
@@ -361,6 +363,61 @@ namespace BGDatabase.Tests
                 if (File.Exists(Path.Combine(dir.FullName, "stubs", "GoogleSheets", "GoogleSheets.csproj")))
                     return dir.FullName;
             return Path.GetDirectoryName(Path.GetDirectoryName(sourceFile));
+        }
+
+        /// <summary>runs the steps while the stand-in holds spreadsheet "book2" with these sheets, BG_GOOGLE_SHEETS_URL pointing at it</summary>
+        private static void WithSpreadsheet(string project, string sheets, Action run)
+        {
+            var data = Path.Combine(project, "sheets");
+            Directory.CreateDirectory(data);
+            File.WriteAllText(Path.Combine(data, "book2.json"), "{\"properties\":{\"title\":\"Book\"},\"sheets\":" + sheets + "}");
+            using (StartStandIn(data, out var url))
+            {
+                Environment.SetEnvironmentVariable(BGDsGoogleSheets.UrlVariable, url);
+                try
+                {
+                    run();
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable(BGDsGoogleSheets.UrlVariable, null);
+                }
+            }
+        }
+
+        private const string AnonymousDataSource = "click Anonymous\nset \"Spreadsheet ID\" book2\n";
+
+        [Fact]
+        public void AnonymousGoogleSheetsJobImportsTheSpreadsheetsExport()
+        {
+            var project = NewProjectWithDatabase();
+            WithSpreadsheet(project, "[{\"properties\":{\"title\":\"type\"},\"values\":[[\"name\"],[\"c\"],[\"d\"]]},"
+                                     + "{\"properties\":{\"title\":\"item\"},\"values\":[[\"name\",\"price\"],[\"bow\",30],[\"axe\",15],[\"spear\",25]]}]", () =>
+            {
+                var output = Run(project, Open + AddDataSource("GoogleSheets", "gs") + AnonymousDataSource + AddJob("GoogleSheets", "gjob", "gs")
+                                          + "click Import\nset \"Update Ids on Import (turn this on if you adding new rows with empty ids)\" false\nclick Import\nclick \"Save All\"\ndump\n");
+                Assert.Contains("You toggled on 'update new Ids on import' parameter on, which means you need write access.", output);
+            });
+            var repo = SavedRepo(project);
+            Assert.Equal(30, repo["item"].GetEntity("bow").Get<int>("price"));
+            Assert.Equal(25, repo["item"].GetEntity("spear").Get<int>("price"));
+            Assert.NotNull(repo["type"].GetEntity("d"));
+        }
+
+        [Fact]
+        public void ImportStructureWizardReadsTheGoogleSheetsExport()
+        {
+            var project = NewProjectWithDatabase();
+            WithSpreadsheet(project, "[{\"properties\":{\"title\":\"weapon\"},\"values\":[[\"name\",\"damage\",\"note\"],[\"axe\",7,\"heavy\"],[\"bow\",4,\"long\"]]},"
+                                     + "{\"properties\":{\"title\":\"armor\"},\"values\":[[\"name\",\"defense\"],[\"helmet\",3],[\"shield\",5]]}]", () =>
+            {
+                var output = Run(project, Open + AddDataSource("GoogleSheets", "gs") + AnonymousDataSource + "click Data structure extraction wizard\n" + WizardSteps);
+                Assert.Matches(@": weapon(.*\n){4}.*Ok \(New\).*\n.*View fields \[3\](.*\n){2}.*: armor(.*\n){4}.*Ok \(New\).*\n.*View fields \[2\]", output);
+            });
+            var repo = SavedRepo(project);
+            Assert.Equal("long", repo["weapon"].GetEntity("bow").Get<string>("note"));
+            Assert.Equal(7, repo["weapon"].GetEntity("axe").Get<int>("damage"));
+            Assert.Equal(5, repo["armor"].GetEntity("shield").Get<int>("defense"));
         }
     }
 }

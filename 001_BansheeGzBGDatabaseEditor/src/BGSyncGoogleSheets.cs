@@ -235,7 +235,7 @@ namespace BansheeGz.BGDatabase.Editor
 			byte[] content = null;
 			logger.Section("Downloading xlsx file", () =>
 				{
-					var uriString = BGUtil.Format("https://docs.google.com/spreadsheets/d/$/export",
+					var uriString = BGLiveUpdateDataSourceExcelExport.GetUrl(
 						DataSource.SpreadSheetId);
 					logger.AppendLine("URL=" + uriString);
 					var webClient = new WebClient();

@@ -1,4 +1,4 @@
-// Stands in for the Google Sheets service (the REST requests BGGoogleSheetService sends, in the shape of Sheets API v4) and its OAuth sign-in.
+// Stands in for the Google Sheets service (the REST requests BGGoogleSheetService sends, in the shape of Sheets API v4), the .xlsx export of a spreadsheet, and its OAuth sign-in.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,6 +8,7 @@ using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Web;
+using NPOI.XSSF.UserModel;
 
 namespace GoogleSheets
 {
@@ -37,6 +38,7 @@ namespace GoogleSheets
     ///   POST /v4/spreadsheets/ID/values/RANGE:clear               cells of RANGE emptied
     ///   POST /v4/spreadsheets/ID/values:batchUpdate               body {"data":[{"range","values"}]}
     ///   POST /v4/spreadsheets/ID:batchUpdate                      body {"requests":[{"addSheet":{"properties":{"title"}}}]}
+    ///   GET  /spreadsheets/d/ID/export                            the sheets as an .xlsx file (no auth, as a link-shared spreadsheet)
     /// RANGE: 'Sheet name' or Sheet, optionally !A1 or !A1:C9. valueRenderOption=FORMATTED_VALUE (default) gives cells as
     /// text, UNFORMATTED_VALUE as stored. Errors: {"error":{"code","message","status"}}.
     /// </summary>
@@ -127,6 +129,7 @@ namespace GoogleSheets
                 {
                     if (path == "/auth") result = Auth(query, response);
                     else if (path == "/token") result = Token(HttpUtility.ParseQueryString(body));
+                    else if (path.StartsWith("/spreadsheets/d/") && path.EndsWith("/export")) result = Export(response, Uri.UnescapeDataString(path.Substring(16, path.Length - 23)));
                     else if (path.StartsWith("/v4/spreadsheets/")) result = Sheets(request, query, Uri.UnescapeDataString(path.Substring("/v4/spreadsheets/".Length)), body);
                     else throw new HttpError(404, "NOT_FOUND", "Unknown address " + path);
                 }
@@ -149,13 +152,14 @@ namespace GoogleSheets
             }
         }
 
-        private static void Write(HttpListenerResponse response, int code, string type, string text)
+        private static void Write(HttpListenerResponse response, int code, string type, string text) => Write(response, code, type + "; charset=utf-8", Encoding.UTF8.GetBytes(text));
+
+        private static void Write(HttpListenerResponse response, int code, string type, byte[] bytes)
         {
             try
             {
-                var bytes = Encoding.UTF8.GetBytes(text);
                 response.StatusCode = code;
-                response.ContentType = type + "; charset=utf-8";
+                response.ContentType = type;
                 response.ContentLength64 = bytes.Length;
                 response.OutputStream.Write(bytes, 0, bytes.Length);
                 response.Close();
@@ -350,6 +354,41 @@ namespace GoogleSheets
             }
 
             throw new HttpError(405, "INVALID_ARGUMENT", request.HttpMethod + " is not supported for " + operation);
+        }
+
+        /// <summary>
+        /// The spreadsheet's sheets as an .xlsx file built from its values: numbers and booleans as such, the rest as text
+        /// </summary>
+        private static JsonNode Export(HttpListenerResponse response, string id)
+        {
+            var file = Path.Combine(folder, Path.GetFileName(id) + ".json");
+            if (!File.Exists(file)) throw new HttpError(404, "NOT_FOUND", "Requested entity was not found.");
+            var workbook = new XSSFWorkbook();
+            foreach (var sheet in (JsonNode.Parse(File.ReadAllText(file))["sheets"] as JsonArray) ?? new JsonArray())
+            {
+                var target = workbook.CreateSheet((string) sheet["properties"]?["title"]);
+                var rows = Rows((JsonObject) sheet);
+                for (var r = 0; r < rows.Count; r++)
+                {
+                    var row = target.CreateRow(r);
+                    if (!(rows[r] is JsonArray cells)) continue;
+                    for (var c = 0; c < cells.Count; c++)
+                    {
+                        var kind = cells[c]?.GetValueKind();
+                        if (kind == JsonValueKind.Number) row.CreateCell(c).SetCellValue(cells[c].GetValue<double>());
+                        else if (kind == JsonValueKind.True || kind == JsonValueKind.False) row.CreateCell(c).SetCellValue(cells[c].GetValue<bool>());
+                        else row.CreateCell(c).SetCellValue((string) Formatted(cells[c]));
+                    }
+                }
+            }
+
+            using (var stream = new MemoryStream())
+            {
+                workbook.Write(stream, true);
+                Write(response, 200, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", stream.ToArray());
+            }
+
+            return null;
         }
 
         private static void Save(string file, JsonObject spreadsheet) => File.WriteAllText(file, spreadsheet.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));
