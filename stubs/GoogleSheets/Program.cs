@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -55,48 +54,8 @@ namespace GoogleSheets
 
             folder = Path.GetFullPath(args[0]);
             Directory.CreateDirectory(folder);
-            var port = args.Length > 1 ? int.Parse(args[1]) : FreePort();
-            var listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            Console.WriteLine("Listening on http://127.0.0.1:" + port + "/");
-            Console.Out.Flush();
-
-            var thread = new System.Threading.Thread(() =>
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try
-                    {
-                        context = listener.GetContext();
-                    }
-                    catch (Exception)
-                    {
-                        break;
-                    }
-
-                    System.Threading.ThreadPool.QueueUserWorkItem(_ => Handle(context));
-                }
-            }) { IsBackground = true };
-            thread.Start();
-
-            //runs until standard input closes
-            while (Console.In.ReadLine() != null)
-            {
-            }
-
-            listener.Stop();
+            StandIns.LocalServer.Serve(StandIns.LocalServer.Listen(args.Length > 1 ? int.Parse(args[1]) : 0, out _), Handle);
             return 0;
-        }
-
-        private static int FreePort()
-        {
-            var tcp = new TcpListener(IPAddress.Loopback, 0);
-            tcp.Start();
-            var port = ((IPEndPoint) tcp.LocalEndpoint).Port;
-            tcp.Stop();
-            return port;
         }
 
         private class HttpError : Exception

@@ -2,7 +2,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.Json.Nodes;
 
@@ -47,52 +46,12 @@ namespace Translation
         public static int Main(string[] args)
         {
             var port = args.Length > 0 ? int.Parse(args[0]) : 0;
-            if (port == 0) port = FreePort();
-            var listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            var root = "http://127.0.0.1:" + port + "/";
-            Console.WriteLine("Listening on " + root);
+            var listener = StandIns.LocalServer.Listen(port, out var root);
             Console.WriteLine("WatsonTranslatorUrl=" + root + "watson");
             Console.WriteLine("YandexUrl=" + root + "yandex/translate/v2/");
             Console.WriteLine("AmazonUrl=" + root + "amazon/");
-            Console.Out.Flush();
-
-            var thread = new System.Threading.Thread(() =>
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try
-                    {
-                        context = listener.GetContext();
-                    }
-                    catch (Exception)
-                    {
-                        break;
-                    }
-
-                    System.Threading.ThreadPool.QueueUserWorkItem(_ => Handle(context));
-                }
-            }) {IsBackground = true};
-            thread.Start();
-
-            //runs until standard input closes
-            while (Console.In.ReadLine() != null)
-            {
-            }
-
-            listener.Stop();
+            StandIns.LocalServer.Serve(listener, Handle);
             return 0;
-        }
-
-        private static int FreePort()
-        {
-            var tcp = new TcpListener(IPAddress.Loopback, 0);
-            tcp.Start();
-            var port = ((IPEndPoint) tcp.LocalEndpoint).Port;
-            tcp.Stop();
-            return port;
         }
 
         private static void Handle(HttpListenerContext context)
