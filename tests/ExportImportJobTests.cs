@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
-using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using BansheeGz.BGDatabase;
@@ -170,7 +168,7 @@ namespace BGDatabase.Tests
             Directory.CreateDirectory(data);
             var book = Path.Combine(data, "book1.json");
             File.WriteAllText(book, "{\"properties\":{\"title\":\"Test book\",\"locale\":\"en_US\"},\"sheets\":[]}");
-            using (var standIn = StartStandIn(data, out var url))
+            using (StandInServer.Start("GoogleSheets", out var url, data))
             {
                 Environment.SetEnvironmentVariable(BGDsGoogleSheets.UrlVariable, url);
                 try
@@ -304,63 +302,6 @@ namespace BGDatabase.Tests
             var output = Run(project, Open + AddDataSource("Excel", "xls") + AddJob("Excel", "xjob", "xls") + "click Export\n");
             Assert.Contains("[Dialog] Error: DataSource [xls] error: File path is not set", output);
             Assert.False(File.Exists(Path.Combine(project, "data.xlsx")));
-        }
-
-        private sealed class StandIn : IDisposable
-        {
-            public Process Process;
-
-            public void Dispose()
-            {
-                try
-                {
-                    Process.StandardInput.Close();
-                    if (!Process.WaitForExit(5000)) Process.Kill();
-                }
-                catch (Exception)
-                {
-                    // already gone
-                }
-
-                Process.Dispose();
-            }
-        }
-
-        /// <summary>Builds stubs/GoogleSheets and starts it on a free port (its first output line names the address)</summary>
-        private static StandIn StartStandIn(string data, out string url)
-        {
-            var folder = Path.Combine(Path.GetTempPath(), "bg-sheets-bin-" + Guid.NewGuid().ToString("N"));
-            var bin = Path.Combine(folder, "bin");
-            var build = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (var arg in new[] {"build", Path.Combine(RepoRoot(), "stubs", "GoogleSheets", "GoogleSheets.csproj"), "-o", bin, "--artifacts-path", Path.Combine(folder, "artifacts"), "-v", "q", "-nologo"})
-                build.ArgumentList.Add(arg);
-            using (var process = Process.Start(build))
-            {
-                var error = process.StandardError.ReadToEndAsync();
-                var output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                Assert.True(process.ExitCode == 0, output + error.Result);
-            }
-
-            var start = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
-            start.ArgumentList.Add(Path.Combine(bin, "GoogleSheets.dll"));
-            start.ArgumentList.Add(data);
-            var standIn = Process.Start(start);
-            var firstLine = new System.Threading.Tasks.TaskCompletionSource<string>();
-            standIn.OutputDataReceived += (sender, args) => firstLine.TrySetResult(args.Data ?? "");
-            standIn.BeginOutputReadLine();
-            Assert.True(firstLine.Task.Wait(30000), "the stand-in did not start");
-            Assert.StartsWith("Listening on ", firstLine.Task.Result);
-            url = firstLine.Task.Result.Substring("Listening on ".Length).TrimEnd('/');
-            return new StandIn { Process = standIn };
-        }
-
-        private static string RepoRoot([CallerFilePath] string sourceFile = null)
-        {
-            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-                if (File.Exists(Path.Combine(dir.FullName, "stubs", "GoogleSheets", "GoogleSheets.csproj")))
-                    return dir.FullName;
-            return Path.GetDirectoryName(Path.GetDirectoryName(sourceFile));
         }
     }
 }

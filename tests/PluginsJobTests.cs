@@ -1,6 +1,9 @@
 using System;
+using System.Formats.Tar;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -9,7 +12,7 @@ namespace BGDatabase.Tests
     /// <summary>
     /// Job 8 run through the host from `menu Window/BGDatabase`: the visual-scripting generators (Bolt units,
     /// FlowCanvas nodes, Playmaker actions), configured in their Settings views, write a class per table into the
-    /// configured file.
+    /// configured file; the maker's plug-in list from the download site's stand-in (stubs/PluginsSite).
     /// </summary>
     public class PluginsJobTests
     {
@@ -85,6 +88,48 @@ namespace BGDatabase.Tests
             finally
             {
                 Directory.Delete(project, true);
+            }
+        }
+
+        [Fact]
+        public void PluginsListFromTheSiteShowsVersionsAndUpdateMarkImportsAPackageAndChecksDependencies()
+        {
+            var project = AddonsJobTests.NewProjectWithDatabase();
+            var data = Path.Combine(project, "site");
+            Directory.CreateDirectory(data);
+            // a package of one asset: <guid>/pathname, <guid>/asset, <guid>/asset.meta in a gzipped tar
+            using (var tar = new TarWriter(new GZipStream(File.Create(Path.Combine(data, "sample.unitypackage")), CompressionLevel.Optimal)))
+                foreach (var (entry, text) in new[] {("pathname", "Assets/Sample/readme.txt"), ("asset", "sample plug-in"), ("asset.meta", "fileFormatVersion: 2\nguid: 5e1ec7ed5e1ec7ed5e1ec7ed5e1ec7ed\n")})
+                    tar.WriteEntry(new PaxTarEntry(TarEntryType.RegularFile, "5e1ec7ed5e1ec7ed5e1ec7ed5e1ec7ed/" + entry) {DataStream = new MemoryStream(Encoding.UTF8.GetBytes(text))});
+            // a list read a moment ago and empty: only "Update now" brings the site's list
+            Directory.CreateDirectory(Path.Combine(project, "BGDatabaseSettings"));
+            File.WriteAllText(Path.Combine(project, "BGDatabaseSettings", "bgdatabase-plugins.json"), "{\"readTime\":" + DateTime.Now.Ticks + ",\"plugins\":[]}");
+            using (StandInServer.Start("PluginsSite", out var url, data))
+            {
+                File.WriteAllText(Path.Combine(data, "plugins.json"), "{\"plugins\":[" +
+                    "{\"id\":\"00000000-0000-0000-0000-000000000001\",\"name\":\"Addressables\",\"version\":\"1.2\",\"pluginClass\":\"BansheeGz.BGDatabase.Editor.BGAssetLoaderManagerAddressablesDelegate\"," +
+                    "\"url\":\"" + url + "/addressables\",\"downloadUrl\":\"" + url + "/sample.unitypackage\"}," +
+                    "{\"id\":\"00000000-0000-0000-0000-000000000002\",\"name\":\"Sample\",\"version\":\"1.0\",\"pluginClass\":\"Sample.SamplePlugin\",\"downloadUrl\":\"" + url + "/sample.unitypackage\"," +
+                    "\"dependencies\":[{\"classToCheck\":\"Missing.Asset\",\"asset\":\"Missing asset\"}]}]}");
+                Environment.SetEnvironmentVariable("BG_PLUGINS_URL", url + "/plugins.json");
+                try
+                {
+                    var output = AddonsJobTests.RunOk(project, string.Join("\n", "menu Window/BGDatabase", "click Plugins", "click Update now",
+                        "click Addressables", "dump", "click Home page", "click Import silently", "click Sample", "dump", "click Import silently"));
+                    Assert.Contains("[Tab] Plugins: selected BGUpdateAvailable", output);
+                    Assert.Contains("[Label] Installed (version 1.1)", output);
+                    Assert.Contains("[Label] Last plugin version : 1.2", output);
+                    Assert.Contains("[Label] Update available!", output);
+                    Assert.Contains("[OpenURL] " + url + "/addressables", output);
+                    Assert.Equal("sample plug-in", File.ReadAllText(Path.Combine(project, "Assets", "Sample", "readme.txt")));
+                    Assert.Contains("[Label] Not installed", output);
+                    Assert.Contains("[Dialog] Information: It looks like the required asset [Missing asset] is not installed!", output);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("BG_PLUGINS_URL", null);
+                    Directory.Delete(project, true);
+                }
             }
         }
     }

@@ -371,7 +371,7 @@ namespace BansheeGz.BGDatabase.Editor
 
         private static void ReadRemote()
         {
-            var request = UnityWebRequest.Get(Url);
+            var request = UnityWebRequest.Get(Environment.GetEnvironmentVariable("BG_PLUGINS_URL") ?? Url);
             var asyncOperation = request.SendWebRequest();
             asyncOperation.completed += aop =>
             {
