@@ -270,12 +270,14 @@ namespace BGDatabase.Tests
             {
                 File.WriteAllText(Path.Combine(project, "script.txt"), "CREATE TABLE Monster\nattack int\nlabel text\n");
                 File.WriteAllText(Path.Combine(project, "bad.txt"), "CREATE TABLE Ghost\nfear intt\n");
+                File.WriteAllText(Path.Combine(project, "loader.txt"), "CREATE TABLE Ghost\nicon unitySprite loader=NoSuchLoader\n");
                 var output = RunOk(project, string.Join("\n",
                     "menu Window/BGDatabase", "click Settings", "click CommandLine",
                     "file script.txt", "click Run file", "dump",
                     "click Save Repo",
                     "file bad.txt", "click Run file", "dump",
-                    "click Database", "dump"), true);
+                    "click Database", "dump",
+                    "click Settings", "file loader.txt", "click Run file", "dump"), true);
                 Assert.Contains("1 commands executed successfully.", output);
                 var repo = ReadDatabase(project);
                 var monster = repo.GetMeta("Monster");
@@ -288,6 +290,7 @@ namespace BGDatabase.Tests
                 Assert.Contains("<color=#e22626>error</color>", frames[1]);
                 Assert.Contains("Error: Unknown field type for 'CREATE TABLE' command, line(2) : intt", frames[1]);
                 Assert.Contains("[Label] Monster: ", frames[2]);
+                Assert.Contains("Error: Can not find class for loader at line(2), class=NoSuchLoader", frames[3]);
             }
             finally
             {

@@ -216,6 +216,8 @@ namespace BGDatabase.Tests
                 Assert.Equal("[Label] Entity is not defined\\n:", lines[lines.IndexOf("[Label] Hero:") + 1]);
                 Assert.Contains("[Label] Villain:", after);
                 Assert.Contains("[BansheeGz.BGDatabase.BGEntityGo] <color=red>Entity not defined</color>", after);
+                Assert.Contains("[Tab] Scene Explorer: selected marked BGNotValid", after);
+                Assert.Contains("[Tab] Merge Tool: \n", after);
             });
         }
 

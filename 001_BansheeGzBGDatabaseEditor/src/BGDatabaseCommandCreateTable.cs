@@ -192,7 +192,7 @@ namespace BansheeGz.BGDatabase.Editor
                 type = t;
                 break;
             }
-            if(type==null) throw   new BGException("Can not find class for loader at line($), class=",fieldProto.Line, loader);
+            if(type==null) throw   new BGException("Can not find class for loader at line($), class=$",fieldProto.Line, loader);
             //create loader
             var loaderObject = Activator.CreateInstance(type) as BGAssetLoaderA;
             // The pattern match also sets the 'bundle' requirement: it applies only when the

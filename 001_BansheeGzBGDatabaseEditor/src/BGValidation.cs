@@ -283,7 +283,7 @@ namespace BansheeGz.BGDatabase.Editor
 
         private static void ShowSceneError(BGTabbedView tabbedView)
         {
-            tabbedView.DecorateTab(SceneLog.HasError, 3, ref sceneExplorerErrorContent, BGBinaryResources.BGNotValid.Texture);
+            tabbedView.DecorateTab(SceneLog.HasError, 2, ref sceneExplorerErrorContent, BGBinaryResources.BGNotValid.Texture);
         }
 
         #endregion

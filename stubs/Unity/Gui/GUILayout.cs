@@ -122,7 +122,7 @@ namespace UnityEngine
             return Tabs("SelectionGrid", selected, contents, style, options, Math.Max(1, xCount));
         }
 
-        /// <summary>a group with one [Tab] line each; the tab whose text is clicked becomes selected</summary>
+        /// <summary>a group with one [Tab] line each (with the name of its image, the mark a tab is decorated with); the tab whose text is clicked becomes selected</summary>
         internal static int Tabs(string kind, int selected, GUIContent[] contents, GUIStyle style, GUILayoutOption[] options, int xCount)
         {
             contents ??= new GUIContent[0];
@@ -137,7 +137,8 @@ namespace UnityEngine
                 var label = contents[i]?.Label ?? "";
                 var cell = new Rect(rect.x + (i % columns) * cellWidth, rect.y + (i / columns) * Imgui.LineHeight, cellWidth, Imgui.LineHeight);
                 if (Imgui.Click(label)) result = i;
-                Imgui.Record("Tab", label, i == selected ? "selected" : "", cell);
+                var mark = contents[i]?.image == null ? "" : " marked " + contents[i].image.name;
+                Imgui.Record("Tab", label, (i == selected ? "selected" : "") + mark, cell);
             }
 
             HostState.EndGroup();
