@@ -419,5 +419,23 @@ namespace BGDatabase.Tests
                 Directory.Delete(project, true);
             }
         }
+
+        [Fact]
+        public void HashtableDropDownKeepsItsPairsWhenAnotherCellsPopupOpens()
+        {
+            var project = NewProject();
+            try
+            {
+                // the first row's pair typed in the drop-down; turning back to the table closes it; the second row's cell opens
+                var output = Run(project, Open + "click hashtables\nclick Press to add\nclick Press to add\nclick no value\nwindow BGPopup\n" +
+                                          "click Press to add\nset \"\" k1\nwindow BGRepoWindow\nclick no value\nwindow BGPopup\nwindow BGRepoWindow\ndump\n");
+
+                Assert.Contains("[Button] [1]: k1=0: ", output.Substring(output.LastIndexOf("== BGRepoWindow", StringComparison.Ordinal)));
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
     }
 }

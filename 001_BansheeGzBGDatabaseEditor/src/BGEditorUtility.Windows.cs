@@ -26,6 +26,7 @@ namespace BansheeGz.BGDatabase.Editor
         /// <summary>
         /// Gives the window the size and places it at the position stored under the key (if the
         /// "Save popup positions" setting is on and a position was stored), otherwise at the mouse.
+        /// A BGPopup is shown as a drop-down.
         /// </summary>
         public static void ShowWindowWithPosition(EditorWindow window, string key, float width, float height)
         {
@@ -33,6 +34,13 @@ namespace BansheeGz.BGDatabase.Editor
             if (BGEditorPrefs.SavePopupPosition && EditorPrefs.HasKey(key)) position = BGEditorPrefs.GetVector2(key);
             else if (Event.current != null) position = GUIUtility.GUIToScreenPoint(Event.current.mousePosition);
             else position = new Vector2(100, 100);
+
+            if (window is BGPopup)
+            {
+                // a drop-down closes once it loses focus, which runs its onClose
+                window.ShowAsDropDown(new Rect(position.x, position.y, 0, 0), new Vector2(width, height));
+                return;
+            }
 
             window.position = new Rect(position.x, position.y, width, height);
             window.Show();
