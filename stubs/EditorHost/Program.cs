@@ -49,7 +49,7 @@ namespace EditorHost
             "BansheeGz.BGDatabase",
             "001_BansheeGzBGDatabaseEditor",
             "002_BansheeGzBGDatabaseEditor",
-            "003_BansheeGzBGDatabaseEditor"
+            "003_BansheeGzBGDatabaseEditor", "AmazonTranslationPlugin"
         };
 
         public static int Main(string[] args)
