@@ -116,7 +116,7 @@ namespace BGDatabase.Tests
                 {
                     var output = AddonsJobTests.RunOk(project, string.Join("\n", "menu Window/BGDatabase", "click Plugins", "click Update now",
                         "click Addressables", "dump", "click Home page", "click Import silently", "click Sample", "dump", "click Import silently"));
-                    Assert.Contains("[Tab] Plugins: selected BGUpdateAvailable", output);
+                    Assert.Contains("[Tab] Plugins: selected marked BGUpdateAvailable", output);
                     Assert.Contains("[Label] Installed (version 1.1)", output);
                     Assert.Contains("[Label] Last plugin version : 1.2", output);
                     Assert.Contains("[Label] Update available!", output);
