@@ -177,5 +177,27 @@ dump
                 Directory.Delete(project, true);
             }
         }
+
+        [Fact]
+        public void PlayModeMarksTheHierarchyAndTheDatabaseWorksAfterItEnds()
+        {
+            // BGStartUp resets the database for play mode and reloads it after; the Hierarchy marks a row component E, a binder B
+            var project = HostRunner.NewProject();
+            try
+            {
+                var file = Path.Combine(project, "Assets", "Resources", "bansheegz_database.bytes");
+                WriteDatabase(file);
+                var (exitCode, output) = HostRunner.Run(project, "menu Window/BGDatabase\nclick Database\nclick Heroes\ninspect BGEntityGo on Hero\ninspect BGDataBinderDatabaseGo on Db\n" +
+                                                                 "play\ndump\nwindow BGRepoWindow\nset 0 Thulsa\nstop\nclick Heroes\nset 0 Kull\nclick Save All\ndump\n");
+                Assert.Equal(0, exitCode);
+                Assert.DoesNotContain("[Exception]", output);
+                Assert.Contains("[Item] Hero: \n[Label] E: \n[Item] Db: \n[Label] B: ", output);
+                Assert.Equal("Kull", ReadDatabase(file).GetMeta("Heroes").GetEntity(0).Name);
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
     }
 }

@@ -20,6 +20,9 @@
 //                                  of that type it already has is the one shown)
 //   window <type name>             the following click/set steps go to that open window (or inspector) only
 //                                  (no window of that type: the open window with that title)
+// The Hierarchy window ("== Hierarchy ==" in the frame) draws a row a game object of the open scene, through
+// EditorApplication.hierarchyWindowItemOnGUI.
+//   play / stop                    enters / leaves play mode (EditorApplication.playModeStateChanged, isPlaying)
 //   dump                           prints the frame: one line a control, "[Kind] label: value", indented by layout group
 //
 // Arguments: text in double quotes is one argument ("a b"; \" and \\ inside quotes are a quote and a backslash).
@@ -171,12 +174,17 @@ namespace EditorHost
                     error = HostGui.SelectWindow(Unquote(rest));
                     if (error == null) HostGui.Frame();
                     break;
+                case "play":
+                case "stop":
+                    error = HostGui.Play(verb == "play");
+                    if (error == null) HostGui.Frame();
+                    break;
                 case "dump":
                     HostGui.Frame();
                     foreach (var frameLine in HostGui.LastFrame) Console.WriteLine(frameLine);
                     break;
                 default:
-                    return "unknown step '" + verb + "' (steps: menu, click, set, choose, answer, file, search, connect, inspect, window, dump)";
+                    return "unknown step '" + verb + "' (steps: menu, click, set, choose, answer, file, search, connect, inspect, window, play, stop, dump)";
             }
 
             return error ?? HostState.Failure;

@@ -31,16 +31,9 @@ namespace BansheeGz.BGDatabase
         }
 
         /// <summary>
-        /// Is the default database loaded without errors?
+        /// Is the default database loaded without errors? Asking does not load it.
         /// </summary>
-        public static bool Ok
-        {
-            get
-            {
-                if (!DefaultRepoLoaded) Load();
-                return DefaultRepoErrorOnLoad == null;
-            }
-        }
+        public static bool Ok => DefaultRepoLoaded && DefaultRepoErrorOnLoad == null;
 
         /// <summary>
         /// Has a load of the default database been attempted since the last reset?

@@ -31,7 +31,7 @@ namespace UnityEditor
 
         public static bool isPlaying { get; set; }
 
-        public static bool isPlayingOrWillChangePlaymode => isPlaying;
+        public static bool isPlayingOrWillChangePlaymode { get; private set; }
 
         public static bool isCompiling => false;
 
@@ -39,6 +39,15 @@ namespace UnityEditor
 
         public static void RepaintHierarchyWindow()
         {
+        }
+
+        /// <summary>for the host: enters or leaves play mode, raising playModeStateChanged in the editor's order (ExitingEditMode, EnteredPlayMode / ExitingPlayMode, EnteredEditMode)</summary>
+        internal static void ChangePlaymode(bool play)
+        {
+            isPlayingOrWillChangePlaymode = play;
+            playModeStateChanged?.Invoke(play ? PlayModeStateChange.ExitingEditMode : PlayModeStateChange.ExitingPlayMode);
+            isPlaying = Application.isPlaying = play;
+            playModeStateChanged?.Invoke(play ? PlayModeStateChange.EnteredPlayMode : PlayModeStateChange.EnteredEditMode);
         }
 
         /// <summary>for the host: the callbacks of one frame (delayCall once, then update)</summary>

@@ -151,6 +151,14 @@ namespace UnityStub
             return HostState.Failure;
         }
 
+        /// <summary>a `play`/`stop` step: enters or leaves play mode; returns why not, or null</summary>
+        public static string Play(bool play)
+        {
+            if (EditorApplication.isPlaying == play) return play ? "already in play mode" : "not in play mode";
+            Guard(play ? "play" : "stop", () => EditorApplication.ChangePlaymode(play), Printed);
+            return null;
+        }
+
         //================================= frames
         /// <summary>one frame: every open window and inspector is drawn (Layout pass, mouse passes for a click on a plain label, Repaint pass), then the deferred menu callbacks and EditorApplication.delayCall/update</summary>
         public static void Frame()
@@ -185,6 +193,21 @@ namespace UnityStub
                 LastFrame.Add("== Inspector: " + inspector.Title + " ==");
                 Draw(inspector, new Rect(0, 0, 400, 700), () => inspector.Editor.OnInspectorGUI(), printed);
                 RunLater(printed);
+            }
+
+            // the Hierarchy window: a row a game object of the open scene, each drawn through hierarchyWindowItemOnGUI
+            var gameObjects = Object.FindObjectsOfType<GameObject>(true);
+            if (gameObjects.Length > 0)
+            {
+                LastFrame.Add("== Hierarchy ==");
+                Draw("Hierarchy", new Rect(0, 0, 300, 700), () =>
+                {
+                    for (var i = 0; i < gameObjects.Length; i++)
+                    {
+                        HostState.Record("Item", gameObjects[i].name, "");
+                        EditorApplication.hierarchyWindowItemOnGUI?.Invoke(gameObjects[i].GetInstanceID(), new Rect(0, i * 16, 300, 16));
+                    }
+                }, printed);
             }
 
             HostState.Accepting = true;
