@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using BansheeGz.BGDatabase;
@@ -118,7 +117,9 @@ namespace BGDatabase.Tests
                 Assert.Contains("public System.Single f_speed", code);
                 Assert.Contains("public D_Hero f_owner", code);
 
-                Compile(code);
+                // a second run: the editor compiles the generated file with the project's scripts, and Check finds its classes
+                output = RunOk(project, "menu Window/BGDatabase\nclick Addons\nclick CodeGen #2\nclick Check\n");
+                Assert.Contains("[Dialog] Information: All classes and fields are found.", output);
 
                 // reopen: the header CodeGen button runs the add-on's generator with the settings kept in the database
                 File.Delete(file);
@@ -130,39 +131,6 @@ namespace BGDatabase.Tests
             finally
             {
                 Directory.Delete(project, true);
-            }
-        }
-
-        /// <summary>compiles a generated source file against the runtime (a temp project built by `dotnet build`)</summary>
-        private static void Compile(string code)
-        {
-            var folder = Path.Combine(Path.GetTempPath(), "bg-gen-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            try
-            {
-                File.WriteAllText(Path.Combine(folder, "Generated.cs"), code);
-                var bin = AppContext.BaseDirectory;
-                File.WriteAllText(Path.Combine(folder, "gen.csproj"),
-                    "<Project Sdk=\"Microsoft.NET.Sdk\"><PropertyGroup><TargetFramework>net10.0</TargetFramework><ImplicitUsings>disable</ImplicitUsings><Nullable>disable</Nullable></PropertyGroup>" +
-                    "<ItemGroup><Reference Include=\"" + Path.Combine(bin, "BansheeGz.BGDatabase.dll") + "\" /><Reference Include=\"" + Path.Combine(bin, "UnityStub.dll") + "\" /></ItemGroup></Project>");
-                var dotnet = Environment.GetEnvironmentVariable("DOTNET_HOST_PATH");
-                var start = new ProcessStartInfo(string.IsNullOrEmpty(dotnet) ? "dotnet" : dotnet)
-                {
-                    RedirectStandardOutput = true,
-                    RedirectStandardError = true,
-                    UseShellExecute = false,
-                    WorkingDirectory = folder
-                };
-                foreach (var argument in new[] {"build", "-nologo", "-v", "q", "-clp:ErrorsOnly"}) start.ArgumentList.Add(argument);
-                using var process = Process.Start(start);
-                var stderr = process.StandardError.ReadToEndAsync();
-                var output = process.StandardOutput.ReadToEnd();
-                Assert.True(process.WaitForExit(180000), "dotnet build did not finish");
-                Assert.True(process.ExitCode == 0, "generated code does not compile:\n" + output + stderr.Result);
-            }
-            finally
-            {
-                Directory.Delete(folder, true);
             }
         }
 

@@ -281,5 +281,20 @@ namespace BGDatabase.Tests
                 Assert.Equal(2, Saved(project)["Items"].CountEntities);
             });
         }
+
+        [Fact]
+        public void DatabaseBinderBindsOnAClassCompiledFromTheProjectsAssets()
+        {
+            InProject(project =>
+            {
+                // a script of the project, compiled by the editor: the binder finds its objects by their BGDatabaseEntityId field
+                Directory.CreateDirectory(Path.Combine(project, "Assets", "Scripts"));
+                File.WriteAllText(Path.Combine(project, "Assets", "Scripts", "ItemView.cs"), "public class ItemView : UnityEngine.MonoBehaviour\n{\n    public string BGDatabaseEntityId;\n    public int price;\n}\n");
+                var id = Saved(project)["Items"].GetEntity("sword").Id;
+                var output = Run(project, "inspect ItemView on Sword\nset \"BG Database Entity Id\" " + id + "\ninspect BGDataBinderDatabaseGo on Db\nclick Bind\ndump\n");
+                Assert.Contains("[Label] MonoBehaviour types: 1: ", LastOf(output, "Inspector: BGDataBinderDatabaseGo on Db"));
+                Assert.Contains("[IntField] Price: 10", LastOf(output, "Inspector: ItemView on Sword"));
+            });
+        }
     }
 }

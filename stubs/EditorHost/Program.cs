@@ -2,6 +2,8 @@
 //
 // Usage: EditorHost <project folder> [<script file>]     (no script file: the steps come from standard input)
 //
+// At start the project's own scripts (.cs under Assets) are compiled and loaded (ProjectScripts); a compile error
+// prints as in the editor's console and the run goes on.
 // One step a line; blank lines and lines starting with '#' are skipped. Every step draws one frame
 // (each open window and inspector: a Layout pass, then a Repaint pass; then EditorApplication.delayCall/update).
 //   menu <path>                    runs the static method with [MenuItem(path)]
@@ -91,6 +93,7 @@ namespace EditorHost
                 }
             }
 
+            ProjectScripts.Compile(HostState.ProjectFolder);
             HostGui.StartUp();
 
             var lines = (script ?? "").Replace("\r\n", "\n").Split('\n');

@@ -93,7 +93,8 @@ namespace BansheeGz.BGDatabase
             return BGId.TryParse(idFieldInfo.GetValue(obj) as string, out var id) ? id : BGId.Empty;
         }
 
-        public override string Error => BGRepo.Ok ? null : "Database is not loaded: " + BGRepo.DefaultRepoErrorOnLoad;
+        /// <summary>the database is loaded first (BGRepo.I), as Bind loads it</summary>
+        public override string Error => BGRepo.I != null && BGRepo.Ok ? null : "Database is not loaded: " + BGRepo.DefaultRepoErrorOnLoad;
 
         public override void Bind()
         {
