@@ -22,9 +22,9 @@
 //                                  of that type it already has is the one shown)
 //   window <type name>             the following click/set steps go to that open window (or inspector) only
 //                                  (no window of that type: the open window with that title)
-// The Hierarchy window ("== Hierarchy ==" in the frame) draws a row a game object of the open scene, through
-// EditorApplication.hierarchyWindowItemOnGUI.
 //   play / stop                    enters / leaves play mode (EditorApplication.playModeStateChanged, isPlaying)
+//                                  (every frame's "== Hierarchy ==" part draws a row a game object of the open scene,
+//                                  through EditorApplication.hierarchyWindowItemOnGUI)
 //   dump                           prints the frame: one line a control, "[Kind] label: value", indented by layout group
 //
 // Arguments: text in double quotes is one argument ("a b"; \" and \\ inside quotes are a quote and a backslash).
