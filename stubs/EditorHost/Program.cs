@@ -2,6 +2,8 @@
 //
 // Usage: EditorHost <project folder> [<script file>]     (no script file: the steps come from standard input)
 //
+// At start the project's own scripts (.cs under Assets) are compiled and loaded (ProjectScripts); a compile error
+// prints as in the editor's console and the run goes on.
 // One step a line; blank lines and lines starting with '#' are skipped. Every step draws one frame
 // (each open window and inspector: a Layout pass, then a Repaint pass; then EditorApplication.delayCall/update).
 //   menu <path>                    runs the static method with [MenuItem(path)]
@@ -20,6 +22,9 @@
 //                                  of that type it already has is the one shown)
 //   window <type name>             the following click/set steps go to that open window (or inspector) only
 //                                  (no window of that type: the open window with that title)
+//   play / stop                    enters / leaves play mode (EditorApplication.playModeStateChanged, isPlaying)
+//                                  (every frame's "== Hierarchy ==" part draws a row a game object of the open scene,
+//                                  through EditorApplication.hierarchyWindowItemOnGUI)
 //   dump                           prints the frame: one line a control, "[Kind] label: value", indented by layout group
 //
 // Arguments: text in double quotes is one argument ("a b"; \" and \\ inside quotes are a quote and a backslash).
@@ -88,6 +93,7 @@ namespace EditorHost
                 }
             }
 
+            ProjectScripts.Compile(HostState.ProjectFolder);
             HostGui.StartUp();
 
             var lines = (script ?? "").Replace("\r\n", "\n").Split('\n');
@@ -171,12 +177,17 @@ namespace EditorHost
                     error = HostGui.SelectWindow(Unquote(rest));
                     if (error == null) HostGui.Frame();
                     break;
+                case "play":
+                case "stop":
+                    error = HostGui.Play(verb == "play");
+                    if (error == null) HostGui.Frame();
+                    break;
                 case "dump":
                     HostGui.Frame();
                     foreach (var frameLine in HostGui.LastFrame) Console.WriteLine(frameLine);
                     break;
                 default:
-                    return "unknown step '" + verb + "' (steps: menu, click, set, choose, answer, file, search, connect, inspect, window, dump)";
+                    return "unknown step '" + verb + "' (steps: menu, click, set, choose, answer, file, search, connect, inspect, window, play, stop, dump)";
             }
 
             return error ?? HostState.Failure;
