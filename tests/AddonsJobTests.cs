@@ -374,5 +374,28 @@ namespace BGDatabase.Tests
                 Directory.Delete(project, true);
             }
         }
+    
+
+        [Fact]
+        public void RepoDnaGeneratorWritesClassesThatCompileAgainstTheRuntime()
+        {
+            var project = NewProjectWithDatabase();
+            try
+            {
+                var output = RunOk(project, string.Join("\n",
+                    "menu Window/BGDatabase", "click Settings", "click \"MonoBehavior code generation\"", "click \"Legacy (obsolete)\"",
+                    "click Use default #2", "file Assets/Scripts/Dna.cs", "click \"Choose file\"", "set \"Repository class (*)\" GameDna",
+                    "click Save settings", "click Generate #2"));
+                Assert.Contains("[Dialog] Information: Generated ok!", output);
+                var code = File.ReadAllText(Path.Combine(project, "Assets/Scripts/Dna.cs"));
+                Assert.Contains("public partial class GameDna : BGDna", code);
+                Assert.Contains("new BGDnaField<System.Int32>(this, \"hp\")", code);
+                Compile(code);
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
     }
 }
