@@ -10,7 +10,9 @@ namespace BGDatabase.Tests
     /// <summary>
     /// Jobs 9 and 10 run through the host from `menu Window/BGDatabase`: the Addons tab (enable, configure, save,
     /// reopen; code generation; partitions) and the Settings tab (backups, command line, the settings views).
+    /// The live update test sets the process's BG_GOOGLE_SHEETS_URL (the host inherits it), hence the collection.
     /// </summary>
+    [Collection("BG_GOOGLE_SHEETS_URL")]
     public class AddonsJobTests
     {
         private const string DatabasePath = "Assets/Resources/bansheegz_database.bytes";
@@ -395,6 +397,49 @@ namespace BGDatabase.Tests
             finally
             {
                 Directory.Delete(project, true);
+            }
+        }
+    
+
+        [Fact]
+        public void LiveUpdateBringsTheSheetsValuesOnANewRunAndAWrongSpreadsheetIdLogsTheError()
+        {
+            var project = NewProjectWithDatabase();
+            var data = Path.Combine(project, "sheets");
+            Directory.CreateDirectory(data);
+            var repo = ReadDatabase(project);
+            string Id(string meta, int row) => repo.GetMeta(meta).GetEntity(row).Id.ToString();
+            File.WriteAllText(Path.Combine(data, "book1.json"), "{\"properties\":{\"title\":\"Live\"},\"sheets\":[" +
+                $"{{\"properties\":{{\"title\":\"Hero\"}},\"values\":[[\"_id\",\"name\",\"hp\"],[\"{Id("Hero", 0)}\",\"Orc\",99],[\"{Id("Hero", 1)}\",\"Troll\",77]]}}," +
+                $"{{\"properties\":{{\"title\":\"Item\"}},\"values\":[[\"_id\",\"name\",\"owner\"],[\"{Id("Item", 0)}\",\"Axe\",\"{Id("Hero", 1)}\"],[\"\",\"Club\",\"\"]]}}]}}");
+            using (ExportImportJobTests.StartStandIn(data, out var url))
+            {
+                Environment.SetEnvironmentVariable(BGDsGoogleSheets.UrlVariable, url);
+                try
+                {
+                    RunOk(project, string.Join("\n",
+                        "menu Window/BGDatabase", "click Addons", "click LiveUpdate", "click Enabled", "set \"Spreadsheet Id\" book1", "set \"API key\" key",
+                        "click Parameters", "click In Builds only", "set \"Log level\" Info", "click Merge settings", "set \"Merge Mode\" Transfer", "click Save All", "dump"));
+                    var output = RunOk(project, "menu Window/BGDatabase\nclick Database\nclick Hero\ndump\nclick Item\ndump\nclick Addons\nclick LiveUpdate\nclick Last log\ndump\n");
+                    Assert.Contains("[TextField] 0: Orc", output);
+                    Assert.Contains("[TextField] 1: Troll", output);
+                    Assert.Contains("99", output);
+                    Assert.Contains("[TextField] 1: Club", output);
+                    Assert.Contains("Import table Hero from sheet Hero", LastFrame(output));
+
+                    repo = ReadDatabase(project);
+                    repo.Addons.Get<BGAddonLiveUpdate>().SpreadsheetId = "nosuch";
+                    File.WriteAllBytes(Path.Combine(project, DatabasePath), new BGRepoBinary().Write(repo));
+                    output = RunOk(project, "menu Window/BGDatabase\nclick Database\nclick Hero\ndump\nclick Addons\nclick LiveUpdate\nclick Last log\ndump\n");
+                    Assert.Contains("[TextField] 0: Arthur", output);
+                    Assert.Contains("[Label] Status error. Google Sheets request GET", output);
+                    Assert.Contains("[Error] Google Sheets request GET", LastFrame(output));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable(BGDsGoogleSheets.UrlVariable, null);
+                    Directory.Delete(project, true);
+                }
             }
         }
     }

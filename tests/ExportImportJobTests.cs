@@ -306,7 +306,7 @@ namespace BGDatabase.Tests
             Assert.False(File.Exists(Path.Combine(project, "data.xlsx")));
         }
 
-        private sealed class StandIn : IDisposable
+        internal sealed class StandIn : IDisposable
         {
             public Process Process;
 
@@ -327,7 +327,7 @@ namespace BGDatabase.Tests
         }
 
         /// <summary>Builds stubs/GoogleSheets and starts it on a free port (its first output line names the address)</summary>
-        private static StandIn StartStandIn(string data, out string url)
+        internal static StandIn StartStandIn(string data, out string url)
         {
             var folder = Path.Combine(Path.GetTempPath(), "bg-sheets-bin-" + Guid.NewGuid().ToString("N"));
             var bin = Path.Combine(folder, "bin");

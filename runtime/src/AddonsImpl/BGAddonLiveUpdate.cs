@@ -56,6 +56,88 @@ namespace BansheeGz.BGDatabase
 
         private static readonly List<BGAddonLiveUpdate> instances = new List<BGAddonLiveUpdate>();
 
+        static BGAddonLiveUpdate()
+        {
+            BGRepo.OnLoad += OnDefaultRepoLoad;
+        }
+
+        private static void OnDefaultRepoLoad(bool success)
+        {
+            if (!success || SuppressLoading || !BGRepo.Ok) return;
+            var addon = BGRepo.I.Addons.Get<BGAddonLiveUpdate>();
+            if (addon != null && !addon.ManualLoad && !(addon.InBuildOnly && Application.isEditor)) addon.Load();
+        }
+
+        /// <summary>
+        /// Loads the updated data into the default database (with the settings of its live update add-on)
+        /// </summary>
+        public static void LoadDefault() => BGRepo.I.Addons.Get<BGAddonLiveUpdate>()?.Load();
+
+        /// <summary>
+        /// Reads the data source and merges its sheets into the database by the merge settings; on failure the data stays
+        /// as it is and the error is in Error and the log
+        /// </summary>
+        public void Load()
+        {
+            log = new BGLiveUpdateLog(LogLevel);
+            Error = null;
+            try
+            {
+                var book = ReadBook();
+                var logger = new BGLogger(true);
+                BGSyncEngine.ForTask(Repo, logger, MergeSettings, null, null, null, false, false).Import(book);
+                log.AppendInfo(logger.Log);
+            }
+            catch (Exception e)
+            {
+                Error = e.Message;
+                log.AppendError(e.Message);
+            }
+
+            if (PrintLogOnLoad) Debug.Log(log.GetLog());
+        }
+
+        private BGSyncBook ReadBook()
+        {
+            var book = new BGSyncBook();
+            if (SourceType == BGLiveUpdateSourceTypeEnum.WebServer)
+            {
+                foreach (var url in Urls.urls)
+                {
+                    if (url.URLType != BGLiveUpdateUrlTypeEnum.Excel) throw new BGException("$: only Excel content is supported", url.URL);
+                    var context = new BGLiveUpdateLoaderA.LoadContext(url.URL, log, url.HttpMethod);
+                    url.HttpParameters?.ForEach(p => context.Parameters.Add(new KeyValuePair<string, string>(p.Name, p.GetValue())));
+                    url.HttpHeaders?.ForEach(h => context.Headers.Add(new KeyValuePair<string, string>(h.Name, h.GetValue())));
+                    book.Sheets.AddRange(LoadExcel(context).Sheets);
+                }
+
+                return book;
+            }
+
+            switch (DataSourceType)
+            {
+                case DataSourceTypeEnum.GoogleApi:
+                    book = new BGGoogleSheetService(new BGDsGoogleSheets {DataSourceType = BGDsGoogleSheets.DataSourceTypeEnum.ApiKey, SpreadSheetId = SpreadsheetId, APIKey = ApiKey}).ReadBook();
+                    break;
+                case DataSourceTypeEnum.Excel:
+                    book = LoadExcel(new BGLiveUpdateLoaderA.LoadContext(BGLiveUpdateDataSourceExcelExport.GetUrl(SpreadsheetId), log, BGLiveUpdateHttpMethodEnum.Default));
+                    break;
+                default:
+                    throw new BGException("$ data source is not supported: choose GoogleSheets API or Excel export", DataSourceType);
+            }
+
+            log.AppendInfo("Spreadsheet $: $ sheet(s) read", SpreadsheetId, book.Sheets.Count);
+            return book;
+        }
+
+        private BGSyncBook LoadExcel(BGLiveUpdateLoaderA.LoadContext context)
+        {
+            BGLiveUpdateLoaderA.LoadResult<byte[]> result = null;
+            new BGLiveUpdateLoaderWebClient((int) (Timeout * 1000)).LoadBinary(context, r => result = r);
+            if (result.IsError) throw new BGException(result.Error);
+            return BGExcelService.Read(BGExcelService.Open(result.Result, true));
+        }
+
         /// <summary>
         /// Forgets the state of previous loads (the editor calls it when the default database is reset)
         /// </summary>
