@@ -48,17 +48,19 @@ namespace BGDatabase.Tests
             return project;
         }
 
-        /// <summary>a 4x4 transparent PNG with a meta whose importer makes it a single sprite</summary>
+        /// <summary>a 4x4 transparent PNG</summary>
+        internal static readonly byte[] Png =
+        {
+            0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A,
+            0, 0, 0, 13, 0x49, 0x48, 0x44, 0x52, 0, 0, 0, 4, 0, 0, 0, 4, 8, 6, 0, 0, 0, 0xA9, 0xF1, 0x9E, 0x7E,
+            0, 0, 0, 12, 0x49, 0x44, 0x41, 0x54, 0x78, 0xDA, 0x63, 0x60, 0xA0, 0x1C, 0, 0, 0, 0x44, 0, 0x01, 0xE9, 0x1E, 0x9B, 0x51,
+            0, 0, 0, 0, 0x49, 0x45, 0x4E, 0x44, 0xAE, 0x42, 0x60, 0x82
+        };
+
+        /// <summary>the PNG with a meta whose importer makes it a single sprite</summary>
         private static void WriteSprite(string folder, string name, string guid)
         {
-            var png = new byte[]
-            {
-                0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A,
-                0, 0, 0, 13, 0x49, 0x48, 0x44, 0x52, 0, 0, 0, 4, 0, 0, 0, 4, 8, 6, 0, 0, 0, 0xA9, 0xF1, 0x9E, 0x7E,
-                0, 0, 0, 12, 0x49, 0x44, 0x41, 0x54, 0x78, 0xDA, 0x63, 0x60, 0xA0, 0x1C, 0, 0, 0, 0x44, 0, 0x01, 0xE9, 0x1E, 0x9B, 0x51,
-                0, 0, 0, 0, 0x49, 0x45, 0x4E, 0x44, 0xAE, 0x42, 0x60, 0x82
-            };
-            File.WriteAllBytes(Path.Combine(folder, name + ".png"), png);
+            File.WriteAllBytes(Path.Combine(folder, name + ".png"), Png);
             File.WriteAllText(Path.Combine(folder, name + ".png.meta"),
                 "fileFormatVersion: 2\nguid: " + guid + "\nTextureImporter:\n  textureType: 8\n  spriteMode: 1\n");
         }

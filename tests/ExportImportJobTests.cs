@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
@@ -304,6 +306,44 @@ namespace BGDatabase.Tests
             var output = Run(project, Open + AddDataSource("Excel", "xls") + AddJob("Excel", "xjob", "xls") + "click Export\n");
             Assert.Contains("[Dialog] Error: DataSource [xls] error: File path is not set", output);
             Assert.False(File.Exists(Path.Combine(project, "data.xlsx")));
+        }
+
+        [Fact]
+        public void ExcelJobWithAssetsConfigTransfersImagesIntoTheFileAndReadsThemBack()
+        {
+            var project = NewProjectWithDatabase();
+            var repo = SavedRepo(project);
+            new BGFieldUnityTexture2d(repo["item"], "icon").SetAssetPath(0, "icons/sword");
+            File.WriteAllBytes(DatabaseFile(project), new BGRepoBinary().Write(repo));
+            var image = Path.Combine(project, "Assets", "Resources", "icons", "sword.png");
+            Directory.CreateDirectory(Path.GetDirectoryName(image));
+            File.WriteAllBytes(image, AddressablesJobTests.Png);
+            Run(project, Open + AddDataSource("Excel", "xls") + "set File data.xlsx\nclick Assets\nset Enable true\nset \"Transfer images\" true\n"
+                         + AddJob("Excel", "xjob", "xls") + "click Export\nclick \"Save All\"\ndump\n");
+
+            //the picture in the file is replaced: import writes it over the asset's file
+            var edited = AddressablesJobTests.Png.Concat(new byte[] {1, 2, 3}).ToArray();
+            using (var zip = ZipFile.Open(Path.Combine(project, "data.xlsx"), ZipArchiveMode.Update))
+            {
+                var media = zip.Entries.Single(e => e.FullName.StartsWith("xl/media/"));
+                using (var stream = media.Open()) Assert.Equal(AddressablesJobTests.Png, ReadAll(stream));
+                var name = media.FullName;
+                media.Delete();
+                using (var stream = zip.CreateEntry(name).Open()) stream.Write(edited);
+            }
+
+            Run(project, Open + "click Jobs\nclick \"[Excel] xjob\"\nclick Import\nclick \"Save All\"\ndump\n");
+            Assert.Equal(edited, File.ReadAllBytes(image));
+            Assert.Equal("icons/sword", ((BGFieldUnityTexture2d) SavedRepo(project)["item"].GetField("icon")).GetAssetPath(0));
+        }
+
+        private static byte[] ReadAll(Stream stream)
+        {
+            using (var copy = new MemoryStream())
+            {
+                stream.CopyTo(copy);
+                return copy.ToArray();
+            }
         }
 
         internal sealed class StandIn : IDisposable

@@ -127,6 +127,7 @@ namespace BansheeGz.BGDatabase
             BGSyncEngine.ForTask(task.repo, task.logger, task.modelSettingsEntity, task.nameMapConfig, v3?.idConfig, v3?.relationsConfig, v3?.printWarnings ?? false,
                 task.transferRowsOrder).Export(book);
             Write(book, workbook);
+            BGExcelImages.Export(workbook, book, task.repo, v3?.assetsConfig, task.nameMapConfig, task.logger);
             return ToBytes(workbook);
         }
 
@@ -138,6 +139,7 @@ namespace BansheeGz.BGDatabase
             var v3 = task as BGExcelServiceV3ImportTask;
             var workbook = Open(task.content, task.useXml);
             var book = Read(workbook);
+            BGExcelImages.Import(workbook, book, task.repo, v3?.assetsConfig, task.nameMapConfig, task.logger);
             BGSyncEngine.ForTask(task.repo, task.logger, task.modelSettingsEntity, task.nameMapConfig, v3?.idConfig, v3?.relationsConfig, v3?.printWarnings ?? false,
                 task.transferRowsOrder, task.updateNewIds).Import(book);
             if (!book.Changed) return null;
