@@ -1,7 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.IO;
-using System.Runtime.CompilerServices;
 using BansheeGz.BGDatabase;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
@@ -276,7 +274,7 @@ namespace BGDatabase.Tests
             var data = Path.Combine(Path.GetTempPath(), "bg-sheets-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             File.WriteAllText(Path.Combine(data, "sheet1.json"), "{\"properties\":{\"title\":\"Test book\",\"locale\":\"en_US\"},\"sheets\":[]}");
-            using (var standIn = StartStandIn(data, out var url))
+            using (StandInServer.Start("GoogleSheets", out var url, data))
             {
                 Environment.SetEnvironmentVariable(BGDsGoogleSheets.UrlVariable, url);
                 try
@@ -330,70 +328,6 @@ namespace BGDatabase.Tests
                     Environment.SetEnvironmentVariable(BGDsGoogleSheets.UrlVariable, null);
                 }
             }
-        }
-
-        private sealed class StandIn : IDisposable
-        {
-            public Process Process;
-
-            public void Dispose()
-            {
-                try
-                {
-                    Process.StandardInput.Close();
-                    if (!Process.WaitForExit(5000)) Process.Kill();
-                }
-                catch (Exception)
-                {
-                    // already gone
-                }
-
-                Process.Dispose();
-            }
-        }
-
-        /// <summary>
-        /// Builds stubs/GoogleSheets and starts it on a free port (its first output line names the address)
-        /// </summary>
-        private static StandIn StartStandIn(string data, out string url)
-        {
-            var folder = Path.Combine(Path.GetTempPath(), "bg-sheets-bin-" + Guid.NewGuid().ToString("N"));
-            var bin = Path.Combine(folder, "bin");
-            Run("dotnet", "build", Path.Combine(RepoRoot(), "stubs", "GoogleSheets", "GoogleSheets.csproj"), "-o", bin, "--artifacts-path", Path.Combine(folder, "artifacts"), "-v", "q", "-nologo");
-            var start = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
-            start.ArgumentList.Add(Path.Combine(bin, "GoogleSheets.dll"));
-            start.ArgumentList.Add(data);
-            var process = Process.Start(start);
-            //the first line names the address; the rest (its request log) is read so it never blocks on a full pipe
-            var firstLine = new System.Threading.Tasks.TaskCompletionSource<string>();
-            process.OutputDataReceived += (sender, args) => firstLine.TrySetResult(args.Data ?? "");
-            process.BeginOutputReadLine();
-            Assert.True(firstLine.Task.Wait(30000), "the stand-in did not start");
-            var line = firstLine.Task.Result;
-            Assert.StartsWith("Listening on ", line);
-            url = line.Substring("Listening on ".Length).TrimEnd('/');
-            return new StandIn { Process = process };
-        }
-
-        private static void Run(string program, params string[] args)
-        {
-            var start = new ProcessStartInfo(program) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (var arg in args) start.ArgumentList.Add(arg);
-            using (var process = Process.Start(start))
-            {
-                var error = process.StandardError.ReadToEndAsync();
-                var output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                if (process.ExitCode != 0) throw new Exception("Can not run " + string.Join(" ", args) + ": " + output + error.Result);
-            }
-        }
-
-        private static string RepoRoot([CallerFilePath] string sourceFile = null)
-        {
-            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-                if (File.Exists(Path.Combine(dir.FullName, "stubs", "GoogleSheets", "GoogleSheets.csproj")))
-                    return dir.FullName;
-            return Path.GetDirectoryName(Path.GetDirectoryName(sourceFile));
         }
     }
 }
