@@ -383,5 +383,24 @@ dump
                 Directory.Delete(project, true);
             }
         }
+
+        [Fact]
+        public void FieldIsRenamedAndGetsADefaultValueInTheFieldsTable()
+        {
+            var project = NewProject();
+            try
+            {
+                // the enabled unlabelled fields: the filter box, the name row's two toggles and default value, then hp's name and default value
+                Run(project, "click Heroes\nset \"\" #5 health\nset \"\" #7 5\nclick Save Repo\n");
+
+                var heroes = Saved(project).GetMeta("Heroes");
+                Assert.Equal("5", heroes.GetField("health").DefaultValue);
+                Assert.Null(heroes.GetField("hp", false));
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
     }
 }

@@ -138,10 +138,8 @@ namespace BGDatabase.Tests
             Write(Path.Combine(history, "2", serverFile), repo);
             Write(Path.Combine(history, "3", serverFile), Other(repo));
 
-            //the page refreshes its state with cm on a thread while the window redraws: give it frames
-            var frames = new StringBuilder();
-            for (var i = 0; i < 40000; i++) frames.Append("window BGRepoWindow\n");
-            var output = Run(project, Open + "click \"Plastic SCM\"\n" + frames + "dump\nclick \"START MERGING >>\"\ndump\ndump\n" + string.Format(ResolveSwordConflict, 1));
+            //the page refreshes its state with cm on a thread while the window redraws
+            var output = Run(project, Open + "click \"Plastic SCM\"\nwait\ndump\nclick \"START MERGING >>\"\ndump\ndump\n" + string.Format(ResolveSwordConflict, 1));
             Assert.Contains("[Label] [ok]:", output);
             Assert.Contains("[Label] br:/main@game@localhost:8087:", output);
             Assert.Contains("[HelpBox] Info: Finished ok!", output);

@@ -10,6 +10,13 @@
 //                                  (`click <label> #n`: the n-th control with that label, e.g. a row's icon button;
 //                                  `click " #n"`: the n-th control with no label, e.g. a table cell's toggle)
 //   set <label> <value>            the next field with that label returns the value (see the rule below)
+//                                  (`set <label> #n <value>`: the n-th field with that label, e.g. `set "" #2 5`)
+//   key <keys> [<label>]           a key-down event (`key ctrl+c`, `key shift+Delete`) to the window, the mouse over the
+//                                  control with that label (`label #n` as for click; none: the mouse is nowhere)
+//   drag <asset path | game object> <label>   that asset or game object of the open scene is dragged onto the control
+//                                  with that label (`label #n`; a drawn image by its name) and dropped there
+//   wait                           frames until the threads the code started (background work) have ended; after
+//                                  60 s the step fails
 //   choose <item path>             picks that item of the context/popup menu shown last (or of the next one)
 //   answer <button text>           the next dialog returns that button
 //   file <path>                    the next open/save file or folder panel returns that path (relative: to the project folder)
@@ -21,6 +28,8 @@
 //   window <type name>             the following click/set steps go to that open window (or inspector) only
 //                                  (no window of that type: the open window with that title)
 //   dump                           prints the frame: one line a control, "[Kind] label: value", indented by layout group
+//
+// After the last step one more frame is drawn, as the editor goes on running.
 //
 // Arguments: text in double quotes is one argument ("a b"; \" and \\ inside quotes are a quote and a backslash).
 // `set` rule: if the label is quoted, the label is the quoted text and the value is the rest of the line
@@ -102,6 +111,7 @@ namespace EditorHost
                 return 2;
             }
 
+            HostGui.Frame();
             Console.Out.Flush();
             return 0;
         }
@@ -171,12 +181,22 @@ namespace EditorHost
                     error = HostGui.SelectWindow(Unquote(rest));
                     if (error == null) HostGui.Frame();
                     break;
+                case "key":
+                case "drag":
+                    var keyOrDrag = Tokens(rest);
+                    if (keyOrDrag.Count < (verb == "key" ? 1 : 2)) return verb == "key" ? "key <keys> [<label>]" : "drag <asset path | game object> <label>";
+                    var pointed = keyOrDrag.Count > 1 ? string.Join(" ", keyOrDrag.GetRange(1, keyOrDrag.Count - 1).ConvertAll(w => w.Text)) : null;
+                    error = verb == "key" ? HostGui.Key(keyOrDrag[0].Text, pointed) : HostGui.Drag(keyOrDrag[0].Text, pointed);
+                    break;
+                case "wait":
+                    error = HostGui.Wait();
+                    break;
                 case "dump":
                     HostGui.Frame();
                     foreach (var frameLine in HostGui.LastFrame) Console.WriteLine(frameLine);
                     break;
                 default:
-                    return "unknown step '" + verb + "' (steps: menu, click, set, choose, answer, file, search, connect, inspect, window, dump)";
+                    return "unknown step '" + verb + "' (steps: menu, click, set, key, drag, wait, choose, answer, file, search, connect, inspect, window, dump)";
             }
 
             return error ?? HostState.Failure;
@@ -238,9 +258,11 @@ namespace EditorHost
             if (tokens.Count < 2) return null;
             if (tokens[0].Quoted)
             {
-                var restTokens = tokens.GetRange(1, tokens.Count - 1);
-                var value = restTokens.Count == 1 ? restTokens[0].Text : RestAfterFirst(text);
-                return new KeyValuePair<string, string>(tokens[0].Text, value);
+                // `set "label" #n value`: the n-th field with that label
+                var nth = tokens.Count > 2 && !tokens[1].Quoted && tokens[1].Text.StartsWith("#", StringComparison.Ordinal) && int.TryParse(tokens[1].Text.Substring(1), out _) ? tokens[1].Text : null;
+                var restTokens = tokens.GetRange(nth == null ? 1 : 2, tokens.Count - (nth == null ? 1 : 2));
+                var value = restTokens.Count == 1 ? restTokens[0].Text : RestAfterFirst(text).Substring(nth?.Length ?? 0).Trim();
+                return new KeyValuePair<string, string>(nth == null ? tokens[0].Text : tokens[0].Text + " " + nth, value);
             }
 
             var label = string.Join(" ", tokens.GetRange(0, tokens.Count - 1).ConvertAll(t => t.Text));

@@ -44,6 +44,9 @@ namespace UnityEditor
 
         internal bool IsValid => valid;
 
+        /// <summary>the last field of the path (an element's: its list's)</summary>
+        internal FieldInfo LastField => lastField;
+
         private void SetPath(string newPath)
         {
             path = newPath ?? "";

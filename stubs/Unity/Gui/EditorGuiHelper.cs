@@ -90,20 +90,8 @@ namespace UnityStub
         }
 
         //================================= serialized properties
-        /// <summary>the field a serialized property stands for (first part of its path, on the target's class)</summary>
-        internal static FieldInfo FieldOf(SerializedProperty property)
-        {
-            var target = property?.serializedObject?.targetObject;
-            if (target == null) return null;
-            var name = property.propertyPath.Split('.')[0];
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null) return field;
-            }
-
-            return null;
-        }
+        /// <summary>the field a serialized property stands for (the last field of its whole path: a field of a serialized class is that class's)</summary>
+        internal static FieldInfo FieldOf(SerializedProperty property) => property?.serializedObject?.targetObject == null ? null : property.LastField;
 
         private static readonly Dictionary<Type, Type> drawerByType = new Dictionary<Type, Type>();
         private static List<KeyValuePair<CustomPropertyDrawer, Type>> drawers;

@@ -59,22 +59,17 @@ namespace UnityEngine
             Imgui.Record("Box", content.Label, "", position);
         }
 
-        //================================= textures (nothing is rendered)
+        //================================= textures (nothing is rendered; a drawn image is recorded by its name, e.g. a drop area's picture)
         public static void DrawTexture(Rect position, Texture image)
         {
+            if (!string.IsNullOrEmpty(image?.name)) Imgui.Record("Texture", image.name, "", position);
         }
 
-        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode)
-        {
-        }
+        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) => DrawTexture(position, image);
 
-        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend)
-        {
-        }
+        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) => DrawTexture(position, image);
 
-        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect)
-        {
-        }
+        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect) => DrawTexture(position, image);
 
         public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords)
         {

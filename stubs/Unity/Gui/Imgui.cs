@@ -39,6 +39,9 @@ namespace UnityStub
         /// <summary>rects of the controls drawn in this pass by their label (first wins), for mouse clicks on plain labels/rows</summary>
         internal static readonly Dictionary<string, Rect> LabelRects = new Dictionary<string, Rect>();
 
+        /// <summary>rect of the control a pending `key`/`drag` step points at, found in this pass (null: not drawn)</summary>
+        internal static Rect? PointRect;
+
         /// <summary>labels of disabled controls that a pending click or set named</summary>
         internal static readonly List<string> DisabledHits = new List<string>();
 
@@ -52,6 +55,7 @@ namespace UnityStub
             prefixLabel = null;
             prefixGroup = null;
             LabelRects.Clear();
+            PointRect = null;
             GUI.changed = false;
             GUI.enabled = true;
             GUI.color = Color.white;
@@ -238,6 +242,7 @@ namespace UnityStub
         //================================= recording
         internal static void Record(string kind, string label, string value, Rect rect)
         {
+            if (HostState.IsPointed(label)) PointRect = rect;
             HostState.Record(kind, label, GUI.enabled ? value : (value ?? "") + " (disabled)");
         }
 

@@ -151,6 +151,104 @@ namespace UnityStub
             return HostState.Failure;
         }
 
+        /// <summary>a `key` step: a key-down event (`ctrl+c`, `shift+Delete`) to the window the steps go to, the mouse over the control with that label (null: nowhere); returns why not, or null</summary>
+        public static string Key(string keys, string label)
+        {
+            var e = new Event(EventType.KeyDown);
+            foreach (var part in keys.Split('+'))
+            {
+                switch (part.ToLowerInvariant())
+                {
+                    case "ctrl":
+                        e.control = true;
+                        break;
+                    case "shift":
+                        e.shift = true;
+                        break;
+                    case "alt":
+                        e.alt = true;
+                        break;
+                    case "cmd":
+                        e.command = true;
+                        break;
+                    default:
+                        if (!Enum.TryParse<KeyCode>(part, true, out var code)) return "key: no key '" + part + "'";
+                        e.keyCode = code;
+                        if (part.Length == 1) e.character = part[0];
+                        break;
+                }
+            }
+
+            return Send("key", label, e);
+        }
+
+        /// <summary>a `drag` step: an asset (by path) or a game object of the open scene (by name) is dragged onto the control with that label and dropped there; returns why not, or null</summary>
+        public static string Drag(string what, string label)
+        {
+            var asset = AssetDatabase.LoadAssetAtPath<Object>(what);
+            var dragged = asset != null ? asset : GameObject.Find(what);
+            if (dragged == null) return "drag: no asset or game object '" + what + "'";
+            DragAndDrop.PrepareStartDrag();
+            DragAndDrop.objectReferences = new[] {dragged};
+            DragAndDrop.paths = asset != null ? new[] {what} : new string[0];
+            var error = Send("drag", label, new Event(EventType.DragUpdated), new Event(EventType.DragPerform));
+            var taken = DragAndDrop.visualMode != DragAndDropVisualMode.None && DragAndDrop.visualMode != DragAndDropVisualMode.Rejected;
+            DragAndDrop.PrepareStartDrag();
+            return error ?? (taken ? null : "drag: '" + label + "' did not take " + what);
+        }
+
+        private static string Send(string step, string label, params Event[] events)
+        {
+            HostState.PendingPoint = label;
+            HostState.PendingEvents = events;
+            Frame();
+            var missed = HostState.PendingEvents != null;
+            HostState.PendingPoint = null;
+            HostState.PendingEvents = null;
+            return missed ? step + " '" + label + "': no control with that label in the frame (windows: " + string.Join(", ", Surfaces) + ")" : null;
+        }
+
+        /// <summary>how long a `wait` step waits for the background work at most (seconds)</summary>
+        private const int WaitSeconds = 60;
+
+        /// <summary>a `wait` step: frames until the threads the code started have ended; returns why not, or null</summary>
+        public static string Wait()
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            Frame();
+            while (BackgroundThreads() > 0)
+            {
+                if (clock.Elapsed.TotalSeconds > WaitSeconds) return "wait: the background work has not ended in " + WaitSeconds + " s";
+                System.Threading.Thread.Sleep(10);
+                Frame();
+            }
+
+            Frame();
+            return null;
+        }
+
+        /// <summary>threads the code started that still run: the runtime names its own threads (".NET ..."), one the code starts unnamed carries the name of the thread that started it, the main thread's (read from /proc: Linux)</summary>
+        private static int BackgroundThreads()
+        {
+            const string tasks = "/proc/self/task";
+            if (!System.IO.Directory.Exists(tasks)) return 0;
+            var main = System.IO.File.ReadAllText("/proc/self/comm");
+
+            bool Started(string task)
+            {
+                try
+                {
+                    return System.IO.Path.GetFileName(task) != Environment.ProcessId.ToString() && System.IO.File.ReadAllText(task + "/comm") == main;
+                }
+                catch (System.IO.IOException)
+                {
+                    return false;
+                }
+            }
+
+            return System.IO.Directory.GetDirectories(tasks).Count(Started);
+        }
+
         //================================= frames
         /// <summary>one frame: every open window and inspector is drawn (Layout pass, mouse passes for a click on a plain label, Repaint pass), then the deferred menu callbacks and EditorApplication.delayCall/update</summary>
         public static void Frame()
@@ -219,16 +317,29 @@ namespace UnityStub
                 if (!Closed()) Pass(EventType.MouseUp, point, rect, onGui, printed);
             }
 
+            // a `key`/`drag` step: its events, the mouse over the control it names (a drop only if the drag was taken)
+            if (!Closed() && HostState.Accepting && HostState.PendingEvents != null && (HostState.PendingPoint == null || Imgui.PointRect != null))
+            {
+                var point = Imgui.PointRect?.center ?? Event.Nowhere;
+                var events = HostState.PendingEvents;
+                HostState.PendingEvents = null;
+                foreach (var e in events)
+                {
+                    if (Closed() || (e.type == EventType.DragPerform && (DragAndDrop.visualMode == DragAndDropVisualMode.None || DragAndDrop.visualMode == DragAndDropVisualMode.Rejected))) break;
+                    Pass(e.type, point, rect, onGui, printed, e);
+                }
+            }
+
             if (!Closed()) Pass(EventType.Repaint, Event.Nowhere, rect, onGui, printed);
             LastFrame.AddRange(HostState.Frame);
             HostState.Accepting = true;
         }
 
-        private static void Pass(EventType type, Vector2 mouse, Rect rect, Action onGui, HashSet<string> printed)
+        private static void Pass(EventType type, Vector2 mouse, Rect rect, Action onGui, HashSet<string> printed, Event sent = null)
         {
             HostState.BeginFrame();
             Imgui.BeginPass(rect);
-            Event.current = new Event(type) {mousePosition = mouse, button = 0, clickCount = type == EventType.MouseDown ? 1 : 0};
+            Event.current = sent != null ? new Event(sent) {mousePosition = mouse} : new Event(type) {mousePosition = mouse, button = 0, clickCount = type == EventType.MouseDown ? 1 : 0};
             Guard(null, onGui, printed);
         }
 

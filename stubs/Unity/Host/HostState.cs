@@ -57,6 +57,8 @@ namespace UnityStub
             Frame.Clear();
             depth = 0;
             clicksSeen = 0;
+            setsSeen = 0;
+            pointsSeen = 0;
         }
 
         /// <summary>resets the group depth only (a new window or pass inside the same frame)</summary>
@@ -76,6 +78,11 @@ namespace UnityStub
         public static string PendingSetLabel;
 
         public static string PendingSetValue;
+
+        /// <summary>the control a pending `key`/`drag` step points the mouse at (label, `label #n`; null: nowhere) and the events it sends (null if none)</summary>
+        public static string PendingPoint;
+
+        public static UnityEngine.Event[] PendingEvents;
 
         public static readonly Queue<string> Chooses = new Queue<string>();
         public static readonly Queue<string> Answers = new Queue<string>();
@@ -97,29 +104,35 @@ namespace UnityStub
             if (Failure == null) Failure = message;
         }
 
-        /// <summary>controls with the label of a pending `label #n` click passed over in this pass</summary>
-        private static int clicksSeen;
+        /// <summary>controls with the label of a pending `label #n` click/set/point passed over in this pass</summary>
+        private static int clicksSeen, setsSeen, pointsSeen;
 
-        /// <summary>buttons, toggles, foldouts, tabs, rows, UIElements buttons; `label #n` is the n-th control with that label in the pass (e.g. the delete button of the second row; ` #n` with no label: the n-th unlabeled one)</summary>
-        public static bool TakeClick(string label)
+        /// <summary>whether a control with that label is the one a step names: `label #n` is the n-th control with that label in the pass (counted in seen)</summary>
+        private static bool IsNamed(string wanted, string label, ref int seen)
         {
-            if (!Accepting || PendingClick == null || label == null) return false;
             // a label of more than one line is named as the dump shows it (line breaks as \n)
-            label = label.Replace("\r", "").Replace("\n", "\\n");
-            var wanted = PendingClick;
+            label = label.Replace("\r", "").Replace("\n", "\\n").Trim();
             var ordinal = 1;
             var hash = wanted.LastIndexOf(" #", StringComparison.Ordinal);
-            if (!string.Equals(wanted, label.Trim(), StringComparison.Ordinal) && hash >= 0 && int.TryParse(wanted.Substring(hash + 2), out var n) && n > 0)
+            if (!string.Equals(wanted, label, StringComparison.Ordinal) && hash >= 0 && int.TryParse(wanted.Substring(hash + 2), out var n) && n > 0)
             {
                 wanted = wanted.Substring(0, hash);
                 ordinal = n;
             }
 
-            if (!string.Equals(wanted, label.Trim(), StringComparison.Ordinal)) return false;
-            if (++clicksSeen < ordinal) return false;
+            return string.Equals(wanted, label, StringComparison.Ordinal) && ++seen == ordinal;
+        }
+
+        /// <summary>buttons, toggles, foldouts, tabs, rows, UIElements buttons; `label #n` is the n-th control with that label in the pass (e.g. the delete button of the second row; ` #n` with no label: the n-th unlabeled one)</summary>
+        public static bool TakeClick(string label)
+        {
+            if (!Accepting || PendingClick == null || label == null || !IsNamed(PendingClick, label, ref clicksSeen)) return false;
             PendingClick = null;
             return true;
         }
+
+        /// <summary>the control a pending `key`/`drag` step points at (`label #n` as for a click)</summary>
+        public static bool IsPointed(string label) => Accepting && PendingPoint != null && PendingEvents != null && label != null && IsNamed(PendingPoint, label, ref pointsSeen);
 
         /// <summary>a plain label/row with that text is counted with the controls of a pending `label #n` click: true if it is the n-th one</summary>
         public static bool IsNthClickTarget(string label)
@@ -131,11 +144,11 @@ namespace UnityStub
             return ++clicksSeen == n;
         }
 
-        /// <summary>the next field with that label returns value</summary>
+        /// <summary>the next field with that label returns value (`label #n`: the n-th field with that label)</summary>
         public static bool TakeSet(string label, out string value)
         {
             value = null;
-            if (!Accepting || PendingSetLabel == null || label == null || !string.Equals(PendingSetLabel, label.Trim(), StringComparison.Ordinal)) return false;
+            if (!Accepting || PendingSetLabel == null || label == null || !IsNamed(PendingSetLabel, label, ref setsSeen)) return false;
             value = PendingSetValue;
             PendingSetLabel = null;
             PendingSetValue = null;
