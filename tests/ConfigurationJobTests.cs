@@ -390,7 +390,8 @@ dump
             var project = NewProject();
             try
             {
-                // the enabled unlabelled fields: the filter box, the name row's two toggles and default value, then hp's name and default value
+                // the enabled unlabelled fields: the filter box, the name row's two toggles and default value, then hp's name and default value;
+                // Save Repo as the last step: the frame the host draws after it writes the file
                 Run(project, "click Heroes\nset \"\" #5 health\nset \"\" #7 5\nclick Save Repo\n");
 
                 var heroes = Saved(project).GetMeta("Heroes");

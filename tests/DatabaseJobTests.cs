@@ -419,5 +419,23 @@ namespace BGDatabase.Tests
                 Directory.Delete(project, true);
             }
         }
+
+        [Fact]
+        public void CellIsCopiedAndPastedWithCtrlCAndCtrlV()
+        {
+            var project = NewProject(FiveRows);
+            try
+            {
+                // with the window focused, the mouse over v1's count cell, then over v3's (the unlabelled fields #1 and #3)
+                Run(project, Open + "window BGRepoWindow\nclick values\nkey ctrl+c \" #1\"\nkey ctrl+v \" #3\"\n" + Save);
+
+                var count = (BGFieldInt) Saved(project)["values"].GetField("count");
+                Assert.Equal(new[] {5, 3, 5, 1, 7}, new[] {count[0], count[1], count[2], count[3], count[4]});
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
     }
 }

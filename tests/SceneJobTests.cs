@@ -281,5 +281,20 @@ namespace BGDatabase.Tests
                 Assert.Equal(2, Saved(project)["Items"].CountEntities);
             });
         }
+
+        /// <summary>A field binder row of the batch binder is added by dropping a game object on its table; a template binder's target game object is set.</summary>
+        [Fact]
+        public void BatchBinderRowIsAddedByDragAndATemplateBindersTargetIsSet()
+        {
+            InProject(project =>
+            {
+                var output = Run(project, "inspect BGExampleComponent on Sign\ninspect BGDataBinderBatchGo on Batch\ndrag Sign BGDragHere\n" +
+                                          "inspect BGDataBinderTemplateGo on Sign\nset Target Game Object Sign\ndump\n");
+
+                var batch = LastOf(output, "Inspector: BGDataBinderBatchGo on Batch");
+                Assert.Contains("[Button] Sign:", batch.Split("[Label] Template binders:")[0]);
+                Assert.Contains("[ObjectField] Target Game Object: Sign", LastOf(output, "Inspector: BGDataBinderTemplateGo on Sign"));
+            });
+        }
     }
 }

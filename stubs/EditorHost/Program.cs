@@ -12,7 +12,7 @@
 //   set <label> <value>            the next field with that label returns the value (see the rule below)
 //                                  (`set <label> #n <value>`: the n-th field with that label, e.g. `set "" #2 5`)
 //   key <keys> [<label>]           a key-down event (`key ctrl+c`, `key shift+Delete`) to the window, the mouse over the
-//                                  control with that label (`label #n` as for click; none: the mouse is nowhere)
+//                                  control with that label (`label #n`: the n-th control drawn so; none: the mouse is nowhere)
 //   drag <asset path | game object> <label>   that asset or game object of the open scene is dragged onto the control
 //                                  with that label (`label #n`; a drawn image by its name) and dropped there
 //   wait                           frames until the threads the code started (background work) have ended; after

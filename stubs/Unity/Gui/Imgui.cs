@@ -108,7 +108,8 @@ namespace UnityStub
                 }
             }
 
-            var w = fixedW ?? (expandWidth && !group.Horizontal ? group.Width : Math.Max(width, 0));
+            // expanding in a row: what is left of the row's width
+            var w = fixedW ?? (expandWidth ? (group.Horizontal ? Math.Max(group.Width - group.Cursor, width) : group.Width) : Math.Max(width, 0));
             var h = fixedH ?? Math.Max(height, 0);
             if (minW.HasValue) w = Math.Max(w, minW.Value);
             if (maxW.HasValue) w = Math.Min(w, maxW.Value);
