@@ -16,7 +16,7 @@
 //   drag <asset path | game object> <label>   that asset or game object of the open scene is dragged onto the control
 //                                  with that label (`label #n`; a drawn image by its name) and dropped there
 //   wait                           frames until the threads the code started (background work) have ended; after
-//                                  60 s the step fails
+//                                  60 s the step fails (threads are read from /proc: on Linux only)
 //   choose <item path>             picks that item of the context/popup menu shown last (or of the next one)
 //   answer <button text>           the next dialog returns that button
 //   file <path>                    the next open/save file or folder panel returns that path (relative: to the project folder)
