@@ -119,10 +119,7 @@ namespace BGDatabase.Tests
             }
         }
 
-        /// <summary>
-        /// The host has no step that drags a node, so the test stores a moved position for the "items" node in the
-        /// add-on's model the way the window's move callback (BGDiagramGraph.GraphViewChanged) does: Ensure(metaId).X/Y.
-        /// </summary>
+        /// <summary>the "items" node is dragged to 400,250 and saved; opened again, it keeps that place and is not new</summary>
         [Fact]
         public void DiagramWindowShowsRelatedTablesAndKeepsAMovedNodePosition()
         {
@@ -136,30 +133,25 @@ namespace BGDatabase.Tests
                 new BGFieldRelationSingle(heroes, "item", items);
                 new BGFieldRelationSingle(heroes, "home", shops);
                 itemsId = items.Id;
-                var diagram = new BGAddonDiagram();
-                repo.Addons.Add(diagram);
-                var moved = diagram.Ensure(items.Id);
-                moved.X = 400;
-                moved.Y = 250;
+                repo.Addons.Add(new BGAddonDiagram());
             });
             try
             {
-                var output = Run(project, "menu Window/BGDatabase\nclick Addons\nclick Diagram\nclick Edit graph\nwindow BGDiagramWindow\ndump\n" + Save);
-
+                const string open = "menu Window/BGDatabase\nclick Addons\nclick Diagram\nclick Edit graph\nwindow BGDiagramWindow\n";
+                var output = Run(project, open + "dump\ndrag \"(NEW*) items [row]\" 400,250\n" + Save);
                 var diagram = output.Substring(output.LastIndexOf("== BGDiagramWindow (BGDatabase:Diagram) ==", StringComparison.Ordinal));
-                // a node with a stored position is not new; the other two are laid out as new ones
-                Assert.Contains("[Node] items [row]: ", diagram);
-                Assert.Contains("[Node] (NEW*) shops [row]: ", diagram);
-                Assert.Contains("[Node] (NEW*) heroes [row]: ", diagram);
-                Assert.Contains("[Edge] items [row].shop [relationSingle]: (NEW*) shops [row].items.shop", diagram);
-                Assert.Contains("[Edge] (NEW*) heroes [row].item [relationSingle]: items [row].heroes.item", diagram);
+                Assert.Contains("[Edge] (NEW*) items [row].shop [relationSingle]: (NEW*) shops [row].items.shop", diagram);
+                Assert.Contains("[Edge] (NEW*) heroes [row].item [relationSingle]: (NEW*) items [row].heroes.item", diagram);
                 Assert.Contains("[Edge] (NEW*) heroes [row].home [relationSingle]: (NEW*) shops [row].heroes.home", diagram);
 
-                var saved = Saved(project).Addons.Get<BGAddonDiagram>();
-                Assert.NotNull(saved);
-                var position = saved.Get(itemsId);
+                var position = Saved(project).Addons.Get<BGAddonDiagram>().Get(itemsId);
                 Assert.Equal(400, position.X);
                 Assert.Equal(250, position.Y);
+
+                // a node with a stored position is not new
+                var reopened = Run(project, open + "dump\n");
+                Assert.Contains("[Node] items [row]: ", reopened);
+                Assert.DoesNotContain("(NEW*) items [row]", reopened);
             }
             finally
             {

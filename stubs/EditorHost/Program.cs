@@ -17,6 +17,7 @@
 //                                  control with that label (`label #n`: the n-th control drawn so; none: the mouse is nowhere)
 //   drag <asset path | game object> <label>   that asset or game object of the open scene is dragged onto the control
 //                                  with that label (`label #n`; a drawn image by its name) and dropped there
+//                                  (to a graph window: `drag <node title> <x>,<y>` moves that node there, graphViewChanged)
 //   wait                           frames until the threads the code started (background work) have ended; after
 //                                  60 s the step fails (threads are read from /proc: on Linux only)
 //   choose <item path>             picks that item of the context/popup menu shown last (or of the next one)

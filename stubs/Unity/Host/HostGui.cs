@@ -7,6 +7,7 @@ using System.Runtime.CompilerServices;
 using UnityEditor;
 using UnityEditor.Callbacks;
 using UnityEngine;
+using UnityEngine.UIElements;
 using Object = UnityEngine.Object;
 
 namespace UnityStub
@@ -190,9 +191,17 @@ namespace UnityStub
             return Send("key", label, e);
         }
 
-        /// <summary>a `drag` step: an asset (by path) or a game object of the open scene (by name) is dragged onto the control with that label and dropped there; returns why not, or null</summary>
+        /// <summary>a `drag` step: an asset (by path) or a game object of the open scene (by name) is dragged onto the control with that label and dropped there (to a graph window: a node by its title to a position); returns why not, or null</summary>
         public static string Drag(string what, string label)
         {
+            // a window with a graph: `drag <node title> <x>,<y>` moves that node there
+            if (target is EditorWindow window && window.HasUIElements && window.RootInternal.Query<UnityEditor.Experimental.GraphView.GraphView>().ToList().FirstOrDefault() is { } graph)
+            {
+                var moved = UIHost.Move(graph, what, label);
+                if (moved == null) Frame();
+                return moved;
+            }
+
             var asset = AssetDatabase.LoadAssetAtPath<Object>(what);
             var dragged = asset != null ? asset : GameObject.Find(what);
             if (dragged == null) return "drag: no asset or game object '" + what + "'";

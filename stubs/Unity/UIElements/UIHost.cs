@@ -1,6 +1,7 @@
 // Stands in for the engine's UIElements panel of an editor window: walks the element tree once a frame, records it and performs the queued steps on it.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEditor.Experimental.GraphView;
 using UnityEngine;
@@ -315,6 +316,25 @@ namespace UnityStub
                 else DropOnGraph(graph, edge);
                 return;
             }
+        }
+
+        /// <summary>
+        /// A `drag <node title> <x>,<y>` step to a graph window: the node is moved there as the engine's SelectionDragger
+        /// does (SetPosition, then graphViewChanged with movedElements when the drag ends); returns why not, or null.
+        /// </summary>
+        public static string Move(GraphView graph, string title, string position)
+        {
+            var node = graph.nodes.ToList().FirstOrDefault(n => n.title == title);
+            if (node == null || (node.capabilities & Capabilities.Movable) == 0) return "drag: no movable node '" + title + "' (nodes: " + string.Join(", ", graph.nodes.ToList().Select(n => n.title)) + ")";
+            var xy = position.Split(',');
+            if (xy.Length != 2 || !float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var x) || !float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var y))
+            {
+                return "drag <node title> <x>,<y>: '" + position + "' is no position";
+            }
+
+            node.SetPosition(new Rect(new Vector2(x, y), node.GetPosition().size));
+            graph.graphViewChanged?.Invoke(new GraphViewChange {movedElements = new List<GraphElement> {node}});
+            return null;
         }
 
         private static Port FindPort(GraphView graph, string name, Direction direction)
