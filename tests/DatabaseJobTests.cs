@@ -455,5 +455,40 @@ namespace BGDatabase.Tests
                 Directory.Delete(project, true);
             }
         }
+
+        [Fact]
+        public void ScanScriptableObjectsAddsOrUpdatesARowForEachAssetOfTheChosenType()
+        {
+            BGId orcId = default;
+            var project = NewProject(repo =>
+            {
+                var hp = new BGFieldInt(new BGMetaRow(repo, "monsters"), "hp");
+                orcId = hp.Meta.NewEntity().Id;
+            });
+            var data = Path.Combine(project, "Assets", "Data");
+            Directory.CreateDirectory(data);
+            File.WriteAllText(Path.Combine(data, "Monster.cs"), "public class Monster : UnityEngine.ScriptableObject\n{\n    public string BGDatabaseEntityId;\n    public int hp;\n}\n");
+            File.WriteAllText(Path.Combine(data, "orc.asset"), "{\"type\": \"Monster\", \"fields\": {\"BGDatabaseEntityId\": \"" + orcId + "\", \"hp\": 10}}");
+            File.WriteAllText(Path.Combine(data, "goblin.asset"), "{\"type\": \"Monster\", \"fields\": {\"BGDatabaseEntityId\": \"\", \"hp\": 5}}");
+            try
+            {
+                // orc.asset updates its row, goblin.asset gets a new one and its id written back
+                var output = Run(project, Open + "click monsters\nclick Utility tools\nchoose Scan ScriptableObjects\nwindow BGPopup\n" +
+                                          "set \"ScriptableObject type\" Monster\nclick Run\nwindow BGRepoWindow\n" + Save);
+
+                Assert.Contains("Import completed. 1 rows added, 1 rows updated, 0 rows deleted.", output);
+                var monsters = Saved(project)["monsters"];
+                var hp = (BGFieldInt) monsters.GetField("hp");
+                Assert.Equal(2, monsters.CountEntities);
+                Assert.Equal(10, hp[monsters[orcId].Index]);
+                var goblin = monsters.FindEntity(e => e.Id != orcId);
+                Assert.Equal(5, hp[goblin.Index]);
+                Assert.Contains(goblin.Id.ToString(), File.ReadAllText(Path.Combine(data, "goblin.asset")));
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
     }
 }
