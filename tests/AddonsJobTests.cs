@@ -374,5 +374,27 @@ namespace BGDatabase.Tests
                 Directory.Delete(project, true);
             }
         }
+
+        [Fact]
+        public void DeltaModeOnANewEmptyDeltaFileKeepsAnEditInTheDeltaAndNotInTheDatabase()
+        {
+            var project = NewProjectWithDatabase();
+            try
+            {
+                RunOk(project, string.Join("\n", "menu Window/BGDatabase", "click Settings", "click \"Delta Mode\"",
+                    "set \"Delta file path\" Assets/delta.bytes", "click \"Save settings\"", "click \"Create new file at current location\"",
+                    "click Enable", "click Database", "click Hero", "set \"\" 12", "click \"Save All\"", "dump"));
+                Assert.Equal(10, ((BGFieldInt) ReadDatabase(project).GetMeta("Hero").GetField("hp", false))[0]);
+                Assert.NotEmpty(File.ReadAllBytes(Path.Combine(project, "Assets/delta.bytes")));
+
+                var output = RunOk(project, "menu Window/BGDatabase\nclick Database\nclick Hero\ndump\n");
+                Assert.Contains("[Label] Delta (0/1/0):", output);
+                Assert.Contains("[IntField] : 12", output);
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
     }
 }

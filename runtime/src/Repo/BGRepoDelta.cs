@@ -163,11 +163,12 @@ namespace BansheeGz.BGDatabase
         }
 
         /// <summary>
-        /// Delta from the bytes of Save
+        /// Delta from the bytes of Save (an empty file is an empty delta)
         /// </summary>
         public static BGRepoDelta LoadStatic(byte[] content)
         {
             if (content == null) throw new BGException("Can not load delta: content is null");
+            if (content.Length == 0) return new BGRepoDelta();
             var reader = new BGBinaryReader(content);
             var version = reader.ReadInt();
             if (version > Version) throw new BGException("Can not load delta: version $ is not supported", version);
