@@ -45,7 +45,7 @@ namespace BGDatabase.Tests
         [Fact]
         public void TablesAreAddedRenamedAndDeleted()
         {
-            var project = NewProject();
+            var project = NewProject(repo => new BGFieldRelationSingle(new BGMetaRow(repo, "Weapons"), "owner", repo.GetMeta("Heroes")));
             try
             {
                 var output = Run(project, @"
@@ -66,6 +66,7 @@ set Name Goods
 click Heroes
 answer Yes
 click BGButtonDelete
+click Weapons
 click Save Repo
 dump
 ");
@@ -84,6 +85,7 @@ dump
                 var view = saved.GetView("Things");
                 Assert.NotNull(view);
                 Assert.True(view.Mappings.IsIncluded(goods.Id));
+                Assert.Null(saved.GetMeta("Weapons").GetField("owner", false));
             }
             finally
             {
