@@ -252,10 +252,18 @@ namespace BGDatabase.Tests
             row.CreateCell(0).SetCellValue("axe");
             row.CreateCell(1).SetCellValue(7d);
             row.CreateCell(2).SetCellValue("heavy");
+            //the existing table item gains the column rarity
+            var items = workbook.CreateSheet("item");
+            header = items.CreateRow(0);
+            header.CreateCell(0).SetCellValue("name");
+            header.CreateCell(1).SetCellValue("rarity");
+            row = items.CreateRow(1);
+            row.CreateCell(0).SetCellValue("sword");
+            row.CreateCell(1).SetCellValue("rare");
             using (var stream = File.Create(Path.Combine(project, "weapons.xlsx"))) workbook.Write(stream);
 
             var output = Run(project, Open + AddDataSource("Excel", "xls") + "set File weapons.xlsx\nclick Data structure extraction wizard\n"
-                                      + "window BGImportStructureWizard\nset \"Transfer data\" true\nclick \"(Step 1/3) Read data >>\"\ndump\n"
+                                      + "window BGImportStructureWizard\nset \"Transfer data\" true\nclick \"(Step 1/3) Read data >>\"\ndump\nclick \"View fields [2]\"\ndump\n"
                                       + "answer Yes\nclick \"(Step 2/3) Import >>\"\ndump\nwindow BGRepoWindow\nclick \"Save All\"\ndump\n");
 
             Assert.Contains("[Label] Ok (New):", output);
@@ -267,7 +275,7 @@ namespace BGDatabase.Tests
             Assert.IsType<BGFieldString>(weapon.GetField("note", false));
             Assert.Equal(1, weapon.CountEntities);
             Assert.Equal("axe", weapon.GetEntity(0).Name);
-            Assert.NotNull(SavedRepo(project)["item"]);
+            Assert.IsType<BGFieldString>(SavedRepo(project)["item"].GetField("rarity"));
         }
 
         [Fact]

@@ -271,7 +271,7 @@ namespace BansheeGz.BGDatabase
 
         public BGField GetField(int index) => fields[index];
 
-        public BGField GetField(string name, bool errorIfNotFound = true)
+        public BGField GetField(string name, bool errorIfNotFound = false)
         {
             if (name != null && name2Field.TryGetValue(name, out var field)) return field;
             if (errorIfNotFound) throw new BGException("Can not find field with name $ in table $", name, Name);
