@@ -273,8 +273,6 @@ choose Fields extraction wizard
 window BGFieldsExtractionWizard
 set Class/struct full name: UnityEngine.Vector3
 click Extract!
-click calcFloat
-choose Primitives/float
 click Create fields!
 window BGRepoWindow
 click Save Repo
@@ -286,8 +284,8 @@ dump
 
                 var heroes = Saved(project).GetMeta("Heroes");
                 Assert.IsType<BGFieldFloat>(heroes.GetField("x"));
-                Assert.NotNull(heroes.GetField("y"));
-                Assert.NotNull(heroes.GetField("z"));
+                Assert.IsType<BGFieldFloat>(heroes.GetField("y"));
+                Assert.IsType<BGFieldFloat>(heroes.GetField("z"));
             }
             finally
             {

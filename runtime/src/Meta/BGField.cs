@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BansheeGz.BGDatabase
 {
@@ -34,9 +35,9 @@ namespace BansheeGz.BGDatabase
         private static List<Type> fieldTypes;
 
         /// <summary>
-        /// All field types found in the loaded assemblies (non-abstract subclasses of BGField)
+        /// All field types found in the loaded assemblies (non-abstract subclasses of BGField), calculated ones last
         /// </summary>
-        public static List<Type> FieldTypes => fieldTypes ?? (fieldTypes = BGUtil.GetAllSubTypes(typeof(BGField)));
+        public static List<Type> FieldTypes => fieldTypes ?? (fieldTypes = BGUtil.GetAllSubTypes(typeof(BGField)).OrderBy(typeof(BGFieldCalcI).IsAssignableFrom).ToList());
 
         private readonly BGMetaEntity meta;
         private bool deleted;
