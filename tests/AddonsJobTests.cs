@@ -322,6 +322,7 @@ namespace BGDatabase.Tests
 
                 output = RunOk(project, "menu Window/BGDatabase\nclick Settings\nclick \"Local Backups\"\ndump\n");
                 Assert.Contains("[TextField] Number of instant backups (0-10): 5", output);
+                Assert.False(File.Exists(Path.Combine(project, "Assets/_settings.json")));
             }
             finally
             {

@@ -112,6 +112,7 @@ namespace BansheeGz.BGDatabase
                 var asset = UnityEngine.Resources.Load<UnityEngine.TextAsset>(path);
                 if (asset == null) continue;
                 BGRepo.DefaultRepoAssetId = asset.GetInstanceID();
+                BGRepo.DefaultRepoAssetPath = path;
                 return asset.bytes;
             }
 
