@@ -137,6 +137,9 @@ namespace BGDatabase.Tests
             Write(Path.Combine(history, "1", serverFile), repo);
             Write(Path.Combine(history, "2", serverFile), repo);
             Write(Path.Combine(history, "3", serverFile), Other(repo));
+            //a download folder an earlier merge left behind
+            var stale = Path.Combine(project, "Temp", "BGDatabaseMergesTemp1111", "db_" + BGId.NewId.ToString().Replace("/", "_"));
+            Directory.CreateDirectory(stale);
 
             //the page refreshes its state with cm on a thread while the window redraws: give it frames
             var frames = new StringBuilder();
@@ -146,6 +149,7 @@ namespace BGDatabase.Tests
             Assert.Contains("[Label] br:/main@game@localhost:8087:", output);
             Assert.Contains("[HelpBox] Info: Finished ok!", output);
             Assert.Equal("sword=12,bow=5", Rows(project));
+            Assert.False(Directory.Exists(stale));
         }
 
         [Fact]

@@ -4,7 +4,8 @@ namespace BansheeGz.BGDatabase
 {
     /// <summary>
     /// 128-bit identifier of every database object (table, field, row, key, index, view).
-    /// Stored as two unsigned longs; its string form is the Guid form of its 16 bytes.
+    /// Stored as two unsigned longs; its string form is the short form (its 16 bytes in base64 without padding, 22 chars);
+    /// the Guid form is read too.
     /// </summary>
     [Serializable]
     public struct BGId : IEquatable<BGId>, IComparable<BGId>
@@ -110,7 +111,7 @@ namespace BansheeGz.BGDatabase
 
         public Guid ToGuid() => new Guid(ToByteArray());
 
-        public override string ToString() => ToGuid().ToString();
+        public override string ToString() => Convert.ToBase64String(ToByteArray()).Substring(0, 22);
 
         public bool Equals(BGId other) => a == other.a && b == other.b;
 

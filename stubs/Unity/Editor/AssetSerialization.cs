@@ -25,7 +25,8 @@ namespace UnityEditor
         private static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
         private static readonly Dictionary<string, Type> typeCache = new Dictionary<string, Type>();
 
-        internal static readonly JsonSerializerOptions Indented = new JsonSerializerOptions {WriteIndented = true};
+        /// <summary>strings are written as they are (the engine's text files do not escape '+' and the like)</summary>
+        internal static readonly JsonSerializerOptions Indented = new JsonSerializerOptions {WriteIndented = true, Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping};
 
         /// <summary>Objects of one prefab, indexed for local references.</summary>
         internal class Context
