@@ -216,11 +216,12 @@ namespace BGDatabase.Tests
         public void NamesMapAndFieldsToUpdateChangeWhatMoves()
         {
             var project = NewProjectWithDatabase();
-            Run(project, Open + AddDataSource("Excel", "xls") + "set File data.xlsx\nclick Names mappings\nset Enable true\n"
+            var output = Run(project, Open + AddDataSource("Excel", "xls") + "set File data.xlsx\nclick Names mappings\nset Enable true\n"
                          + "set \"Meta [row] item\" Goods\nset \"Field: [int] price\" Cost\n"
                          + AddJob("Excel", "xjob", "xls") + "click Export\n"
                          + "click \"Merge Settings [2]\"\nclick Create custom settings\nset Update matching true\nset Choose fields to update true\nset Include true\n"
                          + "click \"Save All\"\ndump\n");
+            Assert.Contains("Field: [entityName(string)] name", output);
 
             var file = Path.Combine(project, "data.xlsx");
             EditSheet(file, book =>

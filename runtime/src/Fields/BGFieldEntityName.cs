@@ -18,6 +18,11 @@ namespace BansheeGz.BGDatabase
         }
 
         /// <summary>
+        /// The descriptor has no name (the editor offers only named field types for new fields): shown as the Configuration tab shows it
+        /// </summary>
+        public override string DisplayName => "entityName(string)";
+
+        /// <summary>
         /// Is the field the built-in name field of its table?
         /// </summary>
         public static bool IsName(BGField field) => field is BGFieldEntityName;

@@ -63,7 +63,7 @@ namespace BansheeGz.BGDatabase
         /// <summary>
         /// Display name of the field type (from its FieldDescriptor)
         /// </summary>
-        public string DisplayName => BGAttribute.GetName(GetType()) ?? GetType().Name;
+        public virtual string DisplayName => BGAttribute.GetName(GetType()) ?? GetType().Name;
 
         /// <summary>
         /// Short description: field type and value type
