@@ -281,5 +281,20 @@ namespace BGDatabase.Tests
                 Assert.Equal(2, Saved(project)["Items"].CountEntities);
             });
         }
+
+        [Fact]
+        public void DataBindingBindOfAnIntCellIntoAStringMemberShowsTheBindersOwnError()
+        {
+            InProject(project =>
+            {
+                const string components = "BGDataBinderComponentsGo";
+                var (exitCode, output) = HostRunner.Run(project, "inspect BGExampleComponent on Label\ninspect BGDataBinderComponentsGo on Binders\n" +
+                                                                 "set Component class EditorHost.BGExampleComponent\nclick [None]\nchoose caption [field]\n" +
+                                                                 Pick("[None]", "Items", components) + Pick("[None]", "price", components) + Pick("None", "sword", components) +
+                                                                 Open + "click Settings\nclick \"Data Binding\"\nclick Bind\ndump\n");
+                Assert.True(exitCode == 0, output);
+                Assert.Contains("BGException: Value of type Int32 can not be assigned to caption of type String", output);
+            });
+        }
     }
 }

@@ -250,7 +250,7 @@ namespace BansheeGz.BGDatabase
         public override void Bind()
         {
             var member = TargetField;
-            if (member == null) throw new BGException(Error ?? "Target is not set");
+            if (Error != null) throw new BGException(Error);
             var value = ValueToBind;
             foreach (var found in FindObjectsOfType(TargetComponentType))
             {
