@@ -45,7 +45,7 @@ namespace BGDatabase.Tests
         [Fact]
         public void TablesAreAddedRenamedAndDeleted()
         {
-            var project = NewProject();
+            var project = NewProject(repo => new BGFieldRelationSingle(new BGMetaRow(repo, "Weapons"), "owner", repo.GetMeta("Heroes")));
             try
             {
                 var output = Run(project, @"
@@ -66,6 +66,7 @@ set Name Goods
 click Heroes
 answer Yes
 click BGButtonDelete
+click Weapons
 click Save Repo
 dump
 ");
@@ -84,6 +85,7 @@ dump
                 var view = saved.GetView("Things");
                 Assert.NotNull(view);
                 Assert.True(view.Mappings.IsIncluded(goods.Id));
+                Assert.Null(saved.GetMeta("Weapons").GetField("owner", false));
             }
             finally
             {
@@ -271,8 +273,6 @@ choose Fields extraction wizard
 window BGFieldsExtractionWizard
 set Class/struct full name: UnityEngine.Vector3
 click Extract!
-click calcFloat
-choose Primitives/float
 click Create fields!
 window BGRepoWindow
 click Save Repo
@@ -284,8 +284,8 @@ dump
 
                 var heroes = Saved(project).GetMeta("Heroes");
                 Assert.IsType<BGFieldFloat>(heroes.GetField("x"));
-                Assert.NotNull(heroes.GetField("y"));
-                Assert.NotNull(heroes.GetField("z"));
+                Assert.IsType<BGFieldFloat>(heroes.GetField("y"));
+                Assert.IsType<BGFieldFloat>(heroes.GetField("z"));
             }
             finally
             {

@@ -178,7 +178,7 @@ namespace BansheeGz.BGDatabase
         //                                              Delete
         //================================================================================================
         /// <summary>
-        /// Removes the table from its database
+        /// Removes the table from its database; the relation fields of other tables that point to this table alone go too
         /// </summary>
         public override void Delete()
         {
@@ -186,6 +186,7 @@ namespace BansheeGz.BGDatabase
             repo.Unregister(this);
             deleted = true;
             foreach (var field in fields.ToArray()) field.OnMetaDeleted();
+            foreach (var relation in RelationsInbound) if (relation is BGRelationI) ((BGField) relation).Delete();
             repo.Events.FireStructureChange(this);
         }
 
@@ -270,7 +271,7 @@ namespace BansheeGz.BGDatabase
 
         public BGField GetField(int index) => fields[index];
 
-        public BGField GetField(string name, bool errorIfNotFound = true)
+        public BGField GetField(string name, bool errorIfNotFound = false)
         {
             if (name != null && name2Field.TryGetValue(name, out var field)) return field;
             if (errorIfNotFound) throw new BGException("Can not find field with name $ in table $", name, Name);
