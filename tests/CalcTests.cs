@@ -7,6 +7,7 @@ namespace BGDatabase.Tests
     /// <summary>
     /// Job 11 (runtime side): a calc field's graph gives the field's value and is saved with the database.
     /// </summary>
+    [Collection(HostRunner.ProcessState)]
     public class CalcTests
     {
         /// <summary>start -> set result; result = (current row's "hp") + literal 5</summary>

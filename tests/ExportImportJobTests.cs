@@ -17,7 +17,7 @@ namespace BGDatabase.Tests
     /// whose database has tables "type" (a, b) and "item" (sword: price 10, type a; shield: price 20, type b).
     /// The Google Sheets test sets the process's BG_GOOGLE_SHEETS_URL (the host inherits it): tests doing the same belong in this collection.
     /// </summary>
-    [Collection("BG_GOOGLE_SHEETS_URL")]
+    [Collection(HostRunner.ProcessState)]
     public class ExportImportJobTests
     {
         private const string Open = "menu Window/BGDatabase\nclick Export/Import\n";

@@ -29,6 +29,7 @@ namespace BGDatabase.Tests
     /// Issue 5: values of the coded, hashtable, many/view relation and asset loader field types survive
     /// BGRepoBinary save and load.
     /// </summary>
+    [Collection(HostRunner.ProcessState)]
     public class FieldTypesTests
     {
         private static BGRepo SaveAndLoad(BGRepo repo) => new BGRepoBinary().Read(new BGRepoBinary().Write(repo));

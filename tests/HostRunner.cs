@@ -8,6 +8,9 @@ namespace BGDatabase.Tests
     /// <summary>Runs stubs/EditorHost as its own process on a project folder with a script of steps.</summary>
     public static class HostRunner
     {
+        /// <summary>the collection of the tests that share the process's state (environment variables such as BG_GOOGLE_SHEETS_URL, the default database): they run one at a time</summary>
+        public const string ProcessState = "process state";
+
         /// <summary>A new engine project folder (with Assets/) under the temp folder.</summary>
         public static string NewProject()
         {

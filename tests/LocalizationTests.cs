@@ -9,6 +9,7 @@ namespace BGDatabase.Tests
     /// Job 16 (runtime side): the localization add-on's locales and localized values are saved (main file plus one
     /// file per locale) and survive a reload.
     /// </summary>
+    [Collection(HostRunner.ProcessState)]
     public class LocalizationTests
     {
         [Fact]

@@ -6,6 +6,7 @@ namespace BGDatabase.Tests
     /// <summary>
     /// Merge of one database's rows into another under merge settings (BGMergerEntity, BGMergeSettingsEntity).
     /// </summary>
+    [Collection(HostRunner.ProcessState)]
     public class MergeTests
     {
         /// <summary>

@@ -10,6 +10,7 @@ namespace BGDatabase.Tests
     /// <summary>
     /// Job 14: BGCommandLine.Run on a database that is then written with BGRepoBinary and read back.
     /// </summary>
+    [Collection(HostRunner.ProcessState)]
     public class RuntimeCoreTests
     {
         private const string Script = @"CREATE TABLE weapon

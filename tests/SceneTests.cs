@@ -7,6 +7,7 @@ namespace BGDatabase.Tests
     /// <summary>
     /// Job 12 (scene side): a field binder on a game object writes the chosen cell's value into its target component's field.
     /// </summary>
+    [Collection(HostRunner.ProcessState)]
     public class SceneTests
     {
         /// <summary>the binder's target: a game's own component</summary>

@@ -11,7 +11,7 @@ namespace BGDatabase.Tests
     /// Export/import (runtime/src/Sync): two tables (one related to the other) to an .xlsx file and back, configs, and the Google Sheets
     /// service against its stand-in (stubs/GoogleSheets).
     /// </summary>
-    [Collection("BG_GOOGLE_SHEETS_URL")]
+    [Collection(HostRunner.ProcessState)]
     public class SyncTests
     {
         /// <summary>
