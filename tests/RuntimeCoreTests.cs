@@ -109,6 +109,8 @@ DROP TABLE loot
         {
             var repo = new BGRepo();
             BGCommandLine.Run(repo, Script);
+            //a relation to a table that comes later
+            new BGFieldRelationSingle(repo["weapon"], "owner", repo["monster"]);
             var path = Path.Combine(Path.GetTempPath(), "bg_ddl_" + Guid.NewGuid().ToString("N") + ".txt");
             try
             {

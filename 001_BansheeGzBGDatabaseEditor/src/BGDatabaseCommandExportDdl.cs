@@ -74,6 +74,8 @@ namespace BansheeGz.BGDatabase.Editor
         {
             var fields = new List<BGField>();
             
+            //all row tables first, so a relation finds its table whatever the order (CREATE TABLE reuses an existing table)
+            repo.ForEachMeta(meta => Append(b, "CREATE TABLE $\n", meta.Name), meta => !(meta is BGMetaNested));
             //all metas      
             repo.ForEachMeta(meta =>
             {
