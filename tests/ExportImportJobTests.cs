@@ -410,5 +410,20 @@ namespace BGDatabase.Tests
                 return copy.ToArray();
             }
         }
+
+        /// <summary>the rows mapping matches "item" rows by the field "price"; the field is deleted after: the tab shows the setting's error</summary>
+        [Fact]
+        public void RowsMappingByADeletedFieldShowsItsError()
+        {
+            var project = NewProjectWithDatabase();
+            Run(project, Open + AddDataSource("Excel", "xls") + "set File data.xlsx\nclick \"Rows mappings\"\nset Enable true\n"
+                         + "click \"Default (_id column) #2\"\nchoose \"Field [price] as ID\"\nclick \"Save All\"\ndump\n");
+            var repo = SavedRepo(project);
+            repo["item"].GetField("price").Delete();
+            File.WriteAllBytes(DatabaseFile(project), new BGRepoBinary().Write(repo));
+
+            var output = Run(project, Open + "click \"Data Sources\"\nclick \"[Excel] xls\"\nclick \"Rows mappings\"\ndump\n");
+            Assert.Contains("[Label] Error: Table [item]: the field for rows mapping is not found", output);
+        }
     }
 }

@@ -278,7 +278,7 @@ namespace BansheeGz.BGDatabase
             return null;
         }
 
-        public BGField GetField(BGId id, bool errorIfNotFound = true)
+        public BGField GetField(BGId id, bool errorIfNotFound = false)
         {
             if (id2Field.TryGetValue(id, out var field)) return field;
             if (errorIfNotFound) throw new BGException("Can not find field with id $ in table $", id, Name);
