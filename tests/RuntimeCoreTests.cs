@@ -111,6 +111,7 @@ DROP TABLE loot
             BGCommandLine.Run(repo, Script);
             //a relation to a table that comes later
             new BGFieldRelationSingle(repo["weapon"], "owner", repo["monster"]);
+            new BGFieldUnityPrefab(repo["weapon"], "model").AssetLoader = new BGAssetLoaderAssetBundle {AssetBundle = "weapons"};
             var path = Path.Combine(Path.GetTempPath(), "bg_ddl_" + Guid.NewGuid().ToString("N") + ".txt");
             try
             {
@@ -122,6 +123,7 @@ DROP TABLE loot
                     m.Name + ":" + string.Join(",", m.FindFields().ConvertAll(f => f.Name + " " + f.GetType().Name))));
                 Assert.Equal(Structure(repo), Structure(copy));
                 Assert.Same(copy["weapon"], ((BGFieldRelationSingle) copy["monster"].GetField("weapon")).RelatedMeta);
+                Assert.Equal("weapons", ((BGAssetLoaderAssetBundle) ((BGFieldUnityPrefab) copy["weapon"].GetField("model")).AssetLoader).AssetBundle);
             }
             finally
             {

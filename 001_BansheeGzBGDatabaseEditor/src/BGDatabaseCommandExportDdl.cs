@@ -87,6 +87,8 @@ namespace BansheeGz.BGDatabase.Editor
                     var type = BGDatabaseCommandCreateTable.GetFieldType(field.GetType());
                     if (field is BGRelationI relation) Append(b, "$ $ related=$", field.Name, type, relation.RelatedMeta.Name);
                     else if (field is BGFieldEnumI enumField) Append(b, "$ $ enumType=$", field.Name, type, enumField.EnumType.FullName);
+                    else if (field is BGAssetLoaderA.WithLoaderI asset && asset.AssetLoader != null)
+                        Append(b, "$ $ loader=$$", field.Name, type, asset.AssetLoader.GetType().FullName, asset.AssetLoader is BGAssetLoaderAssetBundle bundle ? " bundle=" + bundle.AssetBundle : "");
                     else Append(b, "$ $", field.Name, type);
                 }, field => !field.System);
                 b.AppendLine();
