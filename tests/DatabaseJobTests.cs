@@ -400,11 +400,13 @@ namespace BGDatabase.Tests
             });
             try
             {
-                var output = Run(project, Open + "click relations\ndump\n" +
+                // the quick find over all fields finds r1 by its related row's name
+                var output = Run(project, Open + "click relations\nset Find: o2\ndump\nclick Remove quick filter value\n" +
                                           // o2: refused once, then deleted
                                           "click other\nanswer No\nclick BGButtonDelete #2\nclick BGButtonDelete #2\nclick relations\ndump\n" + Save);
 
                 var frames = output.Split("== BGRepoWindow");
+                Assert.Contains("[TextField] 0: r1", frames[1]);
                 Assert.Contains("[Button] o2: ", frames[1]);
                 Assert.Contains("[Dialog] Confirmation: Are you sure you want to delete entity [o2]?", output);
                 Assert.Contains("-> No", output);

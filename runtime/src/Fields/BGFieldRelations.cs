@@ -9,7 +9,7 @@ namespace BansheeGz.BGDatabase
     /// Settings: the related table's id.
     /// </summary>
     [BGField.FieldDescriptor(Name = "relationSingle", Folder = "Relations", ManagerType = "BansheeGz.BGDatabase.Editor.BGFieldManagerRelationSingle")]
-    public class BGFieldRelationSingle : BGFieldCachedA<BGEntity, BGId>, BGRelationI
+    public class BGFieldRelationSingle : BGFieldCachedA<BGEntity, BGId>, BGRelationI, BGCustomSearchValueProviderI
     {
         private BGId relatedMetaId;
 
@@ -54,6 +54,11 @@ namespace BansheeGz.BGDatabase
             var stored = GetStoredValue(entityIndex);
             return stored.IsEmpty ? null : stored.ToString();
         }
+
+        /// <summary>
+        /// Search text: the related row's name and id ("name_id")
+        /// </summary>
+        public string GetSearchValue(int entityIndex) => this[entityIndex] is BGEntity e ? e.Name + "_" + e.Id : null;
 
         protected override BGEntity StoredToValue(BGId stored) => stored.IsEmpty ? null : RelatedMeta?.GetEntity(stored);
 
@@ -102,7 +107,7 @@ namespace BansheeGz.BGDatabase
     /// Settings: the related table's id and whether a row may be listed twice.
     /// </summary>
     [BGField.FieldDescriptor(Name = "relationMultiple", Folder = "Relations", ManagerType = "BansheeGz.BGDatabase.Editor.BGFieldManagerRelationMultiple")]
-    public class BGFieldRelationMultiple : BGFieldCachedA<List<BGEntity>, List<BGId>>, BGRelationI
+    public class BGFieldRelationMultiple : BGFieldCachedA<List<BGEntity>, List<BGId>>, BGRelationI, BGCustomSearchValueProviderI
     {
         private BGId relatedMetaId;
 
@@ -139,6 +144,11 @@ namespace BansheeGz.BGDatabase
             var stored = GetStoredValue(entityIndex);
             return stored == null ? null : Join(stored);
         }
+
+        /// <summary>
+        /// Search text: "name_id" of each related row, joined by '|'
+        /// </summary>
+        public string GetSearchValue(int entityIndex) => this[entityIndex] is List<BGEntity> list ? string.Join("|", list.ConvertAll(e => e.Name + "_" + e.Id)) : null;
 
         private static string Join(List<BGId> ids)
         {

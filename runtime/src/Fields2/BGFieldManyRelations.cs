@@ -203,7 +203,7 @@ namespace BansheeGz.BGDatabase
     /// deleted row (or table) reads as null. Settings: the related tables' ids.
     /// </summary>
     [BGField.FieldDescriptor(Name = "manyRelationsSingle", Folder = "Relations", ManagerType = "BansheeGz.BGDatabase.Editor.BGFieldManagerManyRelationsSingle")]
-    public class BGFieldManyRelationsSingle : BGFieldCachedA<BGEntity, BGRowRef>, BGManyTablesRelationI
+    public class BGFieldManyRelationsSingle : BGFieldCachedA<BGEntity, BGRowRef>, BGManyTablesRelationI, BGCustomSearchValueProviderI
     {
         private List<BGId> relatedMetaIds = new List<BGId>();
 
@@ -258,6 +258,11 @@ namespace BansheeGz.BGDatabase
 
         public override string ValueToString(BGEntity value) => value == null ? null : new BGRowRef(value.MetaId, value.Id).ToShortString();
 
+        /// <summary>
+        /// Search text: "table.name_" followed by the table's and the row's ids
+        /// </summary>
+        public string GetSearchValue(int entityIndex) => this[entityIndex] is BGEntity e ? e.Meta.Name + "." + e.Name + "_" + e.MetaId + e.Id : null;
+
         public override BGEntity ValueFromString(string value) => string.IsNullOrEmpty(value) ? null : new BGRowRef(value).GetEntity(Repo);
 
         /// <summary>
@@ -303,7 +308,7 @@ namespace BansheeGz.BGDatabase
     /// when read. Settings: the related tables' ids and whether a row may be listed twice.
     /// </summary>
     [BGField.FieldDescriptor(Name = "manyRelationsMultiple", Folder = "Relations", ManagerType = "BansheeGz.BGDatabase.Editor.BGFieldManagerManyRelationsMultiple")]
-    public class BGFieldManyRelationsMultiple : BGFieldCachedA<List<BGEntity>, List<BGRowRef>>, BGManyTablesRelationI
+    public class BGFieldManyRelationsMultiple : BGFieldCachedA<List<BGEntity>, List<BGRowRef>>, BGManyTablesRelationI, BGCustomSearchValueProviderI
     {
         private List<BGId> relatedMetaIds = new List<BGId>();
         private bool allowDuplicates;
@@ -436,6 +441,12 @@ namespace BansheeGz.BGDatabase
         public override string ValueToString(List<BGEntity> value) => value == null ? null : Join(value.ConvertAll(e => new BGRowRef(e.MetaId, e.Id)));
 
         public override List<BGEntity> ValueFromString(string value) => StoredToValue(Split(value));
+
+        /// <summary>
+        /// Search text: "table.name_" followed by the table's and the row's ids, for each related row, joined by '|'
+        /// </summary>
+        public string GetSearchValue(int entityIndex) =>
+            this[entityIndex] is List<BGEntity> list ? string.Join("|", list.ConvertAll(e => e.Meta.Name + "." + e.Name + "_" + e.MetaId + e.Id)) : null;
 
         /// <summary>
         /// "tableId:rowId" items joined by ',' (kept for deleted rows too)
