@@ -272,6 +272,11 @@ namespace BGDatabase.Tests
         public void SettingsViewsDrawAndAChangedSettingIsKeptInTheSettingsFile()
         {
             var project = NewProjectWithDatabase();
+            // an enum field whose type was renamed (Game.OldColor -> Game.NewColor, a script of the project)
+            var repo = ReadDatabase(project);
+            new BGFieldEnum(repo.GetMeta("Hero"), "color", typeof(DayOfWeek)).ConfigFromString("Game.OldColor");
+            File.WriteAllBytes(Path.Combine(project, DatabasePath), new BGRepoBinary().Write(repo));
+            File.WriteAllText(Path.Combine(project, "Assets/Scripts/Colors.cs"), "namespace Game { public enum NewColor { Red, Blue } }");
             try
             {
                 var views = new[]
@@ -293,9 +298,13 @@ namespace BGDatabase.Tests
                 Assert.Contains("[Button] Run file", frames[8]);
                 Assert.Contains("[Label] Binders in opened scenes", frames[9]);
 
-                output = RunOk(project, "menu Window/BGDatabase\nclick Settings\nclick \"Local Backups\"\ndump\n");
+                // Enumerations: the old type name is mapped to the new one; reloaded and saved, the field keeps the new name
+                output = RunOk(project, "menu Window/BGDatabase\nclick Settings\nclick \"Local Backups\"\ndump\n" +
+                                        "click Enumerations\nclick \"Press to add\"\nset \"\" Game.OldColor\nset \"Not found\" Game.NewColor\n" +
+                                        "click Reload\nwindow BGRepoWindow\nwindow BGRepoWindow\nclick \"Save repo\"\nwindow BGRepoWindow\nwindow BGRepoWindow\n");
                 Assert.Contains("[TextField] Number of instant backups (0-10): 5", output);
                 Assert.False(File.Exists(Path.Combine(project, "Assets/_settings.json")));
+                Assert.Equal("Game.NewColor", ReadDatabase(project).GetMeta("Hero").GetField("color", false).ConfigToString());
             }
             finally
             {

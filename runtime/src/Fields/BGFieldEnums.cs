@@ -75,6 +75,19 @@ namespace BansheeGz.BGDatabase
         }
 
         /// <summary>
+        /// The enum type of the name; if there is none, the type of the name the editor's enum type names mapping
+        /// (Settings > Enumerations) gives, and the name becomes that one (a save keeps it). Used when the name is read
+        /// </summary>
+        internal static Type FindEnumType(ref string typeName)
+        {
+            var type = BGUtil.GetType(typeName); 
+            var mapperType = type == null ? BGUtil.GetType("BansheeGz.BGDatabase.Editor.BGEnumTypeNameMapperDefault") : null;
+            var mapped = mapperType == null || typeName == null ? null : BGUtil.Create<BGEnumTypeNameMapper>(mapperType).Map(typeName);
+            if (type == null && (type = BGUtil.GetType(mapped)) != null) typeName = mapped;
+            return type;
+        }
+
+        /// <summary>
         /// Error if the type can not be used with the stored integer type, null otherwise
         /// </summary>
         public static string GetErrorForEnumType(Type enumType, Type underlyingType)
@@ -112,7 +125,7 @@ namespace BansheeGz.BGDatabase
         public override void ConfigFromString(string config)
         {
             enumTypeName = config;
-            enumType = null;
+            enumType = BGFieldEnumA<TStored>.FindEnumType(ref enumTypeName);
         }
 
         public override byte[] ConfigToBytes() => enumTypeName == null ? null : global::System.Text.Encoding.UTF8.GetBytes(enumTypeName);
@@ -274,7 +287,7 @@ namespace BansheeGz.BGDatabase
             if (string.IsNullOrEmpty(config)) return;
             var parts = config.Split('|');
             enumTypeName = parts[0];
-            enumType = null;
+            enumType = BGFieldEnumA<TStored>.FindEnumType(ref enumTypeName);
             if (parts.Length > 1) Mode = (BGFieldEnumListModeEnum) Enum.Parse(typeof(BGFieldEnumListModeEnum), parts[1]);
         }
 
