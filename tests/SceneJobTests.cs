@@ -97,7 +97,12 @@ namespace BGDatabase.Tests
             InProject(project =>
             {
                 const string entity = "BGEntityGo";
+                // a component for one table, as the MonoBehaviour code generator writes it: its table is fixed, its row is picked
+                Directory.CreateDirectory(Path.Combine(project, "Assets", "Scripts"));
+                File.WriteAllText(Path.Combine(project, "Assets", "Scripts", "ItemGo.cs"),
+                    "public class ItemGo : BansheeGz.BGDatabase.BGEntityGo\n{\n    public override BansheeGz.BGDatabase.BGMetaEntity MetaConstraint => BansheeGz.BGDatabase.BGRepo.I[\"Items\"];\n}\n");
                 var output = Run(project, "inspect BGEntityGo on Hero\n" + Pick("None", "Items", entity) + Pick("None", "shield", entity) +
+                                          "inspect ItemGo on Sword\n" + Pick("None", "sword", "ItemGo") +
                                           "inspect BGWithId on Thing\nclick New id\n" +
                                           "inspect BGDatabasePreloaderGo on Loader\nclick Print loading time\ndump\n");
 
@@ -108,6 +113,7 @@ namespace BGDatabase.Tests
                 Assert.Contains("[IntField] price: 7", entityGo);
                 Assert.Contains("[TextField] Meta Id String: " + items.Id, entityGo);
                 Assert.Contains("[TextField] Entity Id String: " + items.GetEntity("shield").Id, entityGo);
+                Assert.Contains("[Button] sword:", LastOf(output, "Inspector: ItemGo on Sword"));
 
                 Assert.Contains("[Dialog] Confirmation: Are you sure you want to assign new id?", output);
                 var withId = LastOf(output, "Inspector: BGWithId on Thing");

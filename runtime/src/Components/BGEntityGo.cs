@@ -43,11 +43,11 @@ namespace BansheeGz.BGDatabase
         public virtual BGMetaEntity MetaConstraint => null;
 
         /// <summary>
-        /// The bound table (null if not found); setting another table unbinds the row
+        /// The bound table (null if not found; the MetaConstraint table if there is one); setting another table unbinds the row
         /// </summary>
         public BGMetaEntity Meta
         {
-            get => MetaId.IsEmpty ? null : BGRepo.I.GetMeta(MetaId);
+            get => MetaConstraint ?? (MetaId.IsEmpty ? null : BGRepo.I.GetMeta(MetaId));
             set
             {
                 var newId = value == null ? null : value.Id.ToString();
