@@ -23,7 +23,7 @@ namespace BGDatabase.Tests
             return project;
         }
 
-        /// <summary>a table "items" with an int field "count" (one row, count 5) and a calc int field "total"</summary>
+        /// <summary>a table "items" with an int field "count" (one row, count 5), a calc int field "total" and a calc action field "act"</summary>
         private static string NewCalcProject()
         {
             return NewProject(repo =>
@@ -31,6 +31,7 @@ namespace BGDatabase.Tests
                 var items = new BGMetaRow(repo, "items");
                 var count = new BGFieldInt(items, "count");
                 new BGFieldCalcInt(items, "total");
+                new BGFieldCalcAction(items, "act");
                 count[items.NewEntity().Index] = 5;
             });
         }
@@ -67,7 +68,9 @@ namespace BGDatabase.Tests
                                           // the literal's value: its button opens a small editor window
                                           "click 0\nwindow PopupEditor\nset IntegerField 7\n" +
                                           // the cell shows count + 7; then count changes to 9
-                                          "window BGRepoWindow\ndump\nset \"\" 9\ndump\n" + Save);
+                                          "window BGRepoWindow\ndump\nset \"\" 9\ndump\n" + Save +
+                                          // an action field's graph changes the database: its units that write are offered
+                                          "click [None]\nwindow BGPopup\nclick Create\nclick Edit [1 nodes]\nwindow BGCalcWindow\nsearch Set [items]\nsearch New entity\ndump\n");
 
                 Assert.Contains("[Edge] Add (int).Sum[Int]: Set result.Result[Int]", output);
                 Assert.Contains("[Edge] Int literal.Value[Int]: Add (int).Y[Int]", output);
@@ -80,6 +83,8 @@ namespace BGDatabase.Tests
                 var total = (BGFieldCalcInt) items.GetField("total");
                 Assert.Equal(6, total.GetStoredValue(0).Graph.UnitsCount);
                 Assert.Equal(16, total[0]);
+                Assert.Contains("[Node] Set [items]", output);
+                Assert.Contains("[Node] New entity", output);
             }
             finally
             {

@@ -143,6 +143,9 @@ namespace BGDatabase.Tests
                                           "inspect BGDataBinderBatchGo on Batch\nclick Show results\nclick Manual\n" +
                                           "inspect BGDataBinderDatabaseGo on Db\nclick Debug Mode\n" +
                                           "inspect BGDataBinderGraphGo on Label\nclick [None]\nchoose BGExampleComponent/caption\n" +
+                                          // the graph binder's graph: the game object it runs on is its result
+                                          "click Edit\nwindow BGCalcWindow\nsearch Set result\nsearch Get current GameObject\nconnect START.Out \"Set result.In\"\n" +
+                                          "connect \"Current GameObject.GameObject[Object]\" \"Set result.Result[String]\"\nwindow BGDataBinderGraphGo\n" +
                                           "inspect BGDataBinderTemplateGo on Label\nset \"Template\" Price: {price}\nset Source Method Manual\ndump\n");
 
                 var fieldBinder = LastOf(output, "Inspector: BGDataBinderFieldGo on Label");
@@ -164,6 +167,7 @@ namespace BGDatabase.Tests
                 var graph = LastOf(output, "Inspector: BGDataBinderGraphGo on Label");
                 Assert.Contains("[Button] BGExampleComponent.caption:", graph);
                 Assert.Contains("[HelpBox] Info: Executed ok", graph);
+                Assert.Contains("[Label] Result: Label (UnityEngine.GameObject)", graph);
 
                 var template = LastOf(output, "Inspector: BGDataBinderTemplateGo on Label");
                 Assert.Contains("[TextField] Template: Price: {price}", template);

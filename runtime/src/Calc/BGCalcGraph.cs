@@ -12,16 +12,18 @@ namespace BansheeGz.BGDatabase
     {
         /// <summary>a calc field's graph (value of a row)</summary>
         CalculateAll = 0,
+        /// <summary>a graph run on a game object (current GameObject): the binders' graphs</summary>
         CalculateRow,
+        /// <summary>a graph run on a row that changes the database (write units, no result): the action field's graph</summary>
         CalculateCell,
-        ACTION,
-        Binder,
-        BINDER_GO,
-        Field,
+        ACTION = CalculateCell,
+        Binder = CalculateRow,
+        BINDER_GO = CalculateRow,
+        Field = 3,
         Graph,
         String,
         Ui,
-        MetaField
+        MetaField = CalculateRow
     }
 
     /// <summary>
