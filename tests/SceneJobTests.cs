@@ -97,7 +97,12 @@ namespace BGDatabase.Tests
             InProject(project =>
             {
                 const string entity = "BGEntityGo";
+                // a component for one table, as the MonoBehaviour code generator writes it: its table is fixed, its row is picked
+                Directory.CreateDirectory(Path.Combine(project, "Assets", "Scripts"));
+                File.WriteAllText(Path.Combine(project, "Assets", "Scripts", "ItemGo.cs"),
+                    "public class ItemGo : BansheeGz.BGDatabase.BGEntityGo\n{\n    public override BansheeGz.BGDatabase.BGMetaEntity MetaConstraint => BansheeGz.BGDatabase.BGRepo.I[\"Items\"];\n}\n");
                 var output = Run(project, "inspect BGEntityGo on Hero\n" + Pick("None", "Items", entity) + Pick("None", "shield", entity) +
+                                          "inspect ItemGo on Sword\n" + Pick("None", "sword", "ItemGo") +
                                           "inspect BGWithId on Thing\nclick New id\n" +
                                           "inspect BGDatabasePreloaderGo on Loader\nclick Print loading time\ndump\n");
 
@@ -108,6 +113,7 @@ namespace BGDatabase.Tests
                 Assert.Contains("[IntField] price: 7", entityGo);
                 Assert.Contains("[TextField] Meta Id String: " + items.Id, entityGo);
                 Assert.Contains("[TextField] Entity Id String: " + items.GetEntity("shield").Id, entityGo);
+                Assert.Contains("[Button] sword:", LastOf(output, "Inspector: ItemGo on Sword"));
 
                 Assert.Contains("[Dialog] Confirmation: Are you sure you want to assign new id?", output);
                 var withId = LastOf(output, "Inspector: BGWithId on Thing");
@@ -137,6 +143,9 @@ namespace BGDatabase.Tests
                                           "inspect BGDataBinderBatchGo on Batch\nclick Show results\nclick Manual\n" +
                                           "inspect BGDataBinderDatabaseGo on Db\nclick Debug Mode\n" +
                                           "inspect BGDataBinderGraphGo on Label\nclick [None]\nchoose BGExampleComponent/caption\n" +
+                                          // the graph binder's graph: the game object it runs on is its result
+                                          "click Edit\nwindow BGCalcWindow\nsearch Set result\nsearch Get current GameObject\nconnect START.Out \"Set result.In\"\n" +
+                                          "connect \"Current GameObject.GameObject[Object]\" \"Set result.Result[String]\"\nwindow BGDataBinderGraphGo\n" +
                                           "inspect BGDataBinderTemplateGo on Label\nset \"Template\" Price: {price}\nset Source Method Manual\ndump\n");
 
                 var fieldBinder = LastOf(output, "Inspector: BGDataBinderFieldGo on Label");
@@ -158,6 +167,7 @@ namespace BGDatabase.Tests
                 var graph = LastOf(output, "Inspector: BGDataBinderGraphGo on Label");
                 Assert.Contains("[Button] BGExampleComponent.caption:", graph);
                 Assert.Contains("[HelpBox] Info: Executed ok", graph);
+                Assert.Contains("[Label] Result: Label (UnityEngine.GameObject)", graph);
 
                 var template = LastOf(output, "Inspector: BGDataBinderTemplateGo on Label");
                 Assert.Contains("[TextField] Template: Price: {price}", template);
