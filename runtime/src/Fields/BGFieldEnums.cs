@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BansheeGz.BGDatabase
 {
@@ -76,12 +77,12 @@ namespace BansheeGz.BGDatabase
 
         /// <summary>
         /// The enum type of the name; if there is none, the type of the name the editor's enum type names mapping
-        /// (Settings > Enumerations) gives, and the name becomes that one (a save keeps it). Used when the name is read
+        /// (Settings > Enumerations, the implementation of BGEnumTypeNameMapper found) gives, and the name becomes that one (a save keeps it). Used when the name is read
         /// </summary>
         internal static Type FindEnumType(ref string typeName)
         {
-            var type = BGUtil.GetType(typeName); 
-            var mapperType = type == null ? BGUtil.GetType("BansheeGz.BGDatabase.Editor.BGEnumTypeNameMapperDefault") : null;
+            var type = BGUtil.GetType(typeName);
+            var mapperType = type == null ? BGUtil.GetAllImplementations(typeof(BGEnumTypeNameMapper)).FirstOrDefault() : null;
             var mapped = mapperType == null || typeName == null ? null : BGUtil.Create<BGEnumTypeNameMapper>(mapperType).Map(typeName);
             if (type == null && (type = BGUtil.GetType(mapped)) != null) typeName = mapped;
             return type;
