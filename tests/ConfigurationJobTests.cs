@@ -45,7 +45,11 @@ namespace BGDatabase.Tests
         [Fact]
         public void TablesAreAddedRenamedAndDeleted()
         {
-            var project = NewProject(repo => new BGFieldRelationSingle(new BGMetaRow(repo, "Weapons"), "owner", repo.GetMeta("Heroes")));
+            var project = NewProject(repo =>
+            {
+                new BGFieldRelationSingle(new BGMetaRow(repo, "Weapons"), "owner", repo.GetMeta("Heroes"));
+                new BGFieldNested(repo.GetMeta("Heroes"), "slots");
+            });
             try
             {
                 var output = Run(project, @"
@@ -86,6 +90,7 @@ dump
                 Assert.NotNull(view);
                 Assert.True(view.Mappings.IsIncluded(goods.Id));
                 Assert.Null(saved.GetMeta("Weapons").GetField("owner", false));
+                Assert.Null(saved.GetMeta("slots"));
             }
             finally
             {
@@ -183,7 +188,12 @@ dump
         [Fact]
         public void FieldTypeIsChangedInTheChangeTypeWindow()
         {
-            var project = NewProject();
+            var project = NewProject(repo =>
+            {
+                var heroes = repo.GetMeta("Heroes");
+                new BGFieldRelationSingle(heroes, "friend", heroes);
+                heroes.GetEntity(0).Set("friend", heroes.GetEntity(0));
+            });
             try
             {
                 var output = Run(project, $@"
@@ -198,6 +208,15 @@ window BGChangeFieldTypeWindow
 dump
 click Change field type
 window BGRepoWindow
+click {FieldMenu} #3
+choose Change field type
+window BGChangeFieldTypeWindow
+click [Select]
+window BGPopup
+click relationMultiple
+window BGChangeFieldTypeWindow
+click Change field type
+window BGRepoWindow
 click Save Repo
 dump
 ");
@@ -208,6 +227,8 @@ dump
                 var saved = Saved(project);
                 var hp = Assert.IsType<BGFieldLong>(saved.GetMeta("Heroes").GetField("hp"));
                 Assert.Equal(7L, hp[0]);
+                var friend = Assert.IsType<BGFieldRelationMultiple>(saved.GetMeta("Heroes").GetField("friend"));
+                Assert.Equal("one", friend[0].Single().Name);
             }
             finally
             {

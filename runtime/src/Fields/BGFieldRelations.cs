@@ -35,7 +35,6 @@ namespace BansheeGz.BGDatabase
         private void SetRelated(BGMetaEntity relatedMeta)
         {
             if (relatedMeta == null) throw new BGException("Can not create relation $: related table is null", Name);
-            if (relatedMeta.Repo != Repo) throw new BGException("Can not create relation $: related table $ is in another database", Name, relatedMeta.Name);
             relatedMetaId = relatedMeta.Id;
         }
 
@@ -118,7 +117,6 @@ namespace BansheeGz.BGDatabase
         public BGFieldRelationMultiple(BGMetaEntity meta, string name, BGMetaEntity relatedMeta) : base(meta, name)
         {
             if (relatedMeta == null) throw new BGException("Can not create relation $: related table is null", name);
-            if (relatedMeta.Repo != Repo) throw new BGException("Can not create relation $: related table $ is in another database", name, relatedMeta.Name);
             relatedMetaId = relatedMeta.Id;
         }
 

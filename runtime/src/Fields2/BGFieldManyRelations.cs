@@ -122,7 +122,6 @@ namespace BansheeGz.BGDatabase
             foreach (var meta in metas)
             {
                 if (meta == null) throw new BGException("Relation $: related table is null", field.Name);
-                if (meta.Repo != field.Repo) throw new BGException("Relation $: related table $ is in another database", field.Name, meta.Name);
                 if (!result.Contains(meta.Id)) result.Add(meta.Id);
             }
 

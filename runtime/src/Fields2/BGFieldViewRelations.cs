@@ -32,7 +32,6 @@ namespace BansheeGz.BGDatabase
             try
             {
                 if (view == null) throw new BGException("Can not create relation $: related view is null", field.Name);
-                if (view.Repo != field.Repo) throw new BGException("Can not create relation $: related view $ is in another database", field.Name, view.Name);
                 return view.Id;
             }
             catch

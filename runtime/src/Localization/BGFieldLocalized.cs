@@ -51,7 +51,6 @@ namespace BansheeGz.BGDatabase
         protected BGFieldLocalizedA(BGMetaEntity meta, string name, BGMetaLocalization relatedMeta) : base(meta, name)
         {
             if (relatedMeta == null) throw new BGException("Can not create localized field $: related localization table is null", name);
-            if (relatedMeta.Repo != Repo) throw new BGException("Can not create localized field $: related table $ is in another database", name, relatedMeta.Name);
             var target = BGLocalizedFieldAttribute.Get(GetType())?.TargetFieldType;
             if (target != null && relatedMeta.FieldType != target)
                 throw new BGException("Can not create localized field $: related table $ has locale fields of type $, $ is required", name, relatedMeta.Name,

@@ -178,7 +178,7 @@ namespace BansheeGz.BGDatabase
         //                                              Delete
         //================================================================================================
         /// <summary>
-        /// Removes the table from its database; the relation fields of other tables that point to this table alone go too
+        /// Removes the table from its database (it keeps no fields); the relation fields of other tables that point to this table alone go too
         /// </summary>
         public override void Delete()
         {
@@ -186,6 +186,7 @@ namespace BansheeGz.BGDatabase
             repo.Unregister(this);
             deleted = true;
             foreach (var field in fields.ToArray()) field.OnMetaDeleted();
+            fields.Clear();
             foreach (var relation in RelationsInbound) if (relation is BGRelationI) ((BGField) relation).Delete();
             repo.Events.FireStructureChange(this);
         }
