@@ -38,6 +38,16 @@ namespace BGDatabase.Tests
                 Assert.DoesNotContain("[Exception]", output);
                 Assert.Contains("[TextField] Database path (Custom):: Assets/MyDb/bansheegz_database.bytes", output);
                 Assert.Contains("[TextField] 0: Conan", output);
+
+                // the same file in StreamingAssets: loaded, edited and saved there
+                var streaming = Path.Combine(project, "Assets", "StreamingAssets", "bansheegz_database.bytes");
+                Directory.CreateDirectory(Path.GetDirectoryName(streaming));
+                File.Move(file, streaming);
+                File.Delete(file + ".meta");
+                var (exitCode2, output2) = HostRunner.Run(project, "menu Window/BGDatabase\nclick Database\nclick Heroes\nset 0 Kull\nclick Save All\n");
+                Assert.True(exitCode2 == 0, output2);
+                Assert.DoesNotContain("[Exception]", output2);
+                Assert.Equal("Kull", ReadDatabase(streaming).GetMeta("Heroes").GetEntity(0).Name);
             }
             finally
             {

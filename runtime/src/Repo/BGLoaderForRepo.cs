@@ -139,7 +139,11 @@ namespace BansheeGz.BGDatabase
             foreach (var path in request.Paths)
             {
                 var fullPath = Path.Combine(UnityEngine.Application.streamingAssetsPath, path + ".bytes");
-                if (File.Exists(fullPath)) return File.ReadAllBytes(fullPath);
+                if (!File.Exists(fullPath)) continue;
+                BGRepo.DefaultRepoAssetPath = path;
+                var asset = UnityEditor.AssetDatabase.LoadAssetAtPath<UnityEngine.Object>("Assets/StreamingAssets/" + path + ".bytes");
+                if (asset != null) BGRepo.DefaultRepoAssetId = asset.GetInstanceID();
+                return File.ReadAllBytes(fullPath);
             }
 
             return null;
