@@ -413,10 +413,15 @@ dump
             {
                 // the enabled unlabelled fields: the filter box, the name row's two toggles and default value, then hp's name and default value;
                 // Save Repo as the last step: the frame the host draws after it writes the file
-                Run(project, "click Heroes\nset \"\" #5 health\nset \"\" #7 5\nclick Save Repo\n");
+                // and gets a custom string formatter, a class of the project's scripts
+                File.WriteAllText(Path.Combine(project, "Assets", "HpFormatter.cs"), "public class HpFormatter : BansheeGz.BGDatabase.BGStringFormatter<int> {}");
+                var output = Run(project, "click Heroes\nset \"\" #5 health\nset \"\" #7 5\n" +
+                                          $"click {FieldMenu} #2\nchoose Custom string formatter [None]\nwindow BGPopup\nset String Formatter HpFormatter\ndump\nwindow BGRepoWindow\nclick Save Repo\n");
+                Assert.Contains("[Label] Status: Ok (loaded).", output);
 
                 var heroes = Saved(project).GetMeta("Heroes");
                 Assert.Equal("5", heroes.GetField("health").DefaultValue);
+                Assert.Equal("HpFormatter", heroes.GetField("health").CustomStringFormatterTypeAsString);
                 Assert.Null(heroes.GetField("hp", false));
             }
             finally

@@ -116,9 +116,9 @@ namespace BansheeGz.BGDatabase
         public string CustomStringFormatterTypeAsString { get; set; }
 
         /// <summary>
-        /// Does this field type let users set CustomStringFormatterTypeAsString?
+        /// Is a custom string formatter set (CustomStringFormatterTypeAsString) and its class found?
         /// </summary>
-        public virtual bool CustomStringFormatSupported => false;
+        public virtual bool CustomStringFormatSupported => BGUtil.GetType(CustomStringFormatterTypeAsString) != null;
 
         /// <summary>
         /// Default value for new rows, in the string form of FromString (null: the type's default)
