@@ -65,6 +65,13 @@ set Meta type view
 click Add
 window BGRepoWindow
 set Include table Items
+click Press to add
+window BGPopup
+set Name box
+click relationSingle
+set Related Heroes
+click Add field
+window BGRepoWindow
 click Items
 set Name Goods
 click Heroes
@@ -89,6 +96,7 @@ dump
                 var view = saved.GetView("Things");
                 Assert.NotNull(view);
                 Assert.True(view.Mappings.IsIncluded(goods.Id));
+                Assert.Null(view.DelegateMeta.GetField("box", false));
                 Assert.Null(saved.GetMeta("Weapons").GetField("owner", false));
                 Assert.Null(saved.GetMeta("slots"));
             }

@@ -178,7 +178,7 @@ namespace BansheeGz.BGDatabase
         //                                              Delete
         //================================================================================================
         /// <summary>
-        /// Removes the table from its database (it keeps no fields); the relation fields of other tables that point to this table alone go too
+        /// Removes the table from its database (it keeps no fields); the relation fields of other tables and views that point to this table alone go too
         /// </summary>
         public override void Delete()
         {
@@ -188,6 +188,7 @@ namespace BansheeGz.BGDatabase
             foreach (var field in fields.ToArray()) field.OnMetaDeleted();
             fields.Clear();
             foreach (var relation in RelationsInbound) if (relation is BGRelationI) ((BGField) relation).Delete();
+            repo.ForEachView(view => view.DelegateMeta.FindFields(null, f => f is BGRelationI r && r.IsRelatedTo(Id)).ForEach(f => f.Delete()));
             repo.Events.FireStructureChange(this);
         }
 

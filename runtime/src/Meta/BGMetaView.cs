@@ -38,6 +38,7 @@ namespace BansheeGz.BGDatabase
         public BGMetaView(BGRepo repo, BGId id, string name) : base(id, name)
         {
             this.repo = repo ?? throw new BGException("Can not create view $: repo is null", name);
+            delegateRepo.Outer = repo;
             delegateMeta = new BGMetaRow(delegateRepo, id, name);
             repo.Register(this);
         }

@@ -26,6 +26,11 @@ namespace BansheeGz.BGDatabase
 
         private readonly List<BGMetaView> views = new List<BGMetaView>();
 
+        /// <summary>
+        /// The database a view's own database (of its fields) finds the other tables in, so a view's relation field finds its related table
+        /// </summary>
+        internal BGRepo Outer;
+
         private readonly BGRepoEvents events;
         private readonly BGAddons addons;
 
@@ -122,7 +127,7 @@ namespace BansheeGz.BGDatabase
 
         public bool HasMeta(string name) => name != null && name2Meta.ContainsKey(name);
 
-        public BGMetaEntity GetMeta(BGId id) => id2Meta.TryGetValue(id, out var meta) ? meta : null;
+        public BGMetaEntity GetMeta(BGId id) => id2Meta.TryGetValue(id, out var meta) ? meta : Outer?.GetMeta(id);
 
         public BGMetaEntity GetMeta(string name) => name != null && name2Meta.TryGetValue(name, out var meta) ? meta : null;
 
