@@ -49,6 +49,7 @@ namespace BGDatabase.Tests
             {
                 new BGFieldRelationSingle(new BGMetaRow(repo, "Weapons"), "owner", repo.GetMeta("Heroes"));
                 new BGFieldNested(repo.GetMeta("Heroes"), "slots");
+                new BGFieldViewRelationSingle(repo.GetMeta("Weapons"), "old", new BGMetaView(repo, "Old"));
             });
             try
             {
@@ -72,9 +73,19 @@ click relationSingle
 set Related Heroes
 click Add field
 window BGRepoWindow
+click Press to add
+window BGPopup
+set Name self
+click viewRelationSingle
+set Related Things
+click Add field
+window BGRepoWindow
 click Items
 set Name Goods
 click Heroes
+answer Yes
+click BGButtonDelete
+click Old
 answer Yes
 click BGButtonDelete
 click Weapons
@@ -97,7 +108,9 @@ dump
                 Assert.NotNull(view);
                 Assert.True(view.Mappings.IsIncluded(goods.Id));
                 Assert.Null(view.DelegateMeta.GetField("box", false));
+                Assert.Same(view, Assert.IsType<BGFieldViewRelationSingle>(view.DelegateMeta.GetField("self")).View);
                 Assert.Null(saved.GetMeta("Weapons").GetField("owner", false));
+                Assert.Null(saved.GetMeta("Weapons").GetField("old", false));
                 Assert.Null(saved.GetMeta("slots"));
             }
             finally

@@ -51,11 +51,16 @@ namespace BansheeGz.BGDatabase
             repo.Events.FireStructureChange(this);
         }
 
+        /// <summary>
+        /// Removes the view from its database; the view relation fields of tables and views that point to it go too
+        /// </summary>
         public override void Delete()
         {
             if (deleted) return;
             repo.Unregister(this);
             deleted = true;
+            foreach (var relation in RelationsInbound) ((BGField) relation).Delete();
+            repo.ForEachView(view => view.DelegateMeta.FindFields(null, f => f is BGFieldViewRelationI r && r.IsRelatedTo(Id)).ForEach(f => f.Delete()));
             repo.Events.FireStructureChange(this);
         }
 

@@ -27,7 +27,7 @@ namespace BansheeGz.BGDatabase
         private readonly List<BGMetaView> views = new List<BGMetaView>();
 
         /// <summary>
-        /// The database a view's own database (of its fields) finds the other tables in, so a view's relation field finds its related table
+        /// The database a view's own database (of its fields) finds the other tables and views in, so a view's relation field finds what it relates to
         /// </summary>
         internal BGRepo Outer;
 
@@ -239,7 +239,7 @@ namespace BansheeGz.BGDatabase
             foreach (var view in views)
                 if (view.Id == id)
                     return view;
-            return null;
+            return Outer?.GetView(id);
         }
 
         public BGMetaView GetView(string name)
