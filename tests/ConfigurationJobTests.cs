@@ -45,7 +45,12 @@ namespace BGDatabase.Tests
         [Fact]
         public void TablesAreAddedRenamedAndDeleted()
         {
-            var project = NewProject(repo => new BGFieldRelationSingle(new BGMetaRow(repo, "Weapons"), "owner", repo.GetMeta("Heroes")));
+            var project = NewProject(repo =>
+            {
+                new BGFieldRelationSingle(new BGMetaRow(repo, "Weapons"), "owner", repo.GetMeta("Heroes"));
+                new BGFieldNested(repo.GetMeta("Heroes"), "slots");
+                new BGFieldViewRelationSingle(repo.GetMeta("Weapons"), "old", new BGMetaView(repo, "Old"));
+            });
             try
             {
                 var output = Run(project, @"
@@ -61,9 +66,26 @@ set Meta type view
 click Add
 window BGRepoWindow
 set Include table Items
+click Press to add
+window BGPopup
+set Name box
+click relationSingle
+set Related Heroes
+click Add field
+window BGRepoWindow
+click Press to add
+window BGPopup
+set Name self
+click viewRelationSingle
+set Related Things
+click Add field
+window BGRepoWindow
 click Items
 set Name Goods
 click Heroes
+answer Yes
+click BGButtonDelete
+click Old
 answer Yes
 click BGButtonDelete
 click Weapons
@@ -85,7 +107,11 @@ dump
                 var view = saved.GetView("Things");
                 Assert.NotNull(view);
                 Assert.True(view.Mappings.IsIncluded(goods.Id));
+                Assert.Null(view.DelegateMeta.GetField("box", false));
+                Assert.Same(view, Assert.IsType<BGFieldViewRelationSingle>(view.DelegateMeta.GetField("self")).View);
                 Assert.Null(saved.GetMeta("Weapons").GetField("owner", false));
+                Assert.Null(saved.GetMeta("Weapons").GetField("old", false));
+                Assert.Null(saved.GetMeta("slots"));
             }
             finally
             {
@@ -183,7 +209,12 @@ dump
         [Fact]
         public void FieldTypeIsChangedInTheChangeTypeWindow()
         {
-            var project = NewProject();
+            var project = NewProject(repo =>
+            {
+                var heroes = repo.GetMeta("Heroes");
+                new BGFieldRelationSingle(heroes, "friend", heroes);
+                heroes.GetEntity(0).Set("friend", heroes.GetEntity(0));
+            });
             try
             {
                 var output = Run(project, $@"
@@ -198,6 +229,15 @@ window BGChangeFieldTypeWindow
 dump
 click Change field type
 window BGRepoWindow
+click {FieldMenu} #3
+choose Change field type
+window BGChangeFieldTypeWindow
+click [Select]
+window BGPopup
+click relationMultiple
+window BGChangeFieldTypeWindow
+click Change field type
+window BGRepoWindow
 click Save Repo
 dump
 ");
@@ -208,6 +248,8 @@ dump
                 var saved = Saved(project);
                 var hp = Assert.IsType<BGFieldLong>(saved.GetMeta("Heroes").GetField("hp"));
                 Assert.Equal(7L, hp[0]);
+                var friend = Assert.IsType<BGFieldRelationMultiple>(saved.GetMeta("Heroes").GetField("friend"));
+                Assert.Equal("one", friend[0].Single().Name);
             }
             finally
             {
@@ -392,10 +434,15 @@ dump
             {
                 // the enabled unlabelled fields: the filter box, the name row's two toggles and default value, then hp's name and default value;
                 // Save Repo as the last step: the frame the host draws after it writes the file
-                Run(project, "click Heroes\nset \"\" #5 health\nset \"\" #7 5\nclick Save Repo\n");
+                // and gets a custom string formatter, a class of the project's scripts
+                File.WriteAllText(Path.Combine(project, "Assets", "HpFormatter.cs"), "public class HpFormatter : BansheeGz.BGDatabase.BGStringFormatter<int> {}");
+                var output = Run(project, "click Heroes\nset \"\" #5 health\nset \"\" #7 5\n" +
+                                          $"click {FieldMenu} #2\nchoose Custom string formatter [None]\nwindow BGPopup\nset String Formatter HpFormatter\ndump\nwindow BGRepoWindow\nclick Save Repo\n");
+                Assert.Contains("[Label] Status: Ok (loaded).", output);
 
                 var heroes = Saved(project).GetMeta("Heroes");
                 Assert.Equal("5", heroes.GetField("health").DefaultValue);
+                Assert.Equal("HpFormatter", heroes.GetField("health").CustomStringFormatterTypeAsString);
                 Assert.Null(heroes.GetField("hp", false));
             }
             finally

@@ -38,6 +38,7 @@ namespace BansheeGz.BGDatabase
         public BGMetaView(BGRepo repo, BGId id, string name) : base(id, name)
         {
             this.repo = repo ?? throw new BGException("Can not create view $: repo is null", name);
+            delegateRepo.Outer = repo;
             delegateMeta = new BGMetaRow(delegateRepo, id, name);
             repo.Register(this);
         }
@@ -50,11 +51,16 @@ namespace BansheeGz.BGDatabase
             repo.Events.FireStructureChange(this);
         }
 
+        /// <summary>
+        /// Removes the view from its database; the view relation fields of tables and views that point to it go too
+        /// </summary>
         public override void Delete()
         {
             if (deleted) return;
             repo.Unregister(this);
             deleted = true;
+            foreach (var relation in RelationsInbound) ((BGField) relation).Delete();
+            repo.ForEachView(view => view.DelegateMeta.FindFields(null, f => f is BGFieldViewRelationI r && r.IsRelatedTo(Id)).ForEach(f => f.Delete()));
             repo.Events.FireStructureChange(this);
         }
 
