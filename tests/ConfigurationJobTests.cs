@@ -214,6 +214,7 @@ dump
                 var heroes = repo.GetMeta("Heroes");
                 new BGFieldRelationSingle(heroes, "friend", heroes);
                 heroes.GetEntity(0).Set("friend", heroes.GetEntity(0));
+                new BGFieldString(heroes, "bag");
             });
             try
             {
@@ -238,6 +239,15 @@ click relationMultiple
 window BGChangeFieldTypeWindow
 click Change field type
 window BGRepoWindow
+click {FieldMenu} #4
+choose Change field type
+window BGChangeFieldTypeWindow
+click [Select]
+window BGPopup
+click nested
+window BGChangeFieldTypeWindow
+click Change field type
+window BGRepoWindow
 click Save Repo
 dump
 ");
@@ -250,6 +260,9 @@ dump
                 Assert.Equal(7L, hp[0]);
                 var friend = Assert.IsType<BGFieldRelationMultiple>(saved.GetMeta("Heroes").GetField("friend"));
                 Assert.Equal("one", friend[0].Single().Name);
+                // a field changed to nested gets its nested table in this database
+                var bag = Assert.IsType<BGFieldNested>(saved.GetMeta("Heroes").GetField("bag"));
+                Assert.Equal("Heroes", bag.NestedMeta.Owner.Name);
             }
             finally
             {

@@ -373,6 +373,17 @@ namespace BansheeGz.BGDatabase
         {
         }
 
+        /// <summary>
+        /// A copy with values in a database that has not got the nested table (the change-type window's new field, made in a throwaway database) gets a nested table of its own;
+        /// a table's copy (no values) leaves the nested table to be copied by its caller
+        /// </summary>
+        public override BGField CloneTo(BGMetaEntity targetMeta, bool copyValues = true)
+        {
+            var clone = (BGFieldNested) base.CloneTo(targetMeta, copyValues);
+            if (copyValues && clone.NestedMeta == null) clone.nestedMetaId = new BGMetaNested(targetMeta.Repo, Name, targetMeta).Id;
+            return clone;
+        }
+
         public override void Delete()
         {
             if (IsDeleted) return;
