@@ -25,23 +25,7 @@ namespace BGDatabase.Tests
         private static string NewProjectWithDatabase()
         {
             var project = HostRunner.NewProject();
-            var repo = new BGRepo();
-            var types = new BGMetaRow(repo, "type");
-            var items = new BGMetaRow(repo, "item");
-            new BGFieldInt(items, "price");
-            new BGFieldRelationSingle(items, "type", types);
-            var a = types.NewEntity();
-            a.Name = "a";
-            var b = types.NewEntity();
-            b.Name = "b";
-            foreach (var (name, price, type) in new[] {("sword", 10, a), ("shield", 20, b)})
-            {
-                var item = items.NewEntity();
-                item.Name = name;
-                item.Set("price", price);
-                item.Set("type", type);
-            }
-
+            var (repo, _, _) = SyncTests.NewRepo();
             var path = DatabaseFile(project);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllBytes(path, new BGRepoBinary().Write(repo));

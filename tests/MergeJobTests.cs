@@ -14,27 +14,7 @@ namespace BGDatabase.Tests
     {
         private const string Open = "menu Window/BGDatabase\nclick Merge Tool\n";
 
-        private static BGRepo NewRepo()
-        {
-            var repo = new BGRepo();
-            var types = new BGMetaRow(repo, "type");
-            var items = new BGMetaRow(repo, "item");
-            new BGFieldInt(items, "price");
-            new BGFieldRelationSingle(items, "type", types);
-            var a = types.NewEntity();
-            a.Name = "a";
-            var b = types.NewEntity();
-            b.Name = "b";
-            foreach (var (name, price, type) in new[] {("sword", 10, a), ("shield", 20, b)})
-            {
-                var item = items.NewEntity();
-                item.Name = name;
-                item.Set("price", price);
-                item.Set("type", type);
-            }
-
-            return repo;
-        }
+        private static BGRepo NewRepo() => SyncTests.NewRepo().repo;
 
         private static byte[] Bytes(BGRepo repo) => new BGRepoBinary().Write(repo);
 

@@ -17,7 +17,8 @@ namespace BGDatabase.Tests
         /// <summary>
         /// Tables: "type" (a, b) and "item" (sword: price 10, type a; shield: price 20, type b)
         /// </summary>
-        private static (BGRepo repo, BGMetaEntity items, BGMetaEntity types) NewRepo()
+        /// <summary>two tables: type (a, b) and item (sword 10 a, shield 20 b) with a price and a relation to type</summary>
+        internal static (BGRepo repo, BGMetaEntity items, BGMetaEntity types) NewRepo()
         {
             var repo = new BGRepo();
             var types = new BGMetaRow(repo, "type");
