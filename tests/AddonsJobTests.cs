@@ -186,8 +186,11 @@ namespace BGDatabase.Tests
                 var hero = main.GetMeta("Hero");
                 Assert.Equal(new[] {"Merlin"}, Enumerable.Range(0, hero.CountEntities).Select(i => hero.GetEntity(i).Name).ToArray());
 
+                // reopened, edited and saved twice: the main file and the partitions keep their names
+                for (var i = 0; i < 2; i++) RunOk(project, "menu Window/BGDatabase\nclick Database\nclick Hero\nset 0 Morgan" + i + "\nclick Save All\n");
+                Assert.False(File.Exists(Path.Combine(project, "Assets/Resources/bansheegz_database_partition0_partition0.bytes")));
                 var output = RunOk(project, "menu Window/BGDatabase\nclick Database\nclick Hero\ndump\n");
-                Assert.Contains("[TextField] 0: Merlin", output);
+                Assert.Contains("[TextField] 0: Morgan1", output);
                 Assert.Contains("[TextField] 1: Arthur", output);
             }
             finally

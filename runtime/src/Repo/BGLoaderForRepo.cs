@@ -111,6 +111,7 @@ namespace BansheeGz.BGDatabase
             {
                 var asset = UnityEngine.Resources.Load<UnityEngine.TextAsset>(path);
                 if (asset == null) continue;
+                if (Array.IndexOf(Pathes, path) < 0) return asset.bytes;
                 BGRepo.DefaultRepoAssetId = asset.GetInstanceID();
                 BGRepo.DefaultRepoAssetPath = path;
                 return asset.bytes;
@@ -140,6 +141,7 @@ namespace BansheeGz.BGDatabase
             {
                 var fullPath = Path.Combine(UnityEngine.Application.streamingAssetsPath, path + ".bytes");
                 if (!File.Exists(fullPath)) continue;
+                if (Array.IndexOf(BGLoaderForRepoResources.Pathes, path) < 0) return File.ReadAllBytes(fullPath);
                 BGRepo.DefaultRepoAssetPath = path;
                 var asset = UnityEditor.AssetDatabase.LoadAssetAtPath<UnityEngine.Object>("Assets/StreamingAssets/" + path + ".bytes");
                 if (asset != null) BGRepo.DefaultRepoAssetId = asset.GetInstanceID();
