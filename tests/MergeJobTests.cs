@@ -69,7 +69,7 @@ namespace BGDatabase.Tests
                                                     + "click \"Save All\"\ndump\n";
 
         [Fact]
-        public void TwoWayMergeAppliesAddedChangedAndDeletedRows()
+        public void TwoWayMergeAppliesAddedChangedAndDeletedRows() // the changed row by its cell's apply button
         {
             var project = HostRunner.NewProject();
             var repo = NewRepo();
@@ -77,7 +77,7 @@ namespace BGDatabase.Tests
             Write(Path.Combine(project, "other.bytes"), Other(repo));
 
             var output = Run(project, Open + "set \"Database path:\" other.bytes\nclick \"MERGE >>\"\ndump\ndump\n"
-                                      + "click Apply\nclick Apply\nclick Apply\ndump\nclick \"Save All\"\ndump\n");
+                                      + "click \"1 entities changed\"\nclick BGMergeApply\nclick BACK\nclick Apply\nclick Apply\ndump\nclick \"Save All\"\ndump\n");
             Assert.Contains("1 entities added", output);
             Assert.Contains("1 entities changed", output);
             Assert.Contains("1 entities deleted", output);

@@ -212,12 +212,12 @@ namespace BansheeGz.BGDatabase.Editor
         }
 
         /// <summary>
-        /// Is the cell of field/entity equal to the cell of field2/entity2? A cell the filter ignores counts as equal.
+        /// Is the cell of field/entity equal to the cell of field2/entity2? A cell the filter ignores, or one without a match, counts as equal (nothing to apply).
         /// </summary>
         public static bool AreEqual(BGField field, BGField field2, BGEntity entity, BGEntity entity2, BGMergeEntityChangedFilter filter)
         {
             if (filter != null && filter.IsIgnored(field.Id, entity.Id)) return true;
-            if (field2 == null || entity2 == null) return false;
+            if (field2 == null || entity2 == null) return true;
             return field.AreStoredValuesEqual(field2, entity.Index, entity2.Index);
         }
 
