@@ -81,6 +81,7 @@ set Related Things
 click Add field
 window BGRepoWindow
 click Items
+set Name 2bad
 set Name Goods
 click Heroes
 answer Yes
@@ -92,6 +93,7 @@ click Weapons
 click Save Repo
 dump
 ");
+                Assert.Contains("[Dialog] Error: Name (2bad) is invalid", output);
                 Assert.Contains("[Dialog] Confirmation: You are about to delete [Heroes] meta and 1 entity(s) of this meta. Are you sure? [Yes | No] -> Yes", output);
                 var tree = output.Substring(output.LastIndexOf("[Label] Metas:", StringComparison.Ordinal));
                 Assert.Contains("[Label] Goods:", tree);

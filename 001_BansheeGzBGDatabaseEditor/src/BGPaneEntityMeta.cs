@@ -87,7 +87,7 @@ namespace BansheeGz.BGDatabase.Editor
                     BGEditorUtility.CatchException(() =>
                     {
                         var error = CheckMetaNameCaseInsensitive(newName, meta) ?? BGUtil.CheckNameForNewMetaObject(newName);
-                        if (error != null) throw new Exception(error);
+                        if (error != null) throw new BGException(error);
                         meta.Name = newName;
                         MetaStructure?.UpdateTree();
                     }, GUIUtility.ExitGUI);
