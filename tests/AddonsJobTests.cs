@@ -428,6 +428,110 @@ namespace BGDatabase.Tests
             }
         }
 
+        /// <summary>a spreadsheet book1 in the Google Sheets stand-in's data folder: a Hero sheet (Orc 99, Troll 77) and an Item sheet (Axe of Troll)</summary>
+        private static string NewSpreadsheet(string project)
+        {
+            var data = Path.Combine(project, "sheets");
+            Directory.CreateDirectory(data);
+            var repo = ReadDatabase(project);
+            string Id(string meta, int row) => repo.GetMeta(meta).GetEntity(row).Id.ToString();
+            File.WriteAllText(Path.Combine(data, "book1.json"), "{\"sheets\":[" +
+                $"{{\"properties\":{{\"title\":\"Hero\"}},\"values\":[[\"_id\",\"name\",\"hp\"],[\"{Id("Hero", 0)}\",\"Orc\",99],[\"{Id("Hero", 1)}\",\"Troll\",77]]}}," +
+                $"{{\"properties\":{{\"title\":\"Item\"}},\"values\":[[\"_id\",\"name\",\"owner\"],[\"{Id("Item", 0)}\",\"Axe\",\"{Id("Hero", 1)}\"]]}}]}}");
+            return data;
+        }
+
+        [Fact]
+        public void LiveUpdateReadsTheVisualizationApiWithoutKeyAndEachWebServerUrlIntoItsTable()
+        {
+            var project = NewProjectWithDatabase();
+            var data = NewSpreadsheet(project);
+            // a web server's JSON in the form the Export/Import tab writes, with other names
+            var repo = ReadDatabase(project);
+            repo.GetMeta("Hero").GetEntity(0).Name = "Paladin";
+            repo.GetMeta("Item").GetEntity(0).Name = "Mace";
+            File.WriteAllText(Path.Combine(data, "rows.json"), BGJson.ToJson(repo, new BGJson.ExportRequest {mode = BGJsonTransferModeEnum.EntitiesOnly}).ToString());
+            using (StandInServer.Start("GoogleSheets", out var url, data))
+            using (StandInServer.Start("PluginsSite", out var site, data))
+            {
+                Environment.SetEnvironmentVariable(BGDsGoogleSheets.UrlVariable, url);
+                try
+                {
+                    RunOk(project, string.Join("\n", "menu Window/BGDatabase", "click Addons", "click LiveUpdate", "click Enabled", "click \"Visualization API\"",
+                        "set \"Spreadsheet Id\" book1", "click Parameters", "click In Builds only", "click Merge settings", "set \"Merge Mode\" Transfer", "click Save All"));
+                    const string script = "menu Window/BGDatabase\nclick Database\nclick Hero\ndump\nclick Item\ndump\nclick Addons\nclick LiveUpdate\ndump\n";
+                    var output = RunOk(project, script);
+                    Assert.Contains("[TextField] 0: Orc", output);
+                    Assert.Contains("99", output);
+                    Assert.Contains("[TextField] 0: Axe", output);
+                    Assert.Contains("[Label] Status ok.", output);
+
+                    // WebServer: an Excel URL for Item (its Hero sheet stays out) and a JSON URL for Hero (its Item rows stay out)
+                    repo = ReadDatabase(project);
+                    var addon = repo.Addons.Get<BGAddonLiveUpdate>();
+                    addon.SourceType = BGLiveUpdateSourceTypeEnum.WebServer;
+                    var excel = addon.Urls.AddUrl();
+                    excel.URL = url + "/spreadsheets/d/book1/export";
+                    excel.URLType = BGLiveUpdateUrlTypeEnum.Excel;
+                    excel.MetaId = repo.GetMeta("Item").Id.ToString();
+                    var json = addon.Urls.AddUrl();
+                    json.URL = site + "/rows.json";
+                    json.MetaId = repo.GetMeta("Hero").Id.ToString();
+                    File.WriteAllBytes(Path.Combine(project, DatabasePath), new BGRepoBinary().Write(repo));
+                    output = RunOk(project, script);
+                    Assert.Contains("[TextField] 0: Paladin", output);
+                    Assert.Contains("[TextField] 0: Axe", output);
+                    Assert.DoesNotContain("Orc", output);
+                    Assert.DoesNotContain("Mace", output);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable(BGDsGoogleSheets.UrlVariable, null);
+                    Directory.Delete(project, true);
+                }
+            }
+        }
+
+        [Fact]
+        public void LiveUpdateResolvesValuesLoadsAsynchronouslyAndAppliesTheLastDataWhenTheSourceIsGone()
+        {
+            var project = NewProjectWithDatabase();
+            var data = NewSpreadsheet(project);
+            File.WriteAllText(Path.Combine(project, "Assets/Scripts/Upper.cs"), "public class Upper : BansheeGz.BGDatabase.BGLiveUpdateValueResolver {\n" +
+                "    public string Resolve(BansheeGz.BGDatabase.BGField field, string value) => field.Name == \"name\" ? value.ToUpperInvariant() : value;\n}\n");
+            const string script = "menu Window/BGDatabase\nwait\nclick Database\nclick Hero\ndump\nclick Addons\nclick LiveUpdate\nclick Last log\ndump\n";
+            try
+            {
+                string output;
+                using (StandInServer.Start("GoogleSheets", out var url, data))
+                {
+                    Environment.SetEnvironmentVariable(BGDsGoogleSheets.UrlVariable, url);
+                    RunOk(project, string.Join("\n", "menu Window/BGDatabase", "click Addons", "click LiveUpdate", "click Enabled", "set \"Spreadsheet Id\" book1",
+                        "set \"API key\" key", "click Parameters", "click In Builds only", "click Force asynchronous", "click Apply last data on failure",
+                        "set \"Value resolver type\" Upper", "click Merge settings", "set \"Merge Mode\" Transfer", "click Save All"));
+                    output = RunOk(project, script);
+                    Assert.Contains("[TextField] 0: ORC", output);
+                }
+
+                // the stand-in has stopped: the last data loaded is applied
+                output = RunOk(project, script);
+                Assert.Contains("[TextField] 0: ORC", output);
+                Assert.Contains("[Warning] Loading failed: the last data loaded", LastFrame(output));
+
+                var repo = ReadDatabase(project);
+                repo.Addons.Get<BGAddonLiveUpdate>().ValueResolverType = "NoSuchResolver";
+                File.WriteAllBytes(Path.Combine(project, DatabasePath), new BGRepoBinary().Write(repo));
+                output = RunOk(project, script);
+                Assert.Contains("[Label] Status error. Value resolver type NoSuchResolver is not found", output);
+                Assert.Contains("[TextField] 0: Arthur", output);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(BGDsGoogleSheets.UrlVariable, null);
+                Directory.Delete(project, true);
+            }
+        }
+
         [Fact]
         public void DeltaModeOnANewEmptyDeltaFileKeepsAnEditInTheDeltaAndNotInTheDatabase()
         {

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.Json;
@@ -38,6 +39,7 @@ namespace GoogleSheets
     ///   POST /v4/spreadsheets/ID/values:batchUpdate               body {"data":[{"range","values"}]}
     ///   POST /v4/spreadsheets/ID:batchUpdate                      body {"requests":[{"addSheet":{"properties":{"title"}}}]}
     ///   GET  /spreadsheets/d/ID/export                            the sheets as an .xlsx file (no auth, as a link-shared spreadsheet)
+    ///   GET  /spreadsheets/d/ID/gviz/tq?tqx=out:csv&amp;sheet=NAME     one sheet's values as CSV, each cell quoted (Visualization API; no auth)
     /// RANGE: 'Sheet name' or Sheet, optionally !A1 or !A1:C9. valueRenderOption=FORMATTED_VALUE (default) gives cells as
     /// text, UNFORMATTED_VALUE as stored. Errors: {"error":{"code","message","status"}}.
     /// </summary>
@@ -89,6 +91,7 @@ namespace GoogleSheets
                     if (path == "/auth") result = Auth(query, response);
                     else if (path == "/token") result = Token(HttpUtility.ParseQueryString(body));
                     else if (path.StartsWith("/spreadsheets/d/") && path.EndsWith("/export")) result = Export(response, Uri.UnescapeDataString(path.Substring(16, path.Length - 23)));
+                    else if (path.StartsWith("/spreadsheets/d/") && path.EndsWith("/gviz/tq")) result = Csv(response, Uri.UnescapeDataString(path.Substring(16, path.Length - 24)), query["sheet"]);
                     else if (path.StartsWith("/v4/spreadsheets/")) result = Sheets(request, query, Uri.UnescapeDataString(path.Substring("/v4/spreadsheets/".Length)), body);
                     else throw new HttpError(404, "NOT_FOUND", "Unknown address " + path);
                 }
@@ -230,9 +233,7 @@ namespace GoogleSheets
             else id = rest;
 
             var file = Path.Combine(folder, Path.GetFileName(id) + ".json");
-            if (!File.Exists(file)) throw new HttpError(404, "NOT_FOUND", "Requested entity was not found.");
-            var spreadsheet = (JsonObject) JsonNode.Parse(File.ReadAllText(file));
-            if (!(spreadsheet["sheets"] is JsonArray)) spreadsheet["sheets"] = new JsonArray();
+            var spreadsheet = Spreadsheet(id);
             var formatted = !string.Equals(query["valueRenderOption"], "UNFORMATTED_VALUE");
             var body2 = string.IsNullOrEmpty(body) ? new JsonObject() : JsonNode.Parse(body);
 
@@ -320,10 +321,8 @@ namespace GoogleSheets
         /// </summary>
         private static JsonNode Export(HttpListenerResponse response, string id)
         {
-            var file = Path.Combine(folder, Path.GetFileName(id) + ".json");
-            if (!File.Exists(file)) throw new HttpError(404, "NOT_FOUND", "Requested entity was not found.");
             var workbook = new XSSFWorkbook();
-            foreach (var sheet in (JsonNode.Parse(File.ReadAllText(file))["sheets"] as JsonArray) ?? new JsonArray())
+            foreach (var sheet in (Spreadsheet(id)["sheets"] as JsonArray) ?? new JsonArray())
             {
                 var target = workbook.CreateSheet((string) sheet["properties"]?["title"]);
                 var rows = Rows((JsonObject) sheet);
@@ -348,6 +347,28 @@ namespace GoogleSheets
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// One sheet's formatted values as CSV, each cell quoted
+        /// </summary>
+        private static JsonNode Csv(HttpListenerResponse response, string id, string title)
+        {
+            var sheet = FindSheet(Spreadsheet(id), title) ?? throw new HttpError(400, "INVALID_ARGUMENT", "Invalid sheet " + title);
+            var csv = new StringBuilder();
+            foreach (var row in Rows(sheet))
+                csv.Append(string.Join(",", ((row as JsonArray) ?? new JsonArray()).Select(cell => "\"" + ((string) Formatted(cell)).Replace("\"", "\"\"") + "\""))).Append('\n');
+            Write(response, 200, "text/csv", csv.ToString());
+            return null;
+        }
+
+        private static JsonObject Spreadsheet(string id)
+        {
+            var file = Path.Combine(folder, Path.GetFileName(id) + ".json");
+            if (!File.Exists(file)) throw new HttpError(404, "NOT_FOUND", "Requested entity was not found.");
+            var spreadsheet = (JsonObject) JsonNode.Parse(File.ReadAllText(file));
+            if (!(spreadsheet["sheets"] is JsonArray)) spreadsheet["sheets"] = new JsonArray();
+            return spreadsheet;
         }
 
         private static void Save(string file, JsonObject spreadsheet) => File.WriteAllText(file, spreadsheet.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));

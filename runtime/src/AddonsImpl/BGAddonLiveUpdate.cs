@@ -1,5 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Microsoft.VisualBasic.FileIO;
 using UnityEngine;
 
 namespace BansheeGz.BGDatabase
@@ -75,18 +80,68 @@ namespace BansheeGz.BGDatabase
 
         /// <summary>
         /// Reads the data source and merges its sheets into the database by the merge settings; on failure the data stays
-        /// as it is and the error is in Error and the log
+        /// as it is (or the last data read is merged, with ApplyLastOnFailure) and the error is in Error and the log.
+        /// With ForceAsynchronous, the source is read on a background thread and merged on the main thread in a later frame.
         /// </summary>
         public void Load()
         {
             log = new BGLiveUpdateLog(LogLevel);
             Error = null;
+            var mainThread = SynchronizationContext.Current;
+            if (!ForceAsynchronous || mainThread == null)
+            {
+                Merge(Read());
+                return;
+            }
+
+            log.AppendInfo("Loading asynchronously");
+            new Thread(() =>
+            {
+                var book = Read();
+                mainThread.Post(state => Merge(book), null);
+            }) {IsBackground = true}.Start();
+        }
+
+        private string LastDataPath => Path.Combine(Application.persistentDataPath, "bansheegz_liveupdate_last.xlsx");
+
+        private BGSyncBook Read()
+        {
             try
             {
-                var book = ReadBook();
-                var logger = new BGLogger(true);
-                BGSyncEngine.ForTask(Repo, logger, MergeSettings, null, null, null, false, false).Import(book);
-                log.AppendInfo(logger.Log);
+                return ReadBook();
+            }
+            catch (Exception e)
+            {
+                Error = e.Message;
+                log.AppendError(e.Message);
+                return null;
+            }
+        }
+
+        private void Merge(BGSyncBook book)
+        {
+            try
+            {
+                if (book != null && ApplyLastOnFailure)
+                {
+                    var workbook = BGExcelService.Open(null, true);
+                    book.Sheets.ForEach(sheet => sheet.Changed = true);
+                    BGExcelService.Write(book, workbook);
+                    File.WriteAllBytes(LastDataPath, BGExcelService.ToBytes(workbook));
+                }
+                else if (book == null && ApplyLastOnFailure && File.Exists(LastDataPath))
+                {
+                    log.AppendWarning("Loading failed: the last data loaded ($) is applied", LastDataPath);
+                    book = BGExcelService.Read(BGExcelService.Open(File.ReadAllBytes(LastDataPath), true));
+                }
+
+                if (book != null)
+                {
+                    Resolve(book);
+                    var logger = new BGLogger(true);
+                    BGSyncEngine.ForTask(Repo, logger, MergeSettings, null, null, null, false, false).Import(book);
+                    log.AppendInfo(logger.Log);
+                }
             }
             catch (Exception e)
             {
@@ -97,6 +152,28 @@ namespace BansheeGz.BGDatabase
             if (PrintLogOnLoad) Debug.Log(log.GetLog());
         }
 
+        /// <summary>
+        /// Passes each value of a table's field through the value resolver (ValueResolverType), if one is set
+        /// </summary>
+        private void Resolve(BGSyncBook book)
+        {
+            if (string.IsNullOrEmpty(ValueResolverType)) return;
+            var type = BGUtil.GetType(ValueResolverType) ?? throw new BGException("Value resolver type $ is not found", ValueResolverType);
+            if (!typeof(BGLiveUpdateValueResolver).IsAssignableFrom(type))
+                throw new BGException("Value resolver type $ does not implement $", ValueResolverType, typeof(BGLiveUpdateValueResolver).FullName);
+            var resolver = type.Create<BGLiveUpdateValueResolver>();
+            foreach (var sheet in book.Sheets)
+            {
+                var meta = Repo.GetMeta(sheet.Name);
+                if (meta == null) continue;
+                var fields = sheet.Header.ConvertAll(name => meta.GetField(name, false));
+                for (var row = 1; row < sheet.Rows.Count; row++)
+                for (var column = 0; column < sheet.Rows[row].Count && column < fields.Count; column++)
+                    if (fields[column] != null)
+                        sheet.Rows[row][column] = resolver.Resolve(fields[column], sheet.Rows[row][column]);
+            }
+        }
+
         private BGSyncBook ReadBook()
         {
             var book = new BGSyncBook();
@@ -104,11 +181,12 @@ namespace BansheeGz.BGDatabase
             {
                 foreach (var url in Urls.urls)
                 {
-                    if (url.URLType != BGLiveUpdateUrlTypeEnum.Excel) throw new BGException("$: only Excel content is supported", url.URL);
                     var context = new BGLiveUpdateLoaderA.LoadContext(url.URL, log, url.HttpMethod);
                     url.HttpParameters?.ForEach(p => context.Parameters.Add(new KeyValuePair<string, string>(p.Name, p.GetValue())));
                     url.HttpHeaders?.ForEach(h => context.Headers.Add(new KeyValuePair<string, string>(h.Name, h.GetValue())));
-                    book.Sheets.AddRange(LoadExcel(context).Sheets);
+                    var urlBook = url.URLType == BGLiveUpdateUrlTypeEnum.Json ? ReadJson(Encoding.UTF8.GetString(LoadBytes(context))) : LoadExcel(context);
+                    if (url.MetaId != null) urlBook.Sheets.RemoveAll(sheet => sheet.Name != Repo.GetMeta(BGId.Parse(url.MetaId))?.Name);
+                    book.Sheets.AddRange(urlBook.Sheets);
                 }
 
                 return book;
@@ -122,20 +200,62 @@ namespace BansheeGz.BGDatabase
                 case DataSourceTypeEnum.Excel:
                     book = LoadExcel(new BGLiveUpdateLoaderA.LoadContext(BGLiveUpdateDataSourceExcelExport.GetUrl(SpreadsheetId), log, BGLiveUpdateHttpMethodEnum.Default));
                     break;
+                case DataSourceTypeEnum.VisualizationAPI:
+                    //the Visualization API can not list sheets: a sheet for each table the merge settings include, as CSV
+                    if (string.IsNullOrEmpty(SpreadsheetId)) throw new BGException("Spreadsheet ID is not set");
+                    var spreadsheetUrl = BGLiveUpdateDataSourceExcelExport.ServiceUrl.TrimEnd('/') + "/spreadsheets/d/" + Uri.EscapeDataString(SpreadsheetId) + "/gviz/tq?tqx=out:csv&sheet=";
+                    Repo.ForEachMeta(meta =>
+                    {
+                        if (!MergeSettings.IsMetaIncluded(meta.Id)) return;
+                        var context = new BGLiveUpdateLoaderA.LoadContext(spreadsheetUrl + Uri.EscapeDataString(meta.Name), log, BGLiveUpdateHttpMethodEnum.Default);
+                        var sheet = book.Add(meta.Name);
+                        using (var parser = new TextFieldParser(new StringReader(Encoding.UTF8.GetString(LoadBytes(context)))) {TrimWhiteSpace = false})
+                        {
+                            parser.SetDelimiters(",");
+                            while (!parser.EndOfData) sheet.Rows.Add(new List<string>(parser.ReadFields()));
+                        }
+                    });
+                    break;
                 default:
-                    throw new BGException("$ data source is not supported: choose GoogleSheets API or Excel export", DataSourceType);
+                    throw new BGException("$ data source is not supported", DataSourceType);
             }
 
             log.AppendInfo("Spreadsheet $: $ sheet(s) read", SpreadsheetId, book.Sheets.Count);
             return book;
         }
 
-        private BGSyncBook LoadExcel(BGLiveUpdateLoaderA.LoadContext context)
+        private byte[] LoadBytes(BGLiveUpdateLoaderA.LoadContext context)
         {
             BGLiveUpdateLoaderA.LoadResult<byte[]> result = null;
             new BGLiveUpdateLoaderWebClient((int) (Timeout * 1000)).LoadBinary(context, r => result = r);
             if (result.IsError) throw new BGException(result.Error);
-            return BGExcelService.Read(BGExcelService.Open(result.Result, true));
+            return result.Result;
+        }
+
+        private BGSyncBook LoadExcel(BGLiveUpdateLoaderA.LoadContext context) => BGExcelService.Read(BGExcelService.Open(LoadBytes(context), true));
+
+        /// <summary>
+        /// The tables' rows of a JSON file in the form BGJson writes (compact or row objects) as a sheet a table
+        /// </summary>
+        private static BGSyncBook ReadJson(string text)
+        {
+            var book = new BGSyncBook();
+            foreach (var node in (JSON.Parse(text)["metas"] as JSONArray ?? throw new BGException("Invalid JSON: no metas")).Children)
+            {
+                var sheet = book.Add(node["name"]);
+                if (!(node["rows"] is JSONArray rows)) continue;
+                foreach (var row in rows.Children)
+                {
+                    if (row is JSONArray cells) sheet.Rows.Add(cells.Children.Select(cell => (string) cell).ToList());
+                    else
+                    {
+                        if (sheet.Rows.Count == 0) sheet.Rows.Add(((JSONObject) row).Pairs.Select(pair => pair.Key).ToList());
+                        sheet.Rows.Add(sheet.Header.ConvertAll(name => (string) row[name]));
+                    }
+                }
+            }
+
+            return book;
         }
 
         /// <summary>
@@ -319,6 +439,18 @@ namespace BansheeGz.BGDatabase
             if (model.mergeSettings == null) model.mergeSettings = new BGMergeSettingsEntity();
             Urls.FromModel(model.urls);
         }
+    }
+
+    /// <summary>
+    /// Converts the values the live update add-on reads (e.g. formatted Google Sheets values) before they are merged;
+    /// the add-on's ValueResolverType names the implementing class
+    /// </summary>
+    public interface BGLiveUpdateValueResolver
+    {
+        /// <summary>
+        /// The value to merge into the field for the value read
+        /// </summary>
+        string Resolve(BGField field, string value);
     }
 
     /// <summary>

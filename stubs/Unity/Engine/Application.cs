@@ -41,7 +41,8 @@ namespace UnityEngine
 
         public static string streamingAssetsPath => dataPath + "/StreamingAssets";
 
-        public static string persistentDataPath => ProjectFolder + "/Library/PersistentData";
+        /// <summary>the folder exists, as the engine makes it</summary>
+        public static string persistentDataPath => Directory.CreateDirectory(ProjectFolder + "/Library/PersistentData").FullName;
 
         public static string temporaryCachePath => ProjectFolder + "/Temp";
 

@@ -1,9 +1,11 @@
 // Stands in for the editor application's main loop: runs menu items and start-up classes, draws the open windows and inspectors one frame a step.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using UnityEditor;
 using UnityEditor.Callbacks;
 using UnityEngine;
@@ -24,6 +26,21 @@ namespace UnityStub
 
         private static readonly List<Inspector> inspectors = new List<Inspector>();
 
+        /// <summary>the engine's main-thread context: work posted to it (e.g. from a background thread) runs on the main thread in the next frame</summary>
+        private class MainThreadContext : SynchronizationContext
+        {
+            private readonly ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>> posted = new ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>>();
+
+            public override void Post(SendOrPostCallback callback, object state) => posted.Enqueue(new KeyValuePair<SendOrPostCallback, object>(callback, state));
+
+            public void Run()
+            {
+                while (posted.TryDequeue(out var work)) work.Key(work.Value);
+            }
+        }
+
+        private static readonly MainThreadContext MainThread = new MainThreadContext();
+
         /// <summary>exceptions printed already: the same exception again (e.g. every frame) is not printed twice</summary>
         private static readonly HashSet<string> Printed = new HashSet<string>();
 
@@ -40,6 +57,7 @@ namespace UnityStub
         /// <summary>runs the static constructors of [InitializeOnLoad] classes, then the [DidReloadScripts] methods</summary>
         public static void StartUp()
         {
+            SynchronizationContext.SetSynchronizationContext(MainThread);
             var types = HostTypes.All().Where(t => !IsSystem(t.Assembly)).ToList();
             foreach (var type in types.Where(t => t.IsDefined(typeof(InitializeOnLoadAttribute), false)))
             {
@@ -318,6 +336,7 @@ namespace UnityStub
             }
 
             HostState.Accepting = true;
+            Guard("SynchronizationContext", MainThread.Run, printed);
             Guard("EditorApplication", EditorApplication.RunFrameCallbacks, printed);
             RunLater(printed);
         }
