@@ -386,17 +386,24 @@ namespace BGDatabase.Tests
         }
     
 
-        [Fact]
-        public void LiveUpdateBringsTheSheetsValuesOnANewRunAndAWrongSpreadsheetIdLogsTheError()
+        /// <summary>a spreadsheet book1 in the Google Sheets stand-in's data folder: a Hero sheet (Orc 99, Troll 77) and an Item sheet (Axe of Troll, and Club without an id)</summary>
+        private static string NewSpreadsheet(string project)
         {
-            var project = NewProjectWithDatabase();
             var data = Path.Combine(project, "sheets");
             Directory.CreateDirectory(data);
             var repo = ReadDatabase(project);
             string Id(string meta, int row) => repo.GetMeta(meta).GetEntity(row).Id.ToString();
-            File.WriteAllText(Path.Combine(data, "book1.json"), "{\"properties\":{\"title\":\"Live\"},\"sheets\":[" +
+            File.WriteAllText(Path.Combine(data, "book1.json"), "{\"sheets\":[" +
                 $"{{\"properties\":{{\"title\":\"Hero\"}},\"values\":[[\"_id\",\"name\",\"hp\"],[\"{Id("Hero", 0)}\",\"Orc\",99],[\"{Id("Hero", 1)}\",\"Troll\",77]]}}," +
                 $"{{\"properties\":{{\"title\":\"Item\"}},\"values\":[[\"_id\",\"name\",\"owner\"],[\"{Id("Item", 0)}\",\"Axe\",\"{Id("Hero", 1)}\"],[\"\",\"Club\",\"\"]]}}]}}");
+            return data;
+        }
+
+        [Fact]
+        public void LiveUpdateBringsTheSheetsValuesOnANewRunAndAWrongSpreadsheetIdLogsTheError()
+        {
+            var project = NewProjectWithDatabase();
+            var data = NewSpreadsheet(project);
             using (StandInServer.Start("GoogleSheets", out var url, data))
             {
                 Environment.SetEnvironmentVariable(BGDsGoogleSheets.UrlVariable, url);
@@ -412,7 +419,7 @@ namespace BGDatabase.Tests
                     Assert.Contains("[TextField] 1: Club", output);
                     Assert.Contains("Import table Hero from sheet Hero", LastFrame(output));
 
-                    repo = ReadDatabase(project);
+                    var repo = ReadDatabase(project);
                     repo.Addons.Get<BGAddonLiveUpdate>().SpreadsheetId = "nosuch";
                     File.WriteAllBytes(Path.Combine(project, DatabasePath), new BGRepoBinary().Write(repo));
                     output = RunOk(project, "menu Window/BGDatabase\nclick Database\nclick Hero\ndump\nclick Addons\nclick LiveUpdate\nclick Last log\ndump\n");
@@ -426,19 +433,6 @@ namespace BGDatabase.Tests
                     Directory.Delete(project, true);
                 }
             }
-        }
-
-        /// <summary>a spreadsheet book1 in the Google Sheets stand-in's data folder: a Hero sheet (Orc 99, Troll 77) and an Item sheet (Axe of Troll)</summary>
-        private static string NewSpreadsheet(string project)
-        {
-            var data = Path.Combine(project, "sheets");
-            Directory.CreateDirectory(data);
-            var repo = ReadDatabase(project);
-            string Id(string meta, int row) => repo.GetMeta(meta).GetEntity(row).Id.ToString();
-            File.WriteAllText(Path.Combine(data, "book1.json"), "{\"sheets\":[" +
-                $"{{\"properties\":{{\"title\":\"Hero\"}},\"values\":[[\"_id\",\"name\",\"hp\"],[\"{Id("Hero", 0)}\",\"Orc\",99],[\"{Id("Hero", 1)}\",\"Troll\",77]]}}," +
-                $"{{\"properties\":{{\"title\":\"Item\"}},\"values\":[[\"_id\",\"name\",\"owner\"],[\"{Id("Item", 0)}\",\"Axe\",\"{Id("Hero", 1)}\"]]}}]}}");
-            return data;
         }
 
         [Fact]

@@ -202,8 +202,7 @@ namespace BansheeGz.BGDatabase
                     break;
                 case DataSourceTypeEnum.VisualizationAPI:
                     //the Visualization API can not list sheets: a sheet for each table the merge settings include, as CSV
-                    if (string.IsNullOrEmpty(SpreadsheetId)) throw new BGException("Spreadsheet ID is not set");
-                    var spreadsheetUrl = BGLiveUpdateDataSourceExcelExport.ServiceUrl.TrimEnd('/') + "/spreadsheets/d/" + Uri.EscapeDataString(SpreadsheetId) + "/gviz/tq?tqx=out:csv&sheet=";
+                    var spreadsheetUrl = BGLiveUpdateDataSourceExcelExport.GetUrl(SpreadsheetId, "/gviz/tq?tqx=out:csv&sheet=");
                     Repo.ForEachMeta(meta =>
                     {
                         if (!MergeSettings.IsMetaIncluded(meta.Id)) return;

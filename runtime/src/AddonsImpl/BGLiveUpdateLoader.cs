@@ -206,12 +206,12 @@ namespace BansheeGz.BGDatabase
         }
 
         /// <summary>
-        /// URL of the Excel (xlsx) export of the spreadsheet with this id
+        /// URL of the Excel (xlsx) export of the spreadsheet with this id (or of another request of it: the part after its id)
         /// </summary>
-        public static string GetUrl(string spreadsheetId)
+        public static string GetUrl(string spreadsheetId, string request = "/export?format=xlsx")
         {
             if (string.IsNullOrEmpty(spreadsheetId)) throw new BGException("Spreadsheet ID is not set");
-            return ServiceUrl.TrimEnd('/') + "/spreadsheets/d/" + Uri.EscapeDataString(spreadsheetId) + "/export?format=xlsx";
+            return ServiceUrl.TrimEnd('/') + "/spreadsheets/d/" + Uri.EscapeDataString(spreadsheetId) + request;
         }
     }
 }
