@@ -21,9 +21,10 @@ namespace BansheeGz.BGDatabase.Editor
             {
                 BGEditorPrefs.AssetDirectory = s;
 
-                // The last "Resources" occurrence is used, so nested folders resolve to the
+                // The last "Resources" occurrence in the folder part is used, so nested folders resolve to the
                 // innermost one; for ".../Resources/Ui/Icon.png" the path is "Ui/Icon".
-                int i = s.LastIndexOf(Resources, StringComparison.Ordinal);
+                int sep = s.LastIndexOfAny(new[] {'/', '\\'});
+                int i = sep < 0 ? -1 : s.LastIndexOf(Resources, sep, StringComparison.Ordinal);
                 BGEditorUtility.ExitIf(i == -1, "File should be under Resources folder");
                 // The + 1 skips the separator after "Resources".
                 string path = s.Substring(i + Resources.Length + 1);
