@@ -12,7 +12,7 @@ namespace BansheeGz.BGDatabase.Editor
 		private const double MaxPeriod = 3;
 
 		/// <summary>
-		/// -1 until the first press.
+		/// -1 when no press is pending.
 		/// </summary>
 		private static double mouseDownTime = -1;
 		private static BGId entityId;
@@ -49,9 +49,11 @@ namespace BansheeGz.BGDatabase.Editor
 			{
 				// The ids are static and shared by all cells, so a later press in another cell
 				// replaces the earlier one.
+				if (eventCurrent.button == 1 || mouseDownTime < 0) return;
 				if ((EditorApplication.timeSinceStartup - mouseDownTime) > MaxPeriod) return;
 				if (entityId != entity.Id || fieldId != field.Id) return;
 				
+				mouseDownTime = -1;
 				onMouseClick();			
 			}
 		}
