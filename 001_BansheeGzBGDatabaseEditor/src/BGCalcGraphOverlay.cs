@@ -109,8 +109,19 @@ namespace BansheeGz.BGDatabase.Editor
                                         // The graph is cleared first so the file replaces the
                                         // current nodes instead of adding to them. Build then
                                         // recreates the views from the loaded model.
+                                        var backup = graph.ToBytes();
                                         graph.Clear();
-                                        graph.FromJsonString(bytes);
+                                        try
+                                        {
+                                            graph.FromJsonString(bytes);
+                                        }
+                                        catch
+                                        {
+                                            graph.Clear();
+                                            graph.FromBytes(new ArraySegment<byte>(backup));
+                                            graphView.Build();
+                                            throw;
+                                        }
 
                                         graphView.Build();
                                     });
