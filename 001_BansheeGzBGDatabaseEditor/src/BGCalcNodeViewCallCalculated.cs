@@ -13,6 +13,11 @@ namespace BansheeGz.BGDatabase.Editor
 			unit.OnCellChange += CheckPorts;
 		}
 
+		public override void Release()
+		{
+			UnitCall.OnCellChange -= CheckPorts;
+		}
+
 		/// <summary>
 		/// Value ports are disconnected before deletion so no edges are left pointing at removed
 		/// ports; control ports stay.
