@@ -11,6 +11,11 @@ namespace BansheeGz.BGDatabase.Editor
 			unit.OnEnumTypeChange += CheckPorts;
 		}
 
+		public override void Release()
+		{
+			UnitLiteral.OnEnumTypeChange -= CheckPorts;
+		}
+
 		/// <summary>
 		/// The value editor and result port depend on the enum type, so both are rebuilt together.
 		/// </summary>
