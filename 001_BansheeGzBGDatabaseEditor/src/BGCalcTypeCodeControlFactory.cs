@@ -162,17 +162,18 @@ namespace BansheeGz.BGDatabase.Editor
                     return CreateButton<int>(i8.ToString(), new IntegerField {value = i8}, (i) => setter((ushort) i));
 
                 case BGCalcTypeCodeVector2 _:
+                    var current12 = value == null ? Vector2.zero : (Vector2) value;
                     var button12 = new Button {text = value == null ? "[0,0]" : value.ToString()};
                     button12.clickable = new Clickable(() =>
                     {
                         BGPopup.Popup("Set value", 250, 100, popup =>
                         {
-                            // The popup compares against the value captured when the control was
-                            // built, so after an edit every repaint differs and calls the setter
-                            // again.
-                            var v2 = EditorGUILayout.Vector2Field("Value", (Vector2) value);
-                            if (!v2.Equals((Vector2) value))
+                            // The popup compares against the last value set, so the setter is
+                            // called only when the vector actually changes.
+                            var v2 = EditorGUILayout.Vector2Field("Value", current12);
+                            if (!v2.Equals(current12))
                             {
+                                current12 = v2;
                                 setter(v2);
                                 button12.text = v2.ToString();
                             }
@@ -181,14 +182,16 @@ namespace BansheeGz.BGDatabase.Editor
                     return button12;
 
                 case BGCalcTypeCodeVector3 _:
+                    var current13 = value == null ? Vector3.zero : (Vector3) value;
                     var button13 = new Button {text = value == null ? "[0,0,0]" : value.ToString()};
                     button13.clickable = new Clickable(() =>
                     {
                         BGPopup.Popup("Set value", 250, 100, popup =>
                         {
-                            var v2 = EditorGUILayout.Vector3Field("Value", (Vector3) value);
-                            if (!v2.Equals((Vector3) value))
+                            var v2 = EditorGUILayout.Vector3Field("Value", current13);
+                            if (!v2.Equals(current13))
                             {
+                                current13 = v2;
                                 setter(v2);
                                 button13.text = v2.ToString();
                             }
@@ -197,14 +200,16 @@ namespace BansheeGz.BGDatabase.Editor
                     return button13;
 
                 case BGCalcTypeCodeVector4 _:
+                    var current14 = value == null ? Vector4.zero : (Vector4) value;
                     var button14 = new Button {text = value == null ? "[0,0,0,0]" : value.ToString()};
                     button14.clickable = new Clickable(() =>
                     {
                         BGPopup.Popup("Set value", 250, 100, popup =>
                         {
-                            var v2 = EditorGUILayout.Vector4Field("Value", (Vector4) value);
-                            if (!v2.Equals((Vector4) value))
+                            var v2 = EditorGUILayout.Vector4Field("Value", current14);
+                            if (!v2.Equals(current14))
                             {
+                                current14 = v2;
                                 setter(v2);
                                 button14.text = v2.ToString();
                             }
@@ -227,12 +232,12 @@ namespace BansheeGz.BGDatabase.Editor
 
         /// <summary>
         /// The button text doubles as the current selection: the menu item whose text matches it
-        /// gets the check mark. A null default value throws here.
+        /// gets the check mark. A null default value shows the first value.
         /// </summary>
         private static Button GetEnumControl(object defaultValue, Action<object> setter, Array values)
         {
             var button = new Button();
-            button.text = defaultValue.ToString();
+            button.text = defaultValue == null ? values.GetValue(0).ToString() : defaultValue.ToString();
 
             button.clickable = new Clickable(() =>
             {
