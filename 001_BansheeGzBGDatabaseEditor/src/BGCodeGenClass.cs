@@ -94,9 +94,8 @@ namespace BansheeGz.BGDatabase.Editor
 
             public bool Available(Type type)
             {
-                // Only the binding flags Public and NonPublic are given, without Instance or
-                // Static, so reflection may return no constructors; Available then reports false.
-                var constructors = type.GetConstructors(BindingFlags.NonPublic | BindingFlags.Public);
+                // Public and non-public instance constructors are searched.
+                var constructors = type.GetConstructors(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
                 foreach (var constructorInfo in constructors)
                 {
                     var parameters = constructorInfo.GetParameters();
@@ -220,10 +219,9 @@ namespace BansheeGz.BGDatabase.Editor
                 foreach (var methodInfo in methods)
                 {
                     var parameters = methodInfo.GetParameters();
-                    // A match needs the same parameter count and types in order, and the same
-                    // return type. The method name is never compared, so any method with that
-                    // signature counts.
-                    if (!AreParametersMatch(args, parameters) || !IsTypeMatchWithVoid(returnType, methodInfo.ReturnType)) continue;
+                    // A match needs the same name, the same parameter count and types in order,
+                    // and the same return type.
+                    if (methodInfo.Name != name || !AreParametersMatch(args, parameters) || !IsTypeMatchWithVoid(returnType ?? "void", methodInfo.ReturnType)) continue;
                     return true;
                 }
 
@@ -478,7 +476,7 @@ namespace BansheeGz.BGDatabase.Editor
 
         /// <summary>
         /// True only when the compiled type exists and its direct base type name equals Extends
-        /// exactly. Extends is compared as a plain name, so a value holding a namespace, a generic
+        /// exactly, or Object when Extends is null. Extends is compared as a plain name, so a value holding a namespace, a generic
         /// type or an added interface list will not match.
         /// </summary>
         public bool UpToDate
@@ -493,7 +491,7 @@ namespace BansheeGz.BGDatabase.Editor
                 // For a struct the base name is "ValueType", so a struct with Extends left null is
                 // never up to date.
                 var extendsName = systemType.BaseType?.Name;
-                if (!string.Equals(extendsName, Extends)) return false;
+                if (!string.Equals(extendsName, Extends ?? "Object")) return false;
 
                 if (nestedTypes.Count > 0)
                 {
@@ -818,12 +816,22 @@ namespace BansheeGz.BGDatabase.Editor
             return result;
         }
 
+        private static readonly Dictionary<string, string> KeywordTypes = new Dictionary<string, string>
+        {
+            {"bool", "Boolean"}, {"byte", "Byte"}, {"sbyte", "SByte"}, {"char", "Char"},
+            {"decimal", "Decimal"}, {"double", "Double"}, {"float", "Single"}, {"int", "Int32"},
+            {"uint", "UInt32"}, {"long", "Int64"}, {"ulong", "UInt64"}, {"short", "Int16"},
+            {"ushort", "UInt16"}, {"object", "Object"}, {"string", "String"}
+        };
+
         private static bool IsTypeMatch(string stringType, Type type1)
         {
             var typeName = type1.Name;
+            string keywordType;
+            if (KeywordTypes.TryGetValue(stringType, out keywordType)) stringType = keywordType;
             // A written type may carry a namespace. For example, "System.Int32" matches Int32
-            // because it ends with ".Int32". Only the simple CLR name is compared, so C# aliases
-            // like "int" and generic names like "List`1" do not match.
+            // because it ends with ".Int32". C# aliases like "int" are mapped to their CLR names
+            // first; generic names like "List`1" do not match.
             if (stringType.Length > typeName.Length) return stringType.EndsWith(typeName) && stringType[stringType.Length - typeName.Length - 1] == '.';
 
             return stringType.Equals(typeName);
