@@ -71,9 +71,8 @@ namespace BansheeGz.BGDatabase.Editor
             }
 
 
-            // A standalone build ignores Package and writes no namespace; only an embedded build
-            // wraps the interface in one.
-            if (independent || string.IsNullOrEmpty(Package))
+            // When Package is set the interface is wrapped in that namespace.
+            if (string.IsNullOrEmpty(Package))
             {
                 BuildInternal(builder);
             }
