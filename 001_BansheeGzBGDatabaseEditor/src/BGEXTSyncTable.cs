@@ -331,9 +331,9 @@ namespace BansheeGz.BGDatabase.Editor
         
         private void ShowAllFieldsType(Type type)
         {
-            // Only the type is replaced, and handlers chosen earlier for individual fields are
-            // kept.
-            foreach (var data in meta.fields) data.fieldType = type;
+            // The type is replaced, and handlers chosen earlier for individual fields are
+            // cleared.
+            foreach (var data in meta.fields) Set(data, type);
         }
         
         private BGField GetField(string metaName, string fieldName)
