@@ -51,7 +51,7 @@ namespace BansheeGz.BGDatabase.Editor
                 // A sprite that is not in a Multiple-mode texture is stored by path alone. A
                 // sprite inside a sheet needs its name stored too, and each form is checked
                 // against the field's location constraint.
-                if (textureImporter.spriteImportMode != SpriteImportMode.Multiple)
+                if (textureImporter == null || textureImporter.spriteImportMode != SpriteImportMode.Multiple)
                 {
                     ExitIfConstraintIsInvalid((BGFieldUnitySprite)(object)field,
                         BGFieldUnitySprite.LocationConstraintEnum.File);
