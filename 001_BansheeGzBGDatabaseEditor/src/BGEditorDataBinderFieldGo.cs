@@ -376,9 +376,9 @@ namespace BansheeGz.BGDatabase.Editor {
 
 
             meta.ForEachField(field => {
-                // A null target type means every field qualifies. Otherwise the field's value type
-                // must accept the target type, so the check reads
-                // ValueType.IsAssignableFrom(target), not the other way round.
+                // A null target type means every field qualifies. Otherwise the target type
+                // must accept the field's value type, so the check reads
+                // target.IsAssignableFrom(ValueType), not the other way round.
                 if (targetType == null || IsAssignableFrom(targetType, field))
                     fieldList.Add(new BGDBField.FieldPath(field, basePath));
 
@@ -406,7 +406,7 @@ namespace BansheeGz.BGDatabase.Editor {
         }
 
         private static bool IsAssignableFrom(Type targetType, BGField field) =>
-            field.ValueType.IsAssignableFrom(targetType);
+            targetType.IsAssignableFrom(field.ValueType);
     }
 
     /// <summary>
