@@ -112,11 +112,10 @@ namespace BansheeGz.BGDatabase.Editor
             {
                 // Tuple deconstruction requires C# 7 or later.
                 var (field, manager) = managers[index];
-                // Fields after the name field are skipped when the table has no names, because
-                // break ends the loop.
+                // The name field is skipped when the table has no names.
                 if (entity.Meta.EmptyName && field is BGFieldEntityName)
                 {
-                    break;
+                    continue;
                 }
 
                 BGEditorUtility.Horizontal(() =>
