@@ -176,11 +176,13 @@ namespace BansheeGz.BGDatabase.Editor
 						menu.AddItem(GetName(pointer), false,
 							() =>
 								{
-									// Entries newer than the chosen one go to the forward list
-									// oldest-first; each insert goes to the front, so the one just
-									// after the chosen entry ends up at index 0, above the current
-									// table pushed next.
-									for (var j = index + 1; j < backQueue.Count; j++)
+									// The current table is pushed first, then entries newer than
+									// the chosen one go to the forward list newest-first; each insert
+									// goes to the front, so the one just after the chosen entry ends
+									// up at index 0 and the current table last.
+									AddForward(table);
+
+									for (var j = backQueue.Count - 1; j > index; j--)
 									{
 										AddForward(backQueue[j]);
 									}
@@ -191,8 +193,6 @@ namespace BansheeGz.BGDatabase.Editor
 									{
 										backQueue.RemoveAt(j);
 									}
-
-									AddForward(table);
 
 									NavigateClean(pointer);
 									
@@ -226,6 +226,8 @@ namespace BansheeGz.BGDatabase.Editor
 						menu.AddItem(GetName(pointer), false,
 							() =>
 							{
+								AddBack(table);
+
 								// Entries before the chosen one go back in list order, so the one
 								// nearest the chosen target ends up newest in the back list.
 								for (var j = 0; j < index; j++)
@@ -239,8 +241,6 @@ namespace BansheeGz.BGDatabase.Editor
 								{
 									forwardQueue.RemoveAt(j);
 								}
-
-								AddBack(table);
 
 								NavigateClean(pointer);
 								
