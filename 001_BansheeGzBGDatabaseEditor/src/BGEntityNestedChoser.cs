@@ -322,6 +322,7 @@ namespace BansheeGz.BGDatabase.Editor
         {
             set
             {
+                filter = value;
                 if (flattenHierarchy)
                     metaList.Filter = value;
                 else metaChain.Filter = value;
@@ -330,6 +331,7 @@ namespace BansheeGz.BGDatabase.Editor
 
         
         private Action<BGEntity> onSelect;
+        private Predicate<BGEntity> filter;
         private readonly BGMetaNested meta;
         private MetaChain metaChain;
         private MetaList metaList;
@@ -346,7 +348,7 @@ namespace BansheeGz.BGDatabase.Editor
 
         /// <summary>
         /// Builds the view for the current mode and passes over the row selected in the old one.
-        /// Filter and callback are not carried over; only the selection is.
+        /// The filter is carried over too; the callback is read from the stored field.
         /// </summary>
         private void Init()
         {
@@ -354,7 +356,7 @@ namespace BansheeGz.BGDatabase.Editor
             {
                 var lastSelected = metaChain?.Selected;
                 metaChain = null;
-                metaList = new MetaList(meta, e => { onSelect?.Invoke(e); }, () => { SwitchHierarchy(false); });
+                metaList = new MetaList(meta, e => { onSelect?.Invoke(e); }, () => { SwitchHierarchy(false); }) {Filter = filter};
                 if (lastSelected != null)
                 {
                     metaList.Selected = lastSelected;
@@ -364,7 +366,7 @@ namespace BansheeGz.BGDatabase.Editor
             {
                 var lastSelected = metaList?.Selected;
                 metaList = null;
-                metaChain = new MetaChain(meta, e => { onSelect?.Invoke(e); }, () => { SwitchHierarchy(true); });
+                metaChain = new MetaChain(meta, e => { onSelect?.Invoke(e); }, () => { SwitchHierarchy(true); }) {Filter = filter};
                 if (lastSelected != null)
                 {
                     metaChain.Selected = lastSelected;
