@@ -63,9 +63,8 @@ namespace BansheeGz.BGDatabase.Editor
                     // dropped even with no table chosen. The state is restored afterward.
                     var enabled = GUI.enabled;
                     GUI.enabled = true;
-                    // GetLastRect takes the rect of the last GUILayout element, not the button
-                    // drawn above.
-                    BGEntityDragNDrop.DragArea(GUILayoutUtility.GetLastRect(),newEntity =>
+                    // The drop area covers the button drawn above.
+                    BGEntityDragNDrop.DragArea(rect,newEntity =>
                     {
                         // A row from another table, or a drop with no table set, also needs metaId
                         // rewritten.
