@@ -116,9 +116,8 @@ namespace BansheeGz.BGDatabase.Editor
             
             addon.Repo.ForEachView(view => view.CheckStatus());
 
-            // The non-short-circuit & evaluates both flags. The cross check runs only when both
-            // are set.
-            if (checkCrossErrors & batch)
+            // The cross check runs whenever it is requested, in batch and interactive mode.
+            if (checkCrossErrors)
             {
                 var monoGenerator = new BGMonoBehaviorClassesGenerator();
                 if (!string.IsNullOrEmpty(monoGenerator.MonoSettings.GeneratorClass))
