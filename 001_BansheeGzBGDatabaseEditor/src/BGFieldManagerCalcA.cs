@@ -79,7 +79,7 @@ namespace BansheeGz.BGDatabase.Editor
                                 popup.Close();
                                 // The graph is looked up lazily each time, so the window sees null
                                 // once the field is deleted instead of a stale graph.
-                                BGCalcWindow.OpenWindow(new BGCalcGraphViewContext(() => !calcField.IsDeleted ? calcField.GetStoredValue(entity.Index).Graph : null, calcField.ResultCode, ContextType), null);
+                                BGCalcWindow.OpenWindow(new BGCalcGraphViewContext(() => !calcField.IsDeleted ? calcField.GetStoredValue(entity.Index)?.Graph : null, calcField.ResultCode, ContextType), null);
                             }
                         }
 
