@@ -239,7 +239,7 @@ namespace BansheeGz.BGDatabase.Editor {
                 var keyValuePair = Size2Label[index];
                 if (value < keyValuePair.Key) continue;
                 // For example 1536 divides by 1024 to give "1.50 KB".
-                var num2 = (double)value / keyValuePair.Key;
+                var num2 = (double)value / (keyValuePair.Key < 1024L ? 1L : keyValuePair.Key);
                 return num2.ToString("0.00") + keyValuePair.Value;
             }
 
