@@ -226,7 +226,7 @@ namespace BansheeGz.BGDatabase.Editor
                 var sortField = SortFields[i];
                 // Deleted columns print as "error" rather than failing. With two columns the tail
                 // reads like " ORDER BY a ASC, b DESC".
-                var field = meta.GetField(sortField.FieldId, false);
+                var field = meta?.GetField(sortField.FieldId, false);
                 if (i != 0)
                 {
                     res += ", ";
