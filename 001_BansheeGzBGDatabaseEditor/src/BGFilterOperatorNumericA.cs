@@ -81,11 +81,15 @@ namespace BansheeGz.BGDatabase.Editor
                 else if (typeof(double) == type) typeConst = 3; 
             }
 
-            // Nullable short, byte, decimal and the like are not compared, so the list is returned
-            // unfiltered.
-            if (isNullable && typeConst == -1) return entities;
             // Throws on an unparsable value; callers are expected to check GetError first.
             var parsedValue = Type2Provider[type].Invoke(value);
+            // Nullable short, byte, decimal and the like are compared through IComparable on the
+            // boxed inner value; a null value never passes.
+            if (isNullable && typeConst == -1) return entities.FindAll(entity =>
+            {
+                var fieldValue = field.GetValue(entity.Id);
+                return fieldValue != null && Compare(((IComparable) fieldValue).CompareTo(parsedValue));
+            });
 
             if (isNullable)
             {
