@@ -79,9 +79,8 @@ namespace BansheeGz.BGDatabase.Editor
 					Field.UserDefinedReadonly = field2.UserDefinedReadonly;
 					break;
 				case TypeEnum.CustomStringFormatter:
-					// This case copies CustomEditorTypeAsString, not the formatter type that
-					// Details shows for it.
-					Field.CustomEditorTypeAsString = field2.CustomEditorTypeAsString;
+					// This case copies the custom string formatter type that Details shows for it.
+					Field.CustomStringFormatterTypeAsString = field2.CustomStringFormatterTypeAsString;
 					break;
 				case TypeEnum.Config:
 					// Config is copied by string round trip, so the two fields do not share a
