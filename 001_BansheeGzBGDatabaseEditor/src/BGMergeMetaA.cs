@@ -95,7 +95,7 @@ namespace BansheeGz.BGDatabase.Editor
 
                     return;
                 }
-            }, field => field is BGRelationI);
+            }, field => field is BGRelationI || field is BGManyTablesRelationI);
 
 
             // With no exclusions the caller's filter passes through unchanged, so a null filter
