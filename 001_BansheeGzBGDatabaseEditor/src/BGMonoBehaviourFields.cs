@@ -190,9 +190,9 @@ namespace BansheeGz.BGDatabase.Editor
                 return;
             }
 
-            // FullName includes the namespace, so the cast needs no extra import. Nested types,
-            // though, come out with a '+' separator.
-            Type = scriptableObjectField.ScriptableObjectType.FullName;
+            // FullName includes the namespace, so the cast needs no extra import. Nested types
+            // have their '+' separator replaced with '.'.
+            Type = scriptableObjectField.ScriptableObjectType.FullName.Replace('+', '.');
             var fieldProperty = GetMetaFieldPropertyName(generator, field);
             Getter = b => b.AppendLine("return ($) $[Entity.Index];", Type, fieldProperty);
         }
