@@ -395,7 +395,7 @@ namespace BansheeGz.BGDatabase.Editor
                 Gui = (field, context) =>
                 {
                     GUILayout.Label(field.Name, BGStyle.CellLB, context.Options);
-                    if (BGEditorUtility.EventIsLayout && selection.IsSelected(field))
+                    if (BGEditorUtility.EventIsRepaint && selection.IsSelected(field))
                         GUI.DrawTextureWithTexCoords(context.LastRect, BGTableEntityRowHighlighter.SelectedTexture, new Rect(0f, 0f, 1f, 1f));
                 }
             });
