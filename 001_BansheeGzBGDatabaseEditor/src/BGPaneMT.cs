@@ -39,7 +39,8 @@ namespace BansheeGz.BGDatabase.Editor
                     settings.OnChange -= SettingsChanged;
                 });
             }
-            // The merge editor is kept, so reopening the Merge tab does not attach handlers again.
+            // The merge editor is dropped, so reopening the Merge tab attaches handlers again.
+            mergeSettingsEditor = null;
             tabbed = null;
             return true;
         }
