@@ -53,6 +53,7 @@ namespace BansheeGz.BGDatabase.Editor
                 if (!BGEditorUtility.Confirm("Disabling this addon will remove partition table(s) (" + metas +")! Are you sure??? Make sure to save database after disabling this addon!")) return false;
             }
             enabledMetasTable = null;
+            tabbedView = null;
             return true;
         }
 
@@ -69,8 +70,8 @@ namespace BansheeGz.BGDatabase.Editor
         }
         private void Init([NotNull] BGAddonPartition addon)
         {
-            // Views are built once, on first draw; Disable clears enabledMetasTable but not
-            // tabbedView, so a later draw does not rebuild them.
+            // Views are built once, on first draw; Disable clears enabledMetasTable and
+            // tabbedView, so a later draw rebuilds them.
             if (tabbedView != null) return;
             
             enabledMetasTable = new BGPartitionedMetaTable();
