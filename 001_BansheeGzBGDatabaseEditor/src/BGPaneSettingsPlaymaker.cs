@@ -206,12 +206,13 @@ namespace BansheeGz.BGDatabase.Editor
                     BGPopup.Popup("", 600, 300, popup =>
                     {
                         // The text area starts from the value captured when the button was
-                        // clicked, not from the model, so later edits compare against that
-                        // snapshot.
+                        // clicked, and that value follows each saved edit, so later edits
+                        // compare against the last saved text.
                         var result = EditorGUILayout.TextArea(value, new GUIStyle(BGStyle.Editor_textArea) { stretchHeight = true, stretchWidth = true });
                         // Unchanged text is not written back, so repaints without typing never
                         // fire a change.
                         if (string.Equals(result, value)) return;
+                        value = result;
 
                         // Saves through the row's own setter, which targets the matching CC
                         // property of the model for that action and slot.
