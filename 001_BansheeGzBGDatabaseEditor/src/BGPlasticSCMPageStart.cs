@@ -207,11 +207,8 @@ namespace BansheeGz.BGDatabase.Editor {
             using (BGUsingEditor.DisableGUI(!state.DB2State.ServerAddressOverride || string.IsNullOrEmpty(state.DB0State.Branch) || state.DB0State.Branch.LastIndexOf("/", StringComparison.Ordinal) <= 0)) {
                 if (BGEditorUtility.Button(new GUIContent("↑", "Use parent branch (if it's available)"), width: 0)) {
                     var index = state.DB0State.Branch.LastIndexOf('/');
-                    // This searches backwards for the previous '/'. For "/main/task" index is 5
-                    // and index1 is 0, which gives "/main".
-                    var index1 = state.DB0State.Branch.LastIndexOf('/', index - 1, index - 1);
-                    if (index1 < 0) index1 = 0;
-                    state.DB2State.CustomBranch = state.DB0State.Branch.Substring(index1, index - index1);
+                    // The parent is everything before the last '/': "main/task/sub" gives "main/task".
+                    state.DB2State.CustomBranch = state.DB0State.Branch.Substring(0, index);
                 }
             }
 
@@ -406,7 +403,7 @@ namespace BansheeGz.BGDatabase.Editor {
                 // Quotes are rejected because the values go into a cm command line.
                 if ((serverPath != null && serverPath.IndexOf('"') >= 0) || file.IndexOf('"') >= 0) throw new Exception($"Invalid characters in server path [{serverPath}] or file name [{file}]");
                 string path = Path.Combine(folder, file);
-                string command = $"cm getfile serverpath:{serverPath}/{file}#cs:{cs} --file={path}";
+                string command = $"cm getfile \"serverpath:{serverPath}/{file}#cs:{cs}\" --file=\"{path}\"";
                 string response = cli.ExecuteWithStringResult(command);
                 // A successful getfile is expected to print nothing. Any output is treated as an
                 // error.

@@ -40,9 +40,6 @@ namespace Cm
     ///   cm getfile serverpath:SERVERPATH#cs:N --file=PATH copies the file at changeset N to PATH, prints nothing
     /// An error prints a message to standard error and exits with 1.
     ///
-    /// The page sends --file=PATH unquoted as the last option, so a path with spaces arrives as several words:
-    /// the words after --file= are joined back with single spaces.
-    ///
     /// Runs and tests build this project (its apphost is an executable named cm) into a folder and put that folder
     /// first on PATH, e.g. dotnet build stubs/cm -o /tmp/cm-bin and PATH=/tmp/cm-bin:$PATH.
     /// </summary>
@@ -218,7 +215,7 @@ namespace Cm
             }
 
             string serverPath = spec.Substring("serverpath:".Length, hash - "serverpath:".Length);
-            string target = options.GetRest("--file") ?? throw new CmException("--file is required");
+            string target = options.Get("--file") ?? throw new CmException("--file is required");
             string snapshot = history.SnapshotPath(cs, serverPath);
             if (!history.Changesets.Contains(cs) || !File.Exists(snapshot)) throw new CmException($"The item {serverPath} does not exist in changeset {cs}");
             File.Copy(snapshot, target, true);
@@ -257,14 +254,6 @@ namespace Cm
             string prefix = name + "=";
             string arg = args.FirstOrDefault(a => a.StartsWith(prefix, StringComparison.Ordinal));
             return arg?.Substring(prefix.Length);
-        }
-
-        //the option's value joined with every word after it
-        public string GetRest(string name)
-        {
-            string prefix = name + "=";
-            int index = Array.FindIndex(args, a => a.StartsWith(prefix, StringComparison.Ordinal));
-            return index == -1 ? null : string.Join(" ", args.Skip(index)).Substring(prefix.Length);
         }
     }
 
