@@ -319,13 +319,13 @@ namespace BansheeGz.BGDatabase.Editor {
 			/// before it goes into the list.
 			/// </summary>
 			public override void AddToList(BGCodeGenBuilder.BuilderI b, BGField field, int i, BGKey key) {
-				b.AppendLine("var _relatedIndex=$.Value;", field.Name);
-				b.AppendLine("var relation=$.GetField($) as BGFieldRelationSingle;",
+				b.AppendLine("var _relatedIndex" + i + "=$.Value;", field.Name);
+				b.AppendLine("var relation" + i + "=$.GetField($) as BGFieldRelationSingle;",
 					BGExtensionClassesFieldMeta.GetFieldPropertyName(key.Name), i);
-				b.AppendLine("var relatedMeta=relation.RelatedMeta;");
+				b.AppendLine("var relatedMeta" + i + "=relation" + i + ".RelatedMeta;");
 				b.AppendLine(
-					"var val=_relatedIndex < 0 || _relatedIndex >= relatedMeta.CountEntities?(BGEntity)null:relatedMeta.GetEntity(_relatedIndex);");
-				b.AppendLine("list.Add(val);", field.Name);
+					"var val" + i + "=_relatedIndex" + i + " < 0 || _relatedIndex" + i + " >= relatedMeta" + i + ".CountEntities?(BGEntity)null:relatedMeta" + i + ".GetEntity(_relatedIndex" + i + ");");
+				b.AppendLine("list.Add(val" + i + ");", field.Name);
 			}
 		}
 
