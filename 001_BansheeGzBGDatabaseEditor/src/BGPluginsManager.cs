@@ -279,6 +279,7 @@ namespace BansheeGz.BGDatabase.Editor
             catch (Exception ex)
             {
                 Debug.LogException(ex);
+                send = false;
             }
             finally
             {
