@@ -174,6 +174,7 @@ namespace BansheeGz.BGDatabase.Editor
                     if (BGRepo.DefaultRepoAssetId != 0)
                     {
                         fileName = AssetDatabase.GetAssetPath(BGRepo.DefaultRepoAssetId);
+                        if (string.IsNullOrEmpty(fileName)) fileName = null;
                     }
                     if (fileName == null && !string.IsNullOrEmpty(BGRepo.DefaultRepoAssetPath))
                     {
