@@ -194,6 +194,11 @@ namespace BansheeGz.BGDatabase.Editor
 			}
 			else
 			{
+				if (SettingsFileName == null)
+				{
+					ErrorOnLoad = NotFound;
+					return;
+				}
 				var file = SettingsFilePath;
 
 				if (File.Exists(file)) content = File.ReadAllText(file);
