@@ -60,7 +60,7 @@ namespace BansheeGz.BGDatabase.Editor
 					if (newWidth < WidthMin) return;
 
 					SetLeftWidth(newWidth);
-					leftViewStyle.fixedWidth = GetLeftWidth(); //reload styles with new value
+					if (leftViewStyle != null) leftViewStyle.fixedWidth = GetLeftWidth(); //reload styles with new value
 					// Aborting the pass makes the layout rebuild with the new width at once.
 					GUIUtility.ExitGUI();
 				});
