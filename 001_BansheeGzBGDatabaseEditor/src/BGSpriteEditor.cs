@@ -384,9 +384,9 @@ namespace BansheeGz.BGDatabase.Editor
             // Copy of the base background with pure white pixels swapped for the preference
             // colour; other pixels stay as they are.
             var texture = new Texture2D(style.width, style.height, TextureFormat.RGBA32, false);
-            // Kept across scene loads and unused-asset unloads, so the cached style keeps a live
-            // background.
-            UnityEngine.Object.DontDestroyOnLoad(texture);
+            // Kept across scene loads (in play mode) and unused-asset unloads, so the cached style
+            // keeps a live background.
+            if (Application.isPlaying) UnityEngine.Object.DontDestroyOnLoad(texture);
             texture.hideFlags = HideFlags.DontUnloadUnusedAsset;
 
             var pixels = style.GetPixels();
