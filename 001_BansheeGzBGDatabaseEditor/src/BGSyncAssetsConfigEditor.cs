@@ -272,6 +272,7 @@ namespace BansheeGz.BGDatabase.Editor
                                 // parameters. All cells then go read-only and show the global
                                 // values.
                                 config.RemoveFieldSettings(field.Id);
+                                BGSettingsEditor.FireChange();
                             }
                             else
                             {
@@ -432,6 +433,7 @@ namespace BansheeGz.BGDatabase.Editor
                                                 // instead of clearing it.
                                                 if (string.IsNullOrEmpty(p)) return;
                                                 parameters.newAssetsFolder = p;
+                                                BGSettingsEditor.FireChange();
                                             });
                                     }
                                 
