@@ -170,8 +170,12 @@ namespace BansheeGz.BGDatabase.Editor
                 };
 
                 // The setter writes by position, so Index must still match the list. Renaming a
-                // table does not call changed, unlike renaming a field.
-                Add(new ColumnString("Name", s => s.Value, (model, s) => config.IgnoreTables[model.Index] = s)
+                // table calls changed, like renaming a field.
+                Add(new ColumnString("Name", s => s.Value, (model, s) =>
+                {
+                    config.IgnoreTables[model.Index] = s;
+                    editor.changed?.Invoke();
+                })
                 {
                     GetWidth = () => 300
                 });
