@@ -62,7 +62,7 @@ namespace BansheeGz.BGDatabase.Editor
 
             // When disabled, the table is neither created nor drawn, but any per-table settings
             // already in config are left as they are.
-            if (!enabled) return;
+            if (!enabled || config == null) return;
 
             if (table == null)
             {
