@@ -45,7 +45,7 @@ namespace BansheeGz.BGDatabase.Editor
                 GUILayout.FlexibleSpace();
             });
 
-            if (enabled)
+            if (enabled && config != null)
             {
                 // The popup index is cast straight to the enum, so the order of these three labels
                 // must match the declared order of DefaultRelationConfigEnum.
@@ -116,6 +116,7 @@ namespace BansheeGz.BGDatabase.Editor
                                 config.EnsureMetaConfig(meta.Id);
                             else
                                 config.RemoveMetaSetting(meta.Id);
+                            FireEvent();
                         }
                     ) {GetWidth = () => overrideWidth, SetWidth = width => { overrideWidth = width; }}
                 );
