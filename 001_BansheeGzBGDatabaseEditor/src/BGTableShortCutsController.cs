@@ -78,13 +78,11 @@ namespace BansheeGz.BGDatabase.Editor
                         if (!CheckFieldCompatible(field)) return;
                         Copy(field, entity);
 
-                        // A cut copies first and then clears, so the source id stays valid for a
-                        // later paste.
+                        // A cut copies first and the source value is cleared only once it is pasted.
                         if (Event.current.keyCode == KeyCode.X)
                         {
-                            ClearValue(field, entity.Index);
                             operation = Operation.Cut;
-                            StartEffect("Value is cleared");
+                            StartEffect("Value is cut");
                         }
                         else StartEffect("Value is copied");
                     }
@@ -157,6 +155,12 @@ namespace BansheeGz.BGDatabase.Editor
 
             if (fieldToPaste is BGFieldNested nestedField) PasteNested(nestedField, sourceEntity, entity);
             else fieldToPaste.CopyValue(sourceField, sourceEntityId, sourceEntity.Index, entity.Id);
+
+            if (operation == Operation.Cut && !(sourceField == fieldToPaste && sourceEntity.Id == entity.Id))
+            {
+                ClearValue(sourceField, sourceEntity.Index);
+                sourceField = null;
+            }
 
             // Listeners are notified for the pasted entity only after the value is written.
             fieldToPaste.FireValueChanged(entity);
