@@ -75,9 +75,9 @@ namespace BansheeGz.BGDatabase.Editor
             {
                 ForEachRoot(node =>
                 {
-                    // Assumes every root is a table here; with views included alongside fields
-                    // this cast would get a view.
-                    var metaEntity = (BGMetaEntity) node.Model;
+                    // Only table roots get field children; view roots are skipped.
+                    var metaEntity = node.Model as BGMetaEntity;
+                    if (metaEntity == null) return;
                     metaEntity.ForEachField(field => { new BGTreeNode<BGMetaObject>(this, field) {Parent = node}; }, config.fieldFilter);
                 });
             }
