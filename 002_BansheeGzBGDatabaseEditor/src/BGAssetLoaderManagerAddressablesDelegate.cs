@@ -246,15 +246,16 @@ namespace BansheeGz.BGDatabase.Editor
                 
 
                 subAssets.Clear();
-                // The false argument keeps sub-asset entries, which the direct group scan in Find
+                // The true argument keeps sub-asset entries, which the direct group scan in Find
                 // does not see; that is why Find falls back to this cache.
-                settings.GetAllAssets(subAssets, false);
+                settings.GetAllAssets(subAssets, true);
                 foreach (var entry in subAssets)
                 {
                     // Entries with a null key are skipped because Dictionary throws on a null key;
+                    // a sub-object shares its asset's guid, so only assets are keyed by guid;
                     // a duplicate guid or address keeps the last entry seen.
                     if (entry.address == null || entry.guid == null) continue;
-                    guid2entry[entry.guid] = entry;
+                    if (!entry.IsSubAsset) guid2entry[entry.guid] = entry;
                     address2entry[entry.address] = entry;
                 }
             }
