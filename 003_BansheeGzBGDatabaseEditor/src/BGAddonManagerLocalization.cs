@@ -40,13 +40,13 @@ namespace BansheeGz.BGDatabase.Editor {
                 CheckCustomLocalizationRuntimeAllLoaded(loader, addon.Structure, locales);
 
 
-                // Every key returned here must still be a current locale; the first unknown one
-                // ends the whole save loop, so later locales are not written.
+                // Every key returned here must still be a current locale; unknown ones are
+                // skipped, so later locales are still written.
                 foreach (var localizationRepo in BGLocalizationSaveManager.Save(null)) {
                     var locale = localizationRepo.Key;
                     var repo = localizationRepo.Value;
                     //looks like locale was removed
-                    if (!locales.Any(entity => string.Equals(entity.Name, locale))) return;
+                    if (!locales.Any(entity => string.Equals(entity.Name, locale))) continue;
                     
                     //load path
                     var path = new BGLoaderForRepo.LoadRequest(BGRepo.I.RepoAssetPath??BGRepo.DefaultRepoAssetPath
