@@ -162,7 +162,7 @@ namespace BansheeGz.BGDatabase.Editor{
             BGMerger.Iterate(new BGMerger.IteratorForEntities(localeMeta).ForEach,
                 new BGMerger.IteratorForEntities(localeMeta2).ForEach, t => t.Name,
                 entityName => localeMeta2.FindEntity(entity => string.Equals(entityName, entity.Name)),
-                (t, t2) => string.Equals(t.Name, t2.Name), t => { }, t => { },
+                (t, t2) => BGMerger.AreEqual(t, t2, null), t => { }, t => { },
                 (t, t2) => {//only changed, because ids are same, partitions cannot be added/deleted, ignore add/delete
                     entities.Add(t);
                     entities2.Add(t2);
