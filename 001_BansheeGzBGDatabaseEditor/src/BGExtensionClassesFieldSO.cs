@@ -23,9 +23,8 @@ namespace BansheeGz.BGDatabase.Editor
 				return;
 			}
 
-			// FullName is used here, while the other field kinds use BGCodeGeneratorA.GetTypeName,
-			// so nested type names may be formatted differently.
-			Type = soField.ScriptableObjectType.FullName;
+			// GetTypeName gives the full name with a nested type's '+' separator replaced with '.'.
+			Type = BGCodeGeneratorA.GetTypeName(soField.ScriptableObjectType);
 			var fieldPropertyName = BGExtensionClassesFieldMeta.GetFieldPropertyName(name);
 
 			Getter = b =>
