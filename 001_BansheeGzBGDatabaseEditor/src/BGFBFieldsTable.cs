@@ -138,9 +138,9 @@ namespace BansheeGz.BGDatabase.Editor
 
         private static bool IsAssignableFrom(Type targetType, BGField field)
         {
-            // Checks whether the field's value type accepts targetType, for example a field of
-            // type Object accepts a Transform target.
-            return field.ValueType.IsAssignableFrom(targetType);
+            // Checks whether targetType accepts the field's value type, for example an Object
+            // target accepts a Transform field.
+            return targetType.IsAssignableFrom(field.ValueType);
         }
 
         internal class FieldWithFunction
