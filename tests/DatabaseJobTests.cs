@@ -65,6 +65,11 @@ namespace BGDatabase.Tests
         public void RowsAreAddedEditedAndDeletedWithACellOfEachFamily()
         {
             var project = NewProject();
+            var ui = Path.Combine(project, "Assets", "Resources", "Ui");
+            Directory.CreateDirectory(ui);
+            File.WriteAllText(Path.Combine(ui, "MyResources.png"), "PNG");
+            File.WriteAllText(Path.Combine(ui, "MyResources.png.meta"),
+                "fileFormatVersion: 2\nguid: 1123456789abcdef0123456789abcdef\nTextureImporter:\n  textureType: 8\n  spriteMode: 1\n");
             try
             {
                 var output = Run(project, Open +
@@ -86,8 +91,9 @@ namespace BGDatabase.Tests
                                           "click relations\nclick Press to add\nclick None\nwindow BGPopup2\nclick o2\nwindow BGRepoWindow\ndump\n" +
                                           // nested: the owner's cell opens its nested rows; one is added; back to the owners
                                           "click owners\nclick Press to add\nclick [0]\nclick Press to add\nclick Back to owners\ndump\n" +
-                                          // asset: chosen through the file panel
+                                          // asset: chosen through the file panel; the second one's file name holds "Resources"
                                           "click assets\nclick Press to add\nclick None\nwindow BGPopup\nfile Assets/Resources/hero.png\nclick Choose\nwindow BGRepoWindow\n" +
+                                          "click Press to add\nclick None\nwindow BGPopup\nfile Assets/Resources/Ui/MyResources.png\nclick Choose\nwindow BGRepoWindow\n" +
                                           "dump\nclick hashtables\ndump\n" + Save);
 
                 // each family's cell as the table shows it (the coded cell names its delegate class, which is not in the project)
@@ -115,6 +121,7 @@ namespace BGDatabase.Tests
                 Assert.Equal(1, parts.CountEntities);
                 Assert.Equal(repo["owners"].GetEntity(0), parts.GetOwner(parts.GetEntity(0)));
                 Assert.Equal("hero", ((BGFieldUnitySprite) repo["assets"].GetField("icon")).GetAssetPath(0));
+                Assert.Equal("Ui/MyResources", ((BGFieldUnitySprite) repo["assets"].GetField("icon")).GetAssetPath(1));
             }
             finally
             {
@@ -243,7 +250,14 @@ namespace BGDatabase.Tests
         [Fact]
         public void RowEditWindowNestedRowsAndNavigationBackAndForward()
         {
-            var project = NewProject(FiveRows);
+            var project = NewProject(repo =>
+            {
+                FiveRows(repo);
+                //a table whose rows have no names: its edit window shows its other fields
+                var quiet = new BGMetaRow(repo, "quiet") {EmptyName = true};
+                new BGFieldInt(quiet, "level");
+                quiet.NewEntity();
+            });
             try
             {
                 var output = Run(project, Open + "click values\n" +
@@ -253,7 +267,9 @@ namespace BGDatabase.Tests
                                           // two nested rows of owners_1
                                           "click owners\nclick Press to add\nclick [0]\nclick Press to add\nclick Press to add\nclick Back to owners\n" +
                                           // history: back twice to the values table, forward once
-                                          "click Back to owners.owners_1\nclick Back to values\ndump\nclick Forward to owners.owners_1\ndump\n" + Save);
+                                          "click Back to owners.owners_1\nclick Back to values\ndump\nclick Forward to owners.owners_1\ndump\n" +
+                                          "click quiet\nclick Press LeftMouse to open menu\\nOR Press LeftControl to Copy Id to clipboard\nchoose Edit in popup form\n" +
+                                          "window BGEntityEditWindow\nset level 8\nclick Close\nwindow BGRepoWindow\n" + Save);
 
                 var frames = output.Split("== BGRepoWindow");
                 var back = frames[frames.Length - 2];
@@ -269,6 +285,7 @@ namespace BGDatabase.Tests
                 var values = repo["values"];
                 Assert.Equal("renamed", values.GetEntity(1).Name);
                 Assert.Equal(33, ((BGFieldInt) values.GetField("count"))[1]);
+                Assert.Equal(8, ((BGFieldInt) repo["quiet"].GetField("level"))[0]);
                 var parts = (BGMetaNested) repo["parts"];
                 var owner = repo["owners"].GetEntity(0);
                 Assert.Equal(new[] {"parts_1", "parts_2"}, parts.GetNested(owner).ConvertAll(e => e.Name).ToArray());
@@ -441,16 +458,18 @@ namespace BGDatabase.Tests
         }
 
         [Fact]
-        public void CellIsCopiedAndPastedWithCtrlCAndCtrlV()
+        public void CellIsCopiedOrCutAndPastedWithCtrlCOrCtrlXAndCtrlV()
         {
             var project = NewProject(FiveRows);
             try
             {
-                // with the window focused, the mouse over v1's count cell, then over v3's (the unlabelled fields #1 and #3)
-                Run(project, Open + "window BGRepoWindow\nclick values\nkey ctrl+c \" #1\"\nkey ctrl+v \" #3\"\n" + Save);
+                // with the window focused, the mouse over v1's count cell, then over v3's (the unlabelled fields #1 and #3);
+                // then v2's count is cut and pasted into v4's: the cut value arrives and v2's is cleared
+                Run(project, Open + "window BGRepoWindow\nclick values\nkey ctrl+c \" #1\"\nkey ctrl+v \" #3\"\n" +
+                             "key ctrl+x \" #2\"\nkey ctrl+v \" #4\"\n" + Save);
 
                 var count = (BGFieldInt) Saved(project)["values"].GetField("count");
-                Assert.Equal(new[] {5, 3, 5, 1, 7}, new[] {count[0], count[1], count[2], count[3], count[4]});
+                Assert.Equal(new[] {5, 0, 5, 3, 7}, new[] {count[0], count[1], count[2], count[3], count[4]});
             }
             finally
             {
