@@ -124,6 +124,22 @@ namespace BGDatabase.Tests
             }
         }
 
+        [Fact]
+        public void RowGraphDeletedFromItsCellWhileTheWindowIsOpenLeavesTheWindowWithoutAGraph()
+        {
+            var project = NewCalcProject();
+            try
+            {
+                Run(project, OpenRowGraph + "window BGRepoWindow\nclick 0\nwindow BGPopup\nclick Delete\nwindow BGCalcWindow\ndump\n" + Save);
+
+                Assert.Null(((BGFieldCalcInt) Saved(project).GetMeta("items").GetField("total")).GetStoredValue(0));
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
+
         /// <summary>the "items" node is dragged to 400,250 and saved; opened again, it keeps that place and is not new</summary>
         [Fact]
         public void DiagramWindowShowsRelatedTablesAndKeepsAMovedNodePosition()
