@@ -18,12 +18,12 @@ namespace BGDatabase.Tests
         /// <summary>
         /// A new workspace folder: Assets/Resources/bansheegz_database.bytes holds "local", and its history
         /// (.cmhistory, see stubs/cm/Program.cs) has changesets 1, 2 and 3 on /main holding "version N",
-        /// with the workspace loaded at 2.
+        /// with the workspace loaded at 2. Its folder name starts with prefix.
         /// </summary>
-        public static string NewWorkspace()
+        public static string NewWorkspace(string prefix)
         {
             _ = binFolder.Value;
-            string workspace = Path.Combine(Path.GetTempPath(), "bg-cm-workspace-" + Guid.NewGuid().ToString("N"));
+            string workspace = Path.Combine(Path.GetTempPath(), prefix + Guid.NewGuid().ToString("N"));
             for (var cs = 1; cs <= 3; cs++)
             {
                 WriteFile(Path.Combine(workspace, ".cmhistory", cs.ToString(), "Assets", "Resources", "bansheegz_database.bytes"), "version " + cs);

@@ -104,12 +104,15 @@ namespace BGDatabase.Tests
 
         /// <summary>
         /// The workspace (CmStandIn) is loaded at changeset 2; changeset 3 on the same branch holds the other database, and the
-        /// local file has its own change. The page finds the base (2) and the other (3) versions through `cm` and merges them.
+        /// local file has its own change. The page finds the base (2) and the other (3) versions through `cm` and merges them,
+        /// also where the workspace's path has spaces.
         /// </summary>
-        [Fact]
-        public void PlasticScmPageFetchesVersionsThroughCmAndRunsAThreeWayMerge()
+        [Theory]
+        [InlineData("bg-cm-workspace-")]
+        [InlineData("bg cm workspace ")]
+        public void PlasticScmPageFetchesVersionsThroughCmAndRunsAThreeWayMerge(string workspacePrefix)
         {
-            var project = CmStandIn.NewWorkspace();
+            var project = CmStandIn.NewWorkspace(workspacePrefix);
             var repo = NewRepo();
             Write(DatabaseFile(project), Mine(repo));
             var history = Path.Combine(project, ".cmhistory");
