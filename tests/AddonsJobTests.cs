@@ -169,11 +169,12 @@ namespace BGDatabase.Tests
             var project = NewProjectWithDatabase();
             try
             {
-                // partition Hero by an int field: 1 = the first partition; Arthur goes there through the popup row editor
+                // partition Hero by an int field: 1 = the first partition; Arthur goes there through the popup row editor;
+                // the add-on is turned on, off and on again first
                 RunOk(project, string.Join("\n",
                     "menu Window/BGDatabase",
                     "click Settings", "click Preferences", "click Show editor column",
-                    "click Addons", "click Partition", "click Enabled", "click Enable",
+                    "click Addons", "click Partition", "click Enabled", "click Enabled", "click Enabled", "click Enable",
                     "click Non partitioned metas", "click Enable", "choose Int",
                     "click Database", "click DbPartition", "click Press to add",
                     "click Hero", "click f",
