@@ -7,7 +7,7 @@ using Xunit;
 namespace BGDatabase.Tests
 {
     /// <summary>
-    /// Jobs 9 and 10 run through the host from `menu Window/BGDatabase`: the Addons tab (enable, configure, save,
+    /// Run through the host from `menu Window/BGDatabase`: the Addons tab (enable, configure, save,
     /// reopen; code generation; partitions) and the Settings tab (backups, command line, the settings views).
     /// The live update test sets the process's BG_GOOGLE_SHEETS_URL (the host inherits it), hence the collection of HostRunner.ProcessState.
     /// </summary>

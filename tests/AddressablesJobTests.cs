@@ -6,7 +6,7 @@ using Xunit;
 namespace BGDatabase.Tests
 {
     /// <summary>
-    /// Job 15 (part 002, the Addressables asset loader), run through the host from `menu Window/BGDatabase` on a
+    /// Part 002, the Addressables asset loader, run through the host from `menu Window/BGDatabase` on a
     /// project with two addressable sprites and a table whose sprite field loads through Addressables.
     /// </summary>
     public class AddressablesJobTests

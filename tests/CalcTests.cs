@@ -5,7 +5,7 @@ using Xunit;
 namespace BGDatabase.Tests
 {
     /// <summary>
-    /// Job 11 (runtime side): a calc field's graph gives the field's value and is saved with the database.
+    /// Runtime side: a calc field's graph gives the field's value and is saved with the database.
     /// </summary>
     [Collection(HostRunner.ProcessState)]
     public class CalcTests

@@ -6,7 +6,7 @@ using Xunit;
 namespace BGDatabase.Tests
 {
     /// <summary>
-    /// Job 11 (the calc graph window, BGCalcWindow) and the Diagram add-on's window (BGDiagramWindow) of job 9, run
+    /// The calc graph window (BGCalcWindow) and the Diagram add-on's window (BGDiagramWindow), run
     /// through the host from `menu Window/BGDatabase` on a project whose database file the test builds with the runtime.
     /// </summary>
     public class CalcWindowJobTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace BGDatabase.Tests
 {
     /// <summary>
-    /// Job 3, the Configuration tab of the main window: each test opens `menu Window/BGDatabase` on a project
+    /// The Configuration tab of the main window: each test opens `menu Window/BGDatabase` on a project
     /// with a database file, does the job through the host, saves and reads the saved file back with the runtime.
     /// </summary>
     public class ConfigurationJobTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace BGDatabase.Tests
 {
     /// <summary>
-    /// Job 4 (Database tab), run through the host from `menu Window/BGDatabase` on a project whose database
+    /// The Database tab, run through the host from `menu Window/BGDatabase` on a project whose database
     /// file the test builds with the runtime; each test saves and checks the file loaded back.
     /// </summary>
     public class DatabaseJobTests

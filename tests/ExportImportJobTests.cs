@@ -13,7 +13,7 @@ using Xunit;
 namespace BGDatabase.Tests
 {
     /// <summary>
-    /// Job 7 (Export/Import tab) and the import structure wizard, run through the host from `menu Window/BGDatabase` on a project
+    /// The Export/Import tab and the import structure wizard, run through the host from `menu Window/BGDatabase` on a project
     /// whose database has tables "type" (a, b) and "item" (sword: price 10, type a; shield: price 20, type b).
     /// The Google Sheets test sets the process's BG_GOOGLE_SHEETS_URL (the host inherits it): tests doing the same belong in this collection.
     /// </summary>

@@ -26,7 +26,7 @@ namespace BGDatabase.Tests
     }
 
     /// <summary>
-    /// Issue 5: values of the coded, hashtable, many/view relation and asset loader field types survive
+    /// Values of the coded, hashtable, many/view relation and asset loader field types survive
     /// BGRepoBinary save and load.
     /// </summary>
     [Collection(HostRunner.ProcessState)]

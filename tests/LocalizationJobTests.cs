@@ -8,7 +8,7 @@ using Xunit;
 namespace BGDatabase.Tests
 {
     /// <summary>
-    /// Job 16 run through the host: the localization add-on (part 003) enabled from the Addons tab, locales and a
+    /// Run through the host: the localization add-on (part 003) enabled from the Addons tab, locales and a
     /// localized field filled and saved to the locale files, reloaded; the BGLocalizationGo inspector; machine
     /// translation through the three service stand-ins (stubs/Translation); merge of locales; mistakes.
     /// </summary>

@@ -6,7 +6,7 @@ using Xunit;
 namespace BGDatabase.Tests
 {
     /// <summary>
-    /// Job 16 (runtime side): the localization add-on's locales and localized values are saved (main file plus one
+    /// Runtime side: the localization add-on's locales and localized values are saved (main file plus one
     /// file per locale) and survive a reload.
     /// </summary>
     [Collection(HostRunner.ProcessState)]

@@ -5,7 +5,7 @@ using Xunit;
 namespace BGDatabase.Tests
 {
     /// <summary>
-    /// Jobs 1 and 2: start-up (BGStartUp) and the main window (menu Window/BGDatabase), run through stubs/EditorHost.
+    /// Start-up (BGStartUp) and the main window (menu Window/BGDatabase), run through stubs/EditorHost.
     /// </summary>
     public class MainWindowJobTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace BGDatabase.Tests
 {
     /// <summary>
-    /// Job 6 (Merge Tool tab), run through the host from `menu Window/BGDatabase`. The project's database has tables "type" (a, b)
+    /// The Merge Tool tab, run through the host from `menu Window/BGDatabase`. The project's database has tables "type" (a, b)
     /// and "item" (sword: price 10, shield: price 20); the other database file, made for the run, changes sword's price to 11,
     /// deletes shield and adds bow (price 5).
     /// </summary>

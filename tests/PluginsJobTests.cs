@@ -10,7 +10,7 @@ using Xunit;
 namespace BGDatabase.Tests
 {
     /// <summary>
-    /// Job 8 run through the host from `menu Window/BGDatabase`: the visual-scripting generators (Bolt units,
+    /// Run through the host from `menu Window/BGDatabase`: the visual-scripting generators (Bolt units,
     /// FlowCanvas nodes, Playmaker actions), configured in their Settings views, write a class per table into the
     /// configured file; the maker's plug-in list from the download site's stand-in (stubs/PluginsSite).
     /// </summary>

@@ -8,7 +8,7 @@ using Xunit;
 namespace BGDatabase.Tests
 {
     /// <summary>
-    /// Job 14: BGCommandLine.Run on a database that is then written with BGRepoBinary and read back.
+    /// BGCommandLine.Run on a database that is then written with BGRepoBinary and read back.
     /// </summary>
     [Collection(HostRunner.ProcessState)]
     public class RuntimeCoreTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace BGDatabase.Tests
 {
     /// <summary>
-    /// Jobs 5, 12 and 13 (the scene side), run through the host: components on game objects of the open scene
+    /// The scene side, run through the host: components on game objects of the open scene
     /// (`inspect`), their custom inspectors and property drawers, the Scene Explorer tab and the row tools' prefab pages,
     /// on a project whose database of two tables (Items, Heroes) the test builds with the runtime.
     /// The open scene lives only in the host process, so each test does its scene work in one run.

@@ -5,7 +5,7 @@ using Xunit;
 namespace BGDatabase.Tests
 {
     /// <summary>
-    /// Job 12 (scene side): a field binder on a game object writes the chosen cell's value into its target component's field.
+    /// Scene side: a field binder on a game object writes the chosen cell's value into its target component's field.
     /// </summary>
     [Collection(HostRunner.ProcessState)]
     public class SceneTests
