@@ -133,7 +133,6 @@ namespace BansheeGz.BGDatabase.Editor
             }, options);
 
 
-            //see issue #22.6
             if (BGEditorUtility.EventIsRepaint && tableScrollPosAtLayout != tableScrollPos)
                 repoWindow.Repaint();
         }
@@ -235,7 +234,6 @@ namespace BansheeGz.BGDatabase.Editor
 
         private bool ColumnHeaderGui(BGTableEntitiesColumn tableColumn, int index, bool isScroll)
         {
-            //see issue #22.5 - finished;
             bool clicked = false;
 
             var column = tableColumn.column;
@@ -278,7 +276,6 @@ namespace BansheeGz.BGDatabase.Editor
                 table.OnHeaderDraw(index, rect);
                 column.OnHeaderDraw?.Invoke(rect);
 
-                //issue 22.5
                 if (Event.current.type == EventType.MouseDown && rect.Contains(Event.current.mousePosition))
                 {
                     clicked = true;
@@ -493,7 +490,7 @@ namespace BansheeGz.BGDatabase.Editor
             Clear();
             var tableColumns = new BGColumnsProvider(table, table.ColumnProvider).GetColumns();
 
-            //issue #23.6 persisted columns order
+            //persisted columns order
             var settingsGui = table.settingsGui;
             // Stored column order is applied before pinning, so pinned columns are taken from the
             // ordered list.
@@ -583,7 +580,6 @@ namespace BansheeGz.BGDatabase.Editor
             }
         }
 
-        //issue #23.1
         public bool HasColumnWithDeletedField
         {
             get
