@@ -71,8 +71,7 @@ namespace BansheeGz.BGDatabase.Editor
                         return new Label("ERROR: enum does not have any values!");
                     }
 
-                    var b2 = GetEnumControl(value, setter, values);
-                    return b2;
+                    return GetEnumControl(value, setter, values);
 
                 case BGCalcTypeCodeEntityRuntime _:
                     var meta = (typeCode as BGCalcTypeCodeEntityRuntime).Meta;

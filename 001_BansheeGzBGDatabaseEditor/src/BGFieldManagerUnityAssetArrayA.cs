@@ -236,11 +236,11 @@ namespace BansheeGz.BGDatabase.Editor {
             if (value == 0) return "0 Bytes";
 
             for (var index = Size2Label.Length - 1; index >= 0; index--) {
-                var keyValuePair = Size2Label[index];
-                if (value < keyValuePair.Key) continue;
+                var pair = Size2Label[index];
+                if (value < pair.Key) continue;
                 // For example 1536 divides by 1024 to give "1.50 KB".
-                var num2 = (double)value / (keyValuePair.Key < 1024L ? 1L : keyValuePair.Key);
-                return num2.ToString("0.00") + keyValuePair.Value;
+                var size = (double)value / (pair.Key < 1024L ? 1L : pair.Key);
+                return size.ToString("0.00") + pair.Value;
             }
 
             return "unknown";
