@@ -215,6 +215,38 @@ namespace BGDatabase.Tests
             }
         }
 
+        [Fact]
+        public void FilterOnANullableShortFieldKeepsOnlyTheRowsThatPass()
+        {
+            var project = NewProject(repo =>
+            {
+                var levels = new BGMetaRow(repo, "levels");
+                var level = new BGFieldShortNullable(levels, "lvl");
+                foreach (var (name, value) in new (string, short?)[] {("s1", 3), ("s2", 7), ("s3", null)})
+                {
+                    var entity = levels.NewEntity();
+                    entity.Name = name;
+                    level[entity.Index] = value;
+                }
+            });
+            try
+            {
+                // WHERE lvl moreThan 4
+                var output = Run(project, Open + "click levels\nclick Enable/disable filter\nclick Build\nwindow BGFilterEditorWindow\n" +
+                                          "click Root Group (AND)\nclick Add Function\nclick None\nwindow BGPopup\nclick lvl\nwindow BGFilterEditorWindow\n" +
+                                          "set Operator moreThan\nset Value 4\nclick Apply & Close\nwindow BGRepoWindow\ndump\n");
+
+                var filtered = output.Substring(output.LastIndexOf("== BGRepoWindow", StringComparison.Ordinal));
+                Assert.Contains(": s2", filtered);
+                Assert.DoesNotContain(": s1", filtered);
+                Assert.DoesNotContain(": s3", filtered);
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
+
         /// <summary>the names of the rows a dumped frame shows, top to bottom</summary>
         private static string[] RowNames(string frame) =>
             System.Text.RegularExpressions.Regex.Matches(frame, @"\[TextField\] \d+: (v\d)").Select(m => m.Groups[1].Value).ToArray();
