@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using BansheeGz.BGDatabase;
+using BansheeGz.BGDatabase.Editor;
 using Xunit;
 
 namespace BGDatabase.Tests
@@ -70,6 +72,26 @@ namespace BGDatabase.Tests
             {
                 Directory.Delete(dir, true);
             }
+        }
+
+        /// <summary>the merge tool's localization merger reports a locale whose own field differs in the other database</summary>
+        [Fact]
+        public void LocalizationMergerReportsALocaleChangedInTheOtherDatabase()
+        {
+            var repo = new BGRepo();
+            var addon = new BGAddonLocalization();
+            addon.OnBeforeAdd(repo);
+            repo.Addons.Add(addon);
+            addon.Add("en");
+            new BGFieldString(addon.LocalesMeta, "note");
+            var binary = new BGRepoBinary();
+            var other = binary.Read(binary.Write(repo));
+            other.Addons.Get<BGAddonLocalization>().LocalesMeta.GetEntity(0).Set("note", "changed");
+
+            var models = new List<BGMergeModelA>();
+            new BGCustomMergerLocalization().Process(repo, other, models);
+
+            Assert.Contains(models, model => model is BGMergeLocaleEntityChanged);
         }
     }
 }
