@@ -35,9 +35,11 @@ namespace BGDatabase.Tests
             start.ArgumentList.Add(scriptFile);
             using var process = Process.Start(start);
             var stderr = process.StandardError.ReadToEndAsync();
-            var output = process.StandardOutput.ReadToEnd();
-            Assert.True(process.WaitForExit(120000), "host did not finish");
-            return (process.ExitCode, output + stderr.Result);
+            var output = process.StandardOutput.ReadToEndAsync();
+            var finished = process.WaitForExit(120000);
+            if (!finished) process.Kill(true);
+            Assert.True(finished, "host did not finish");
+            return (process.ExitCode, output.Result + stderr.Result);
         }
     }
 }
