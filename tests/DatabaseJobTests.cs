@@ -490,6 +490,24 @@ namespace BGDatabase.Tests
         }
 
         [Fact]
+        public void ArrowKeysOnATableListOfSeparatorsOnlyKeepTheSelection()
+        {
+            var project = NewProject();
+            try
+            {
+                // a new list view of the tables gets two separators, then every table is hidden while "other" is selected
+                var output = Run(project, Open + "click other\nclick BGButtonSettings\nwindow BGPopup\nclick Create new\nclick Add separator\nclick Add separator\n" +
+                                          "click Select all\nclick Hide\nwindow BGRepoWindow\nkey UpArrow\nkey DownArrow\ndump\n");
+
+                Assert.Contains("[Label] NewSeparator", output.Substring(output.LastIndexOf("== BGRepoWindow", StringComparison.Ordinal)));
+            }
+            finally
+            {
+                Directory.Delete(project, true);
+            }
+        }
+
+        [Fact]
         public void CellIsCopiedOrCutAndPastedWithCtrlCOrCtrlXAndCtrlV()
         {
             var project = NewProject(FiveRows);

@@ -126,15 +126,15 @@ namespace BansheeGz.BGDatabase.Editor
 								int typedNewPosition;
 								typedNewPosition = (i > 0 ? i - 1 : data.Count - 1);
 								// Walks backwards with wrap-around, skipping rows that refuse
-								// selection; stops on reaching the start row again, leaving
-								// selection unchanged. Example: 5 rows, i=0, rows 4 and 3 not
-								// selectable -> selects row 2.
+								// selection; stops on reaching the start row again (or, if i is -1,
+								// after row 0), leaving selection unchanged. Example: 5 rows, i=0,
+								// rows 4 and 3 not selectable -> selects row 2.
 								while (typedNewPosition != i)
 								{
 									if (((BGListViewItemSelectable) data[typedNewPosition]).CanBeSelected(data[typedNewPosition])) break;
 									typedNewPosition--;
 
-									if (typedNewPosition == -1) typedNewPosition = data.Count - 1;
+									if (typedNewPosition == -1 && i != -1) typedNewPosition = data.Count - 1;
 								}
 
 								if (typedNewPosition != i) Selected = data[typedNewPosition];
@@ -150,15 +150,14 @@ namespace BansheeGz.BGDatabase.Editor
 							else
 							{
 								int typedNewPosition;
-								// If i is -1 the loop can never return to i, so it ends only when
-								// a selectable row is found; a list with no selectable rows would
-								// loop forever.
+								// If i is -1 the walk ends after the last row instead of wrapping,
+								// so a list with no selectable rows leaves selection unchanged.
 								typedNewPosition = (i < data.Count - 1 ? i + 1 : 0);
 								while (typedNewPosition != i)
 								{
 									if (((BGListViewItemSelectable) data[typedNewPosition]).CanBeSelected(data[typedNewPosition])) break;
 									typedNewPosition++;
-									if (typedNewPosition == data.Count) typedNewPosition = 0;
+									if (typedNewPosition == data.Count) typedNewPosition = i == -1 ? -1 : 0;
 								}
 
 								if (typedNewPosition != i) Selected = data[typedNewPosition];
