@@ -192,6 +192,17 @@ namespace BGDatabase.Tests
             }
         }
 
+        [Fact]
+        public void GoogleSheetsNumberFormatsShowTheirOwnCulture()
+        {
+            var project = NewProjectWithDatabase();
+            var (exitCode, output) = HostRunner.Run(project, Open + AddDataSource("GoogleSheets", "gs")
+                                                             + "click Misc\ndump\nset \"Number format for export\" SystemDefault\ndump\n", "de_DE.UTF-8");
+            Assert.True(exitCode == 0, output);
+            Assert.Matches(@"format for export: InvariantCulture\n.*Invariant Language \(Invariant Country\), 1000\.12=1000\.12", output);
+            Assert.Matches(@"format for export: SystemDefault\n.*1000\.12=1000,12", output);
+        }
+
         /// <summary>
         /// The Excel data source maps table "item" to sheet "Goods" and field "price" to column "Cost"; the job's merge
         /// settings update only the "name" field of "item": a changed price in the file stays out, a changed name comes in.

@@ -19,7 +19,8 @@ namespace BGDatabase.Tests
             return project;
         }
 
-        public static (int exitCode, string output) Run(string projectFolder, string script)
+        /// <param name="locale">the host's system locale (LC_ALL), if given</param>
+        public static (int exitCode, string output) Run(string projectFolder, string script, string locale = null)
         {
             var scriptFile = Path.Combine(projectFolder, "steps.txt");
             File.WriteAllText(scriptFile, script);
@@ -33,6 +34,7 @@ namespace BGDatabase.Tests
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "EditorHost.dll"));
             start.ArgumentList.Add(projectFolder);
             start.ArgumentList.Add(scriptFile);
+            if (locale != null) start.Environment["LC_ALL"] = locale;
             using var process = Process.Start(start);
             var stderr = process.StandardError.ReadToEndAsync();
             var output = process.StandardOutput.ReadToEndAsync();

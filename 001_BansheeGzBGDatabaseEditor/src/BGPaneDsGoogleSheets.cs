@@ -385,13 +385,11 @@ namespace BansheeGz.BGDatabase.Editor
 
                                 switch (ds.WriteFormat)
                                 {
-                                    // These two cases show the opposite culture to their names,
-                                    // unlike the import switch above.
                                     case BGDsGoogleSheets.WriteFormatEnum.InvariantCulture:
-                                        ShowCulture(CultureInfo.CurrentCulture);
+                                        ShowCulture(CultureInfo.InvariantCulture);
                                         break;
                                     case BGDsGoogleSheets.WriteFormatEnum.SystemDefault:
-                                        ShowCulture(CultureInfo.InvariantCulture);
+                                        ShowCulture(CultureInfo.CurrentCulture);
                                         break;
                                     case BGDsGoogleSheets.WriteFormatEnum.Specific:
                                         BGEditorUtility.Label(
