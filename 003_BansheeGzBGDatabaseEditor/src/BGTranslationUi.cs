@@ -359,6 +359,8 @@ namespace BansheeGz.BGDatabase.Editor
             });
 
             var sourceField = meta.GetField(sourceLocale.Name);
+            // multiActions is cleared before Exit, so IsRunning does not stay true.
+            if (sourceField == null) multiActions = null;
             BGEditorUtility.ExitIf(sourceField == null, "Can not find field for source locale [$]", sourceLocale.Name);
 
             foreach (var destinationLocale in destinationLocales)
