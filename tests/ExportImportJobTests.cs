@@ -44,9 +44,9 @@ namespace BGDatabase.Tests
         private static string AddJob(string type, string name, string dataSource) =>
             $"click Jobs\nclick BGButtonAdd\nwindow BGPopup\nset Name {name}\nset \"Job Type\" {type}\nclick Add\nwindow BGRepoWindow\nset DataSource {dataSource}\n";
 
-        private static string Run(string project, string script)
+        private static string Run(string project, string script, string locale = null)
         {
-            var (exitCode, output) = HostRunner.Run(project, script);
+            var (exitCode, output) = HostRunner.Run(project, script, locale);
             Assert.True(exitCode == 0, output);
             Assert.DoesNotContain("[Exception]", output);
             return output;
@@ -196,9 +196,8 @@ namespace BGDatabase.Tests
         public void GoogleSheetsNumberFormatsShowTheirOwnCulture()
         {
             var project = NewProjectWithDatabase();
-            var (exitCode, output) = HostRunner.Run(project, Open + AddDataSource("GoogleSheets", "gs")
-                                                             + "click Misc\ndump\nset \"Number format for export\" SystemDefault\ndump\n", "de_DE.UTF-8");
-            Assert.True(exitCode == 0, output);
+            var output = Run(project, Open + AddDataSource("GoogleSheets", "gs")
+                                      + "click Misc\ndump\nset \"Number format for export\" SystemDefault\ndump\n", "de_DE.UTF-8");
             Assert.Matches(@"format for export: InvariantCulture\n.*Invariant Language \(Invariant Country\), 1000\.12=1000\.12", output);
             Assert.Matches(@"format for export: SystemDefault\n.*1000\.12=1000,12", output);
         }
